@@ -7,10 +7,7 @@ using java.util;
 
 using data;
 using game;
-using kairo;
-using kairo.common;
 using kairo.common.cfg;
-using kairo.unity;
 using kairo.unity.form;
 using kairo.unity.io;
 using kairo.unity.ui;
@@ -599,7 +596,7 @@ public class BootForm : MyFormBase, JRunnable {
 			apdat_.eventData_ = new EventData[s.Length];
 			for (int i = 0; i < s.Length; i++) {
 				apdat_.eventData_[i] = new EventData(s[i]);
-				if ((apdat_.eventData_[i].termsScript_.Length == 0) || (apdat_.eventData_[0].termsScript_.Length == 0) || (apdat_.eventData_[0].termsScript_[0][0] != 0)) {
+				if ((apdat_.eventData_[i].termsScript_.Length == 0) || (apdat_.eventData_[i].termsScript_.Length == 0) || (apdat_.eventData_[i].termsScript_[0][0] != 0)) {
 					m.AddElement(apdat_.eventData_[i]);
 				}
 			}

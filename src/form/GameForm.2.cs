@@ -90,9 +90,9 @@ namespace form
 						// draw_ is reset for every human before culling, so anyone who leaves the
 						// view stops being drawn. An exception ends the loop, and the humans after
 						// it stay undrawn for this frame while the rest of the screen still draws.
-						for (int i = 0; i < ((kairo.unity.util.FastVector<object>)apdat_.allHumans_).elementCount; i++)
+						for (int i = 0; i < ((kairo.unity.util.FastVector)apdat_.allHumans_).elementCount; i++)
 						{
-							Human ch = (Human)((kairo.unity.util.FastVector<object>)apdat_.allHumans_).elementData[i];
+							Human ch = (Human)((kairo.unity.util.FastVector)apdat_.allHumans_).elementData[i];
 							ch.draw_ = false;
 							int height = ch.GetHeight(); // 背が高いのもいる
 							// The head anchor is updated even for invisible humans, because the
@@ -230,9 +230,9 @@ namespace form
 						// with pt[2] used as the frame.
 						if (apdat_.save_.ints[2] == 1) // 全体表示
 						{
-							for (int i = 0; i < ((java.util.Vector<object>)territory.mapchips_).Size(); i++)
+							for (int i = 0; i < ((java.util.Vector)territory.mapchips_).Size(); i++)
 							{
-								MapChip mapChip = (MapChip)((java.util.Vector<object>)territory.mapchips_).ElementAt(i);
+								MapChip mapChip = (MapChip)((java.util.Vector)territory.mapchips_).ElementAt(i);
 								int slopeIndex = mapChip.GetSlopeIndex();
 
 								int[] brect = apdat_.GetBRectSeb(apdat_.resGame_.seb[STATE_JOIN], mapChip.GetDrawX(), mapChip.GetDrawY(), 0);
@@ -522,9 +522,9 @@ namespace form
 					if (state_ == 2 || (state_ == 3 && buildRoadStartX_ != -1))
 					{
 						java.util.Vector cells = GetBuildRoadList();
-						for (int i = 0; i < ((java.util.Vector<object>)cells).Size(); i++)
+						for (int i = 0; i < ((java.util.Vector)cells).Size(); i++)
 						{
-							int[] pt = (int[])((java.util.Vector<object>)cells).ElementAt(i);
+							int[] pt = (int[])((java.util.Vector)cells).ElementAt(i);
 							MapChip mapChip = apdat_.map_.mapchips_[pt[1]][pt[0]];
 
 							int x = mapChip.GetDrawX();

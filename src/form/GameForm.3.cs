@@ -5,12 +5,8 @@ using game;
 using main;
 using kairo.common.cfg;
 using data;
-using data.community;
-using kairo.common.geom;
-using kairo.common.util;
 using kairo.unity.form;
 using kairo.unity.graph;
-using kairo.unity.input;
 using kairo.unity.util;
 
 namespace form {

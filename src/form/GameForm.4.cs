@@ -1,9 +1,7 @@
-using kairo.unity;
 using data;
 using game;
 using java.lang;
 using java.util;
-using kairo.unity.app;
 using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.math;

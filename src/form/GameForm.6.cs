@@ -1,13 +1,6 @@
 using System;
-using kairo.util;
-using kairo.debug;
-using kairo.unity.surface;
-using kairo.unity.item;
-using kairo.unity.res;
 using kairo.unity.ui;
 using kairo.unity.util;
-using kairo.unity.game;
-using app;
 using main;
 using form;
 
@@ -16,56 +9,8 @@ namespace form
 	/// <summary>
 	/// ゲーム.
 	/// </summary>
-	public class GameForm : MyFormBase
+	public partial class GameForm : MyFormBase
 	{
-		public const int STATE_WORLD_ANIMAL = 10;
-		public const int STATE_CAPTURE = 11;
-		public const int STATE_JOIN = 12;
-		public const int STATE_CASKET = 13;
-		public const int STATE_TERRITORY_ENABLE = 14;
-
-		public int state_;
-		private int camX_;
-		private int camY_;
-		public bool sceneMode_;
-		private int errFunc_;
-		private int errLine_;
-		public int frame_;
-		public int loopCounter_;
-		private data.TerritoryData territory_;
-		private int fadeFrame_;
-		private int fadeType_;
-		public int worldFocusId_;
-		public int worldCamX_;
-		public int worldCamY_;
-		public int worldOpenMode_;
-		public int[][] worldOpenCasket_;
-		public int worldOpenCasketIndex_;
-		public int worldMarkLord_;
-		public int worldMarkFrame_;
-		int count;
-		public int[] worldUpdateSoldiers_;
-
-		/// <summary>
-		/// 表示矩形X
-		/// </summary>
-		public static int VIEW_X;
-
-		/// <summary>
-		/// 表示矩形Y
-		/// </summary>
-		public static int VIEW_Y;
-
-		/// <summary>
-		/// 表示矩形幅
-		/// </summary>
-		public static int VIEW_W;
-
-		/// <summary>
-		/// 表示矩形高さ
-		/// </summary>
-		public static int VIEW_H;
-
 		/// <summary>
 		/// ゲームオブジェクト入れる.
 		/// </summary>

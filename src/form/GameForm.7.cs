@@ -1,16 +1,13 @@
 using System;
-using kairo.unity;
 using kairo.unity.util;
 using kairo.unity.ui;
 using kairo.unity.graph;
 using kairo.unity.form;
-using kairo.unity.som;
 using java.util;
 using main;
 using data;
 using game;
 
-using menu;
 
 namespace form
 {
@@ -364,7 +361,7 @@ namespace form
 				} else {
 					str16 = MyFormBase.YEN((long)model2.execItemNum_);
 				}
-				int y3 = VIEW_X + (VIEW_H / 2);
+				int y3 = VIEW_Y + (VIEW_H / 2);
 				y3 -= 6;
 				int num36 = Graph.Easing(0, 0xff, 2, frame_, 0);
 				if (frame_ > 20) {
@@ -580,7 +577,7 @@ namespace form
 					if ((state == 0) && apdat_.Check(0x10)) {
 						left = 13;
 					}
-					if ((state_ == 2) && (buildRoadStartX_ != -1)) {
+					if ((state == 2) && (buildRoadStartX_ != -1)) {
 						right = 0x12;
 					}
 					SetSoftLabel(AppData.softLabels_[left], AppData.softLabels_[right], null, null);

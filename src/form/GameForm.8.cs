@@ -1072,9 +1072,9 @@ namespace form
 								
 								area=mc;
 								
-								for(int i=0;i<((kairo.unity.util.FastVector<object>)apdat_.humans_[0]).elementCount;i++)
+								for(int i=0;i<((kairo.unity.util.FastVector)apdat_.humans_[0]).elementCount;i++)
 								{
-									Human other=(Human)((kairo.unity.util.FastVector<object>)apdat_.humans_[0]).elementData[i];
+									Human other=(Human)((kairo.unity.util.FastVector)apdat_.humans_[0]).elementData[i];
 									
 									// A cell where a human without a house stands is rejected, so
 									// new villagers do not stack on one another.

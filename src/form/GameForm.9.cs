@@ -2,20 +2,15 @@ namespace form {
     using game;
     using data;
     using java.lang;
-    using kairo;
     using kairo.unity.form;
-    using kairo.unity.font;
     using kairo.unity.math;
-    using kairo.unity.surface;
-    using kairo.unity.sys;
     using kairo.unity.ui;
     using kairo.unity.util;
     using main;
-    using util;
     using UnityEngine;
     using Graphics = kairo.unity.ui.Graphics;
 
-    public class GameForm : MyFormBase {
+    public partial class GameForm : MyFormBase {
         /**
 	 * ワールドモードオフスクリーン更新
 	 */

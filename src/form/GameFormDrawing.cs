@@ -1,6 +1,5 @@
 namespace form
 {
-using kairo.unity;
 using kairo.unity.util;
 using kairo.unity.graph;
 using kairo.unity.math;

@@ -2,12 +2,11 @@ using System;
 using java.util;
 using java.lang;
 using main;
-using bririlin.common.cfg;
-using bririlin.unity.ui;
-using bririlin.unity.form;
-using bririlin.unity.data;
-using bririlin.unity.io;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.form;
+using kairo.unity.io;
+using kairo.unity.util;
 using battle;
 using surface;
 

@@ -478,14 +478,14 @@ namespace main
         }
 
         /** 金額を加算する（5桁金額に対応） */
-        public long AddMoney(int add)
+        public long AddMoney(long add)
         {
             // Report category 7 by default. Pass -1 to skip the report.
             return AddMoney(add, 7);
         }
         
         /** 金額を加算する（5桁金額に対応）【2008.02.12】 */
-        public long AddMoney(int add, int report)
+        public long AddMoney(long add, int report)
         {
             if (report != -1)
             {
@@ -516,19 +516,19 @@ namespace main
         }
         
         /** 金額を減算する（5桁金額に対応） */
-        public long SubMoney(int sub)
+        public long SubMoney(long sub)
         {
             return SubMoney(sub, 7);
         }
         
         /** 金額を減算する（5桁金額に対応）【2008.02.12】 */
-        public long SubMoney(int sub, int report)
+        public long SubMoney(long sub, int report)
         {
             if (report != -1)
             {
                 apdat_.AddReport(1, report, sub);
             }
-            save_.lngs[0] = Clamp(save_.lngs[0]+sub, long.MinValue, long.MaxValue);
+            save_.lngs[0] = Clamp(save_.lngs[0]-sub, long.MinValue, long.MaxValue);
             
             FormManager frmMan = FormManager.GetInstance();
             if (frmMan.GetTopForm() != frmGame_)

@@ -104,7 +104,7 @@ namespace main {
             return mainBGM;
         }
 
-        public void AddReport(int type, int index, int add) {
+        public void AddReport(int type, int index, long add) {
             // Adds the same amount to every record set.
             for(int i = 0; i < recordReports_.Length; ++i) {
                 recordReports_[i][type][index] += add;

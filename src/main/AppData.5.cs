@@ -27,7 +27,7 @@ public partial class AppData
             }
             else
             {
-                g.DrawImage(img, x + element[6], y + element[7], element[2] + (ucnt * element[4]), element[3], element[4], element[5]);
+                g.DrawImage(img, x + element[6], y + element[7], element[2], element[3], element[4], element[5]);
             }
         }
     }
@@ -79,6 +79,29 @@ public partial class AppData
                 continue;
             }
             g.DrawImage(img, x + element[6], y + element[7], element[2], element[3], element[4], element[5]);
+        }
+    }
+
+    public void DrawSeb(Graphics g, int x, int y, Seb seb, Image[] imgs, int frame, int ratioX, int ratioY)
+    {
+        DrawSeb(g, x, y, seb, imgs, frame, ratioX, ratioY, -1, -1);
+    }
+
+    /// <summary>
+    /// Each sprite is stretched to w x h (-1 keeps its own size), and only ratioX/1000 of its width
+    /// and ratioY/1000 of its height are drawn, from the left and top.
+    /// </summary>
+    public void DrawSeb(Graphics g, int x, int y, Seb seb, Image[] imgs, int frame, int ratioX, int ratioY, int w, int h)
+    {
+        foreach (int[] element in seb.GetSprites(frame))
+        {
+            if (element[1] < 0)
+            {
+                continue;
+            }
+            int dw = (w == -1 ? element[4] : w) * ratioX / 1000;
+            int dh = (h == -1 ? element[5] : h) * ratioY / 1000;
+            g.DrawScaledImage(imgs[element[1]], x + element[6], y + element[7], dw, dh, element[2], element[3], element[4] * ratioX / 1000, element[5] * ratioY / 1000);
         }
     }
 
@@ -540,7 +563,7 @@ public partial class AppData
 
     public long IntsToLong(int hi, int lo)
     {
-        return hi | lo;
+        return ((long)hi << 32) | (uint)lo;
     }
 
     public static long Sum(long[] list)

@@ -1,26 +1,15 @@
-using kairo.common.data;
 using main;
 using kairo.unity.io;
-using kairo.unity.nft;
 using kairo.unity.ui;
 using kairo.unity.util;
 using java.lang;
 using java.io;
-using kairo.unity.nt;
-using kairo.util;
-using kfw;
 using java.util;
 using kairo.common.cfg;
-using kairo.common.nt;
 using kairo.unity.form;
-using kairo.unity.app;
-using kairo.common.data.pg;
-using kairo.common.data.pg.server;
 using kairo.unity.sound;
 
 namespace main {
-	using kfw.data;
-	using kairo.common.data.pg.client;
 
 	public partial class AppData {
 
@@ -162,7 +151,7 @@ namespace main {
 		}
 
 		public bool CheckWorldInside (int xi, int yi) {
-			return (0 <= xi) && (xi < worldMap_.Length) && (0 <= yi) && (yi < worldMap_[0].Length);
+			return (0 <= xi) && (xi < worldMap_[0].Length) && (0 <= yi) && (yi < worldMap_.Length);
 		}
 
 		public int GetBattleForceTalker () {

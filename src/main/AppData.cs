@@ -1,29 +1,14 @@
 using System;
-using kairo;
-using kairo.font;
-using kairo.graphics;
-using kairo.type;
-using kairo.unity.net;
 using kairo.unity.ui;
-using kairo.unity.unityutil;
 using kairo.unity.util;
-using kairo.unity.xml;
-using kairo.unity;
-using kairo.util;
-using form = main.form;
+using form;
 
-using main.game;
-using main.chip;
-using main.skill;
-using main.weapon;
-using main.low;
-using main.data;
-using main.world;
-using main.character;
+using game;
+using data;
 
 namespace main
 {
-	public class AppData
+	public partial class AppData
 	{
 		// アプリケーションのバージョン
 		public const int APPLI_VERSION = 201;

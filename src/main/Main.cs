@@ -1,14 +1,9 @@
 using kairo.unity.io;
 using kairo.unity.util;
 using kairo.unity.ui;
-using kairo.util;
 using kairo.common.cfg;
-using kairo.common.io;
-using kairo.common.nt;
-using kairo.unity.nt;
 using System;
 using kairo.unity.form;
-using kairo.common.form;
 using kairo.unity.sound;
 using java.lang;
 using analytics;

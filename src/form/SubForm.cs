@@ -1,0 +1,362 @@
+using System.Collections.Generic;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using main;
+using surface;
+
+namespace form {
+	/// <summary>
+	/// Dialogs and menus pushed over another form. The type number picks the screen:
+	/// 0 a message (MakeDialog, MakeNoMymenu), 1 a message with choices, 2 the game's main menu, 4 a talk (MakeTalkForm),
+	/// 13 the end of the game, 16 a save slot's menu, 18 a chip, 20 buying a territory, 21 a villager, 24 a new villager,
+	/// 27 the lord list, 35 the new game, 47 an animal joining, 48 a traveller.
+	/// On closing it sets result_ (the chosen index, -1 when cancelled) and pops itself.
+	/// </summary>
+	public class SubForm : MyFormBase {
+		const int TYPE_DIALOG = 0;
+		const int TYPE_CHOICE = 1;
+		const int TYPE_MENU = 2;
+		const int TYPE_TALK = 4;
+		const int TYPE_END = 13;
+		const int TYPE_SAVESLOT = 16;
+		const int TYPE_CHIP = 18;
+		const int TYPE_TERRITORY = 20;
+		const int TYPE_VILLAGER = 21;
+		const int TYPE_NEW_VILLAGER = 24;
+		const int TYPE_LORDS = 27;
+		const int TYPE_NEWGAME = 35;
+		const int TYPE_ANIMAL = 47;
+		const int TYPE_TRAVELLER = 48;
+		/// <summary>The touch value type of the cursor (low 16 bits the row).</summary>
+		const int TOUCH_CURSOR = 65536;
+		static readonly string[] MENU_ITEMS = { "建設", "道路", "撤去", "移設", "天下", "セーブ", "タイトルへ" };
+		static readonly string[] SAVESLOT_ITEMS = { "続きから", "始めから", "削除" };
+		static readonly string[] NEWGAME_LABELS = { "里の名前", "一族の名前", "頭領", "はじめる" };
+		static readonly int[] NEWGAME_LENGTHS = { 8, 6, 6 };
+
+		public int type_;
+		public int x_ = -1;
+		public int y_ = -1;
+		public string[] textAry_;
+		public int[] list1_;
+		public int value1_;
+		public int arg1_;
+		public int result_ = -1;
+		public int dialogId_;
+		public game.Human human_;
+		public game.MapChip mapchip_;
+		public data.TerritoryData territoryData_;
+		public data.Character chara_;
+		public int page_;
+		string message_;
+		string[] choices_;
+		int talker_ = -1;
+		string title_;
+		string[] lines_;
+		string[] items_;
+		int cursor_;
+
+		public SubForm() : this(TYPE_DIALOG) {
+		}
+
+		public SubForm(int type) : base(5) {
+			type_ = type;
+		}
+
+		public SubForm(int type, int x, int y) : this(type) {
+			x_ = x;
+			y_ = y;
+		}
+
+		public override string ToString() {
+			return "SubForm:" + type_;
+		}
+
+		/// <summary>A message closed by select.</summary>
+		public static SubForm MakeDialog(string msg) {
+			return MakeDialog(msg, null, TYPE_DIALOG);
+		}
+
+		/// <summary>A message with the tab-separated choices; result_ is the chosen index.</summary>
+		public static SubForm MakeDialog(string msg, string choices, int type) {
+			SubForm form = new SubForm(choices == null ? TYPE_DIALOG : type);
+			form.message_ = msg;
+			form.choices_ = choices == null ? null : choices.Split('\t');
+			return form;
+		}
+
+		/// <summary>A message with no menu at all: select closes it.</summary>
+		public static SubForm MakeNoMymenu(string msg) {
+			return MakeDialog(msg);
+		}
+
+		/// <summary>Character talker says text; name is the speaker's name shown (null or empty: the character's).</summary>
+		public static SubForm MakeTalkForm(int talker, string text, string name) {
+			SubForm form = new SubForm(TYPE_TALK);
+			form.talker_ = talker;
+			form.message_ = text;
+			form.title_ = name;
+			return form;
+		}
+
+		/// <summary>True for the menus (closed together by AppData.RemoveAllMenuForms), false for dialogs.</summary>
+		public bool IsMenu() {
+			switch (type_) {
+			case TYPE_MENU:
+			case TYPE_SAVESLOT:
+			case TYPE_CHIP:
+			case TYPE_VILLAGER:
+			case TYPE_LORDS:
+			case TYPE_TRAVELLER:
+				return true;
+			}
+			return false;
+		}
+
+		public override bool Init() {
+			base.Init();
+			result_ = -1;
+			cursor_ = type_ == TYPE_MENU ? value1_ : 0;
+			MakeContents();
+			bool back = items_ != null || IsMenu() || type_ == TYPE_NEWGAME;
+			SetSoftLabel(AppData.softLabels_[AppData.SOFT_NONE], AppData.softLabels_[back ? AppData.SOFT_MODORU : AppData.SOFT_NONE]);
+			return true;
+		}
+
+		/// <summary>Fills title_, lines_ and items_ for the type.</summary>
+		void MakeContents() {
+			List<string> lines = new List<string>();
+			items_ = null;
+			switch (type_) {
+			case TYPE_DIALOG:
+			case TYPE_CHOICE:
+				lines.Add(message_);
+				items_ = choices_;
+				break;
+			case TYPE_TALK:
+				if (string.IsNullOrEmpty(title_)) {
+					title_ = apdat_.characters_[talker_].name_;
+				}
+				lines.Add(message_);
+				break;
+			case TYPE_MENU:
+				items_ = MENU_ITEMS;
+				break;
+			case TYPE_END:
+				title_ = apdat_.save_.strs[0];
+				lines.Add(LT("資金 <0>", YEN(apdat_.save_.lngs[0])));
+				break;
+			case TYPE_SAVESLOT:
+				items_ = SAVESLOT_ITEMS;
+				break;
+			case TYPE_CHIP:
+				title_ = mapchip_.GetModel().name_;
+				break;
+			case TYPE_TERRITORY:
+				title_ = territoryData_.name_;
+				lines.Add(LT("この土地を<0>で購入しますか？", YEN(territoryData_.price_)));
+				items_ = new string[] { "購入する", "やめる" };
+				break;
+			case TYPE_VILLAGER:
+			case TYPE_TRAVELLER:
+				data.Character c = human_.GetCharacter();
+				title_ = c.name_;
+				lines.Add(data.Character.JOBNAME[c.job_]);
+				lines.Add(LT("レベル <0>", "" + c.level_));
+				break;
+			case TYPE_NEW_VILLAGER:
+				title_ = chara_.name_;
+				lines.Add(LT("<0>が村人になりました", chara_.name_));
+				break;
+			case TYPE_LORDS:
+				data.LordData lord = apdat_.lordData_[list1_[page_]];
+				title_ = lord.name_ + " " + (page_ + 1) + "/" + list1_.Length;
+				lines.Add(lord.fname_);
+				lines.Add(lord.state_ == 1 ? "協力" : lord.state_ == 2 ? "敵対" : "");
+				break;
+			case TYPE_ANIMAL:
+				title_ = apdat_.characters_[list1_[0]].name_;
+				lines.Add(LT("<0>が仲間になりました", title_));
+				break;
+			case TYPE_NEWGAME:
+				title_ = "新しいゲーム";
+				items_ = new string[NEWGAME_LABELS.Length];
+				for (int i = 0; i < items_.Length; i++) {
+					items_[i] = i < 3 ? NEWGAME_LABELS[i] + " " + Plain(textAry_[i]) : NEWGAME_LABELS[i];
+				}
+				break;
+			}
+			lines_ = lines.ToArray();
+		}
+
+		public override bool Update() {
+			base.Update();
+			int n = items_ == null ? 0 : items_.Length;
+			if (n > 0) {
+				if (canvas_.CheckKeyRepeat(131072)) {
+					cursor_ = (cursor_ - 1 + n) % n;
+				}
+				if (canvas_.CheckKeyRepeat(524288)) {
+					cursor_ = (cursor_ + 1) % n;
+				}
+			}
+			int lr = canvas_.CheckKeyRepeat(65536) ? -1 : canvas_.CheckKeyRepeat(262144) ? 1 : 0;
+			if (lr != 0 && type_ == TYPE_LORDS) {
+				page_ = (page_ + lr + list1_.Length) % list1_.Length;
+				MakeContents();
+			} else if (lr != 0 && type_ == TYPE_NEWGAME && list1_.Length > 0) {
+				value1_ = (value1_ + lr + list1_.Length) % list1_.Length;
+				textAry_[2] = apdat_.characters_[list1_[value1_]].name_;
+				MakeContents();
+			}
+			if (canvas_.CheckKeyPulse(1048576)) {
+				return Select();
+			}
+			if (apdat_.IsPushSoftLabel(AppData.SOFT_MODORU)) {
+				return Close(type_ == TYPE_NEWGAME ? 0 : -1);
+			}
+			return true;
+		}
+
+		bool Select() {
+			switch (type_) {
+			case TYPE_NEWGAME:
+				if (cursor_ < 3) {
+					string label = NEWGAME_LABELS[cursor_];
+					string text = new panel.MainPanel(label, Plain(textAry_[cursor_]), NEWGAME_LENGTHS[cursor_]).Show(canvas_);
+					if (!string.IsNullOrEmpty(text)) {
+						textAry_[cursor_] = text;
+					}
+					MakeContents();
+					return true;
+				}
+				for (int i = 0; i < textAry_.Length; i++) {
+					textAry_[i] = Plain(textAry_[i]);
+				}
+				return Close(1);
+			case TYPE_TERRITORY:
+				if (cursor_ != 0) {
+					return Close(1);
+				}
+				if (!apdat_.CheckMoney(territoryData_.price_)) {
+					Close(0);
+					return Push(MakeDialog("資金が足りません"));
+				}
+				Close(0);
+				apdat_.SubMoney(territoryData_.price_);
+				apdat_.frmGame_.OpenTerritory(territoryData_.id_);
+				apdat_.ExecuteScript(territoryData_.execsScript_, true, territoryData_.name_, null, 0);
+				return true;
+			}
+			return Close(items_ == null ? 0 : cursor_);
+		}
+
+		bool Close(int result) {
+			result_ = result;
+			if (type_ == TYPE_MENU && result >= 0) {
+				value1_ = result;
+			}
+			return formMan_.Pop();
+		}
+
+		/// <summary>A name without the "\b" that marks a proposed name.</summary>
+		static string Plain(string s) {
+			return s == null ? "" : s.Replace("\b", "");
+		}
+
+		public override void Draw(Graphics g) {
+			base.Draw(g);
+			Font font = g.GetFont(null);
+			int lh = font.GetHeight() + 4;
+			int width = x_ >= 0 && type_ != TYPE_MENU ? view_.GetGameWidth() - x_ - 4 : view_.GetGameWidth() - 20;
+			List<string> lines = new List<string>();
+			foreach (string line in lines_) {
+				Wrap(font, line, width - 12, lines);
+			}
+			int n = items_ == null ? 0 : items_.Length;
+			if (type_ == TYPE_MENU) {
+				width = 0;
+				foreach (string s in items_) {
+					width = System.Math.Max(width, font.StringWidth(s) + 24);
+				}
+			}
+			int height = (title_ != null ? lh : 0) + (lines.Count + n) * lh + 8;
+			int x = x_ >= 0 ? x_ : (view_.GetGameWidth() - width) / 2;
+			int y = y_ >= 0 ? y_ : (view_.GetGameHeight() - height) / 2;
+			g.SetColor(60, 40, 20);
+			g.FillRect(x - 2, y - 2, width + 4, height + 4);
+			g.SetColor(250, 245, 230);
+			g.FillRect(x, y, width, height);
+			int ty = y + 4;
+			if (title_ != null) {
+				if (type_ == TYPE_TALK) {
+					apdat_.DrawResident(g, x + width - 16, ty + lh, 0, 0, apdat_.characters_[talker_].talk_);
+				}
+				g.SetColor(125, 158, 116);
+				g.DrawString(title_, x + 6, ty);
+				ty += lh;
+			}
+			g.SetColor(30, 30, 30);
+			foreach (string line in lines) {
+				g.DrawString(line, x + 6, ty);
+				ty += lh;
+			}
+			for (int i = 0; i < n; i++) {
+				if (i == cursor_ && Active()) {
+					g.SetColor(200, 200, 255);
+					g.FillRect(x + 2, ty - 1, width - 4, lh - 2);
+				}
+				g.SetColor(30, 30, 30);
+				g.DrawString(items_[i], x + 12, ty);
+				if (Active()) {
+					GameView.AddTouch(g, 3, x, ty - 2, width, lh, TOUCH_CURSOR | i);
+				}
+				ty += lh;
+			}
+			if (Active()) {
+				if (type_ == TYPE_NEWGAME && list1_.Length > 0) {
+					int ly = y + 4 + lh * 3 + lh / 2 - 2;
+					apdat_.DrawHuman(g, x + width - 30, ly + 8, AppData.RESBODY_STAND_D, 0, list1_[value1_]);
+					GameView.AddTouch(g, 1, x + width - 48, ly, apdat_.resCom_.seb[1], 3, 16);
+					GameView.AddTouch(g, 1, x + width - 12, ly, apdat_.resCom_.seb[1], 1, 18);
+				} else if (type_ == TYPE_LORDS) {
+					GameView.AddTouch(g, 1, x + 8, y - 8, apdat_.resCom_.seb[1], 3, 16);
+					GameView.AddTouch(g, 1, x + width - 8, y - 8, apdat_.resCom_.seb[1], 1, 18);
+				}
+				if (n == 0) {
+					GameView.AddTouch(2);
+				}
+			}
+		}
+
+		/// <summary>Breaks text at its line breaks ("\n", "&lt;br&gt;") and where it gets wider than width.</summary>
+		internal static void Wrap(Font font, string text, int width, List<string> lines) {
+			foreach (string part in (text ?? "").Replace("<br>", "\n").Split('\n')) {
+				string line = "";
+				foreach (char c in part) {
+					if (line.Length > 0 && font.StringWidth(line + c) > width) {
+						lines.Add(line);
+						line = "";
+					}
+					line += c;
+				}
+				lines.Add(line);
+			}
+		}
+
+		public override int GetTouchValue(int type, int index) {
+			if ((type & 0xffff0000) == TOUCH_CURSOR) {
+				return cursor_;
+			}
+			return base.GetTouchValue(type, index);
+		}
+
+		public override void SetTouchValue(int type, int value) {
+			if ((type & 0xffff0000) == TOUCH_CURSOR) {
+				cursor_ = value;
+			} else {
+				base.SetTouchValue(type, value);
+			}
+		}
+	}
+}

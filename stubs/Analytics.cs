@@ -1,0 +1,14 @@
+// Stand-in for the analytics service (kairo.unity.analytics): page views are only recorded.
+using System.Collections.Generic;
+
+namespace kairo.unity.analytics {
+	public class AnalyticsTracker {
+		public static readonly List<(string id, string page)> PageViews = new List<(string id, string page)>();
+
+		public static void TrackPageView(bool packageName, string id, string[] pages) {
+			foreach (string page in pages) {
+				PageViews.Add((id, page));
+			}
+		}
+	}
+}

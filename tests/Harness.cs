@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Reflection;
+using kairo.unity.form;
+using main;
+
+namespace Tests {
+	// Starts main.Main through the Player's own loop, on a fresh save folder, as the program joins it.
+	public sealed class Game : IDisposable {
+		public readonly string SaveDir;
+		public readonly Player.Runner Runner;
+		private readonly bool own_;
+
+		public Game (string saveDir = null) {
+			own_ = saveDir == null;
+			SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(SaveDir);
+			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
+			ResetSingletons();
+			Runner = new Player.Runner();
+			Runner.Out = new StringWriter();
+		}
+
+		// The game keeps singletons; a new start in the same process begins without them.
+		static void ResetSingletons () {
+			foreach (Type asm in new[] { typeof(AppData), typeof(FormManager) }) {
+				foreach (Type t in asm.Assembly.GetTypes()) {
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+						if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType == t || f.Name == "apdat_")) {
+							f.SetValue(null, null);
+						}
+					}
+				}
+			}
+		}
+
+		public AppData Data { get { return AppData.GetInstance(); } }
+		public FormBase Top { get { return FormManager.GetInstance().GetTopForm(); } }
+		public string Screen { get { return Runner.Screen(); } }
+
+		// Runs frames until the condition holds; fails after max frames.
+		public void Until (Func<bool> cond, int max = 600) {
+			for (int i = 0; i < max; i++) {
+				if (cond()) {
+					return;
+				}
+				Runner.Frame();
+			}
+			throw new Exception("condition not reached; screen:\n" + Screen);
+		}
+
+		public void ToTitle () {
+			Until(() => Top is form.TitleForm);
+			Runner.Frames(2);
+		}
+
+		public void Dispose () {
+			Runner.End();
+			if (own_) {
+				try { Directory.Delete(SaveDir, true); } catch (IOException) { }
+			}
+		}
+	}
+}
