@@ -7,7 +7,8 @@ using surface;
 namespace form {
 	/// <summary>
 	/// Dialogs and menus pushed over another form. The type number picks the screen:
-	/// 0 a message (MakeDialog, MakeNoMymenu), 1 a message with choices, 2 the game's main menu, 4 a talk (MakeTalkForm),
+	/// 0 a message (MakeDialog, MakeNoMymenu), 1 a message with choices, 2 the game's main menu (build, road, destruct,
+	/// save, to the title: the first two only set result_ for now), 4 a talk (MakeTalkForm),
 	/// 13 the end of the game, 16 a save slot's menu, 18 a chip, 20 buying a territory, 21 a villager, 24 a new villager,
 	/// 27 the lord list, 35 the new game, 47 an animal joining, 48 a traveller.
 	/// On closing it sets result_ (the chosen index, -1 when cancelled) and pops itself.
@@ -29,7 +30,10 @@ namespace form {
 		const int TYPE_TRAVELLER = 48;
 		/// <summary>The touch value type of the cursor (low 16 bits the row).</summary>
 		const int TOUCH_CURSOR = 65536;
-		static readonly string[] MENU_ITEMS = { "建設", "道路", "撤去", "移設", "天下", "セーブ", "タイトルへ" };
+		const int MENU_DESTRUCT = 2;
+		const int MENU_SAVE = 3;
+		const int MENU_TITLE = 4;
+		static readonly string[] MENU_ITEMS = { "建設", "道路", "撤去", "セーブ", "タイトルへ" };
 		static readonly string[] SAVESLOT_ITEMS = { "続きから", "始めから", "削除" };
 		static readonly string[] NEWGAME_LABELS = { "里の名前", "一族の名前", "頭領", "はじめる" };
 		static readonly int[] NEWGAME_LENGTHS = { 8, 6, 6 };
@@ -118,7 +122,7 @@ namespace form {
 			result_ = -1;
 			cursor_ = type_ == TYPE_MENU ? value1_ : 0;
 			MakeContents();
-			bool back = items_ != null || IsMenu() || type_ == TYPE_NEWGAME;
+			bool back = items_ != null || IsMenu();
 			SetSoftLabel(AppData.softLabels_[AppData.SOFT_NONE], AppData.softLabels_[back ? AppData.SOFT_MODORU : AppData.SOFT_NONE]);
 			return true;
 		}
@@ -172,7 +176,9 @@ namespace form {
 				data.LordData lord = apdat_.lordData_[list1_[page_]];
 				title_ = lord.name_ + " " + (page_ + 1) + "/" + list1_.Length;
 				lines.Add(lord.fname_);
-				lines.Add(lord.state_ == 1 ? "協力" : lord.state_ == 2 ? "敵対" : "");
+				if (lord.state_ == 1 || lord.state_ == 2) {
+					lines.Add(lord.state_ == 1 ? "協力" : "敵対");
+				}
 				break;
 			case TYPE_ANIMAL:
 				title_ = apdat_.characters_[list1_[0]].name_;
@@ -234,6 +240,18 @@ namespace form {
 					textAry_[i] = Plain(textAry_[i]);
 				}
 				return Close(1);
+			case TYPE_MENU:
+				Close(cursor_);
+				if (cursor_ == MENU_DESTRUCT) {
+					apdat_.frmGame_.DestructMode();
+				} else if (cursor_ == MENU_SAVE) {
+					apdat_.SaveGame(AppData.currentSaveSlot_, false);
+					return Push(MakeDialog("セーブしました"));
+				} else if (cursor_ == MENU_TITLE) {
+					apdat_.SaveGame(AppData.currentSaveSlot_, true);
+					return formMan_.ChangeCurrentForm(apdat_.frmTitle_);
+				}
+				return true;
 			case TYPE_TERRITORY:
 				if (cursor_ != 0) {
 					return Close(1);
