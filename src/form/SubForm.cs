@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using kairo.common.cfg;
 using kairo.unity.ui;
 using main;
 using surface;

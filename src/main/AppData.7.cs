@@ -814,7 +814,7 @@ namespace main
 
 		public void ExecEvent(int id, string args, int[] argi)
 		{
-			eventNum_[id]++;
+			eventNum_[id]++; System.Console.Error.WriteLine("DBG event " + id + " " + args);
 			ExecuteScript(eventData_[id].execsScript_, true, args, argi, 0);
 		}
 
