@@ -79,8 +79,9 @@ namespace kairo.unity.form {
 			return true;
 		}
 
-		// A form pushed while the top form updates lands after that update, so that a RemoveAllForms
-		// in the same update leaves it standing.
+		// Forms pushed while the top form updates land after that update, so that a RemoveAllForms
+		// in the same update leaves them standing; several stand in the order they were pushed, the
+		// first on top, so that talks pushed one after another show in that order.
 		public bool Push(FormBase form) {
 			if (executing_) {
 				pushed_.Add(form);
@@ -179,8 +180,8 @@ namespace kairo.unity.form {
 					executing_ = false;
 					List<FormBase> pushed = new List<FormBase>(pushed_);
 					pushed_.Clear();
-					foreach (FormBase f in pushed) {
-						Push(f);
+					for (int i = pushed.Count - 1; i >= 0; i--) {
+						Push(pushed[i]);
 					}
 				}
 			}

@@ -157,6 +157,10 @@ namespace kairo.unity.util {
 		// Splits s at each sep; trim trims each piece, skipEmpty drops empty pieces, ignoreCase
 		// matches sep without case.
 		public static string[] Split(string s, string sep, bool trim, bool skipEmpty, bool ignoreCase) {
+			// An empty text has no pieces (Character's empty talk columns become null through this).
+			if (s.Length == 0) {
+				return new string[0];
+			}
 			StringComparison cmp = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 			List<string> list = new List<string>();
 			int pos = 0;

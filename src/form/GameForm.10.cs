@@ -2,7 +2,6 @@ using java.lang;
 using java.util;
 using kairo.common.cfg;
 using kairo.unity.ui;
-using kairo.unity.util;
 using data;
 using game;
 using main;

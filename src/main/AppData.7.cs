@@ -1,4 +1,3 @@
-using System;
 using java.io;
 using java.lang;
 using java.util;
@@ -814,7 +813,7 @@ namespace main
 
 		public void ExecEvent(int id, string args, int[] argi)
 		{
-			eventNum_[id]++; System.Console.Error.WriteLine("DBG event " + id + " " + args);
+			eventNum_[id]++;
 			ExecuteScript(eventData_[id].execsScript_, true, args, argi, 0);
 		}
 
