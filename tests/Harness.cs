@@ -54,6 +54,20 @@ namespace Tests {
 			Runner.Frames(2);
 		}
 
+		// From the title: スタート, the first empty slot, the three names typed, はじめる; ends in the town.
+		public void NewGame (string village = "桃源郷", string family = "服部", string leader = "権兵衛") {
+			ToTitle();
+			Runner.Key("select");
+			Runner.Key("select");
+			foreach (string name in new[] { village, family, leader }) {
+				Runner.Command("text " + name);
+				Runner.Key("select");
+				Runner.Key("down");
+			}
+			Runner.Key("select");
+			Until(() => Top is form.GameForm);
+		}
+
 		public void Dispose () {
 			Runner.End();
 			if (own_) {
