@@ -946,8 +946,9 @@ namespace kairo.unity.ui {
 			return height_;
 		}
 
+		// The Lite build's package: the full version's with one letter more (the title's store link cuts it).
 		public string GetPackageName() {
-			return "com.example.townbuilder";
+			return "com.example.townbuilderl";
 		}
 
 		// 0-3, quarter turns from the orientation the app started in.

@@ -54,8 +54,9 @@ namespace Tests {
 			Runner.Frames(2);
 		}
 
-		// From the title: スタート, the first empty slot, the three names typed, はじめる; ends in the town.
-		public void NewGame (string village = "桃源郷", string family = "服部", string leader = "権兵衛") {
+		// From the title: スタート, the first empty slot, the three names typed, はじめる; then the opening talks
+		// (event 100) closed unless asked not to; ends in the town.
+		public void NewGame (string village = "桃源郷", string family = "服部", string leader = "権兵衛", bool closeTalks = true) {
 			ToTitle();
 			Runner.Key("select");
 			Runner.Key("select");
@@ -65,6 +66,13 @@ namespace Tests {
 				Runner.Key("down");
 			}
 			Runner.Key("select");
+			Until(() => Data.frmGame_ != null && FormManager.GetInstance().GetFormIndex(Data.frmGame_) != -1);
+			if (!closeTalks) {
+				return;
+			}
+			for (int i = 0; i < 5 && !(Top is form.GameForm); i++) {
+				Runner.Key("select");
+			}
 			Until(() => Top is form.GameForm);
 		}
 

@@ -29,6 +29,7 @@ namespace analytics
 		
 		public static void DispatchPageView ()
 		{
+			kairo.unity.analytics.AnalyticsTracker.Dispatch();
 		}
 	}
 }

@@ -15,6 +15,7 @@ namespace battle {
 		const int CMD_STATE = 1;
 		const int CMD_APPEAR = 2;
 		const int CMD_MOVE = 3;
+		const int CMD_MOTION = 4;
 		const int APPEAR_FRAMES = 8;
 		const int APPEAR_HEIGHT = 6;
 
@@ -32,6 +33,11 @@ namespace battle {
 		public int frame_;
 		public int paintNum_;
 		public int[][] paintInfo_ = { new int[9] };
+		/// <summary>In battle (ActionForm): life, attack, the share of damage guarded (percent), reach in pixels.</summary>
+		public int hp_;
+		public int offense_;
+		public int guard_;
+		public int reach_;
 		FastVector commands_ = new FastVector();
 
 		/// <param name="side">0 the own side (faces right), 1 the enemy side (faces left)</param>
@@ -66,7 +72,23 @@ namespace battle {
 			commands_.AddElement(new int[] { CMD_MOVE, x, z });
 		}
 
-		/// <summary>Runs the commands at the head of the queue: waits count down, states change, the appearing drop falls.</summary>
+		/// <summary>Plays the motion (AppData.MOTION_*) for the frames.</summary>
+		public void AddCommandMotion(int motion, int frames) {
+			commands_.AddElement(new int[] { CMD_MOTION, motion, frames });
+		}
+
+		public bool IsBusy() {
+			return commands_.Size() > 0;
+		}
+
+		/// <summary>Drops what it was doing, plays the death and hides.</summary>
+		public void Fall() {
+			commands_.RemoveAllElements();
+			AddCommandMotion(AppData.MOTION_DEATH, 20);
+			AddCommandState(STATE_HIDE);
+		}
+
+		/// <summary>Runs the commands at the head of the queue: waits count down, states change, the appearing drop falls, motions play.</summary>
 		public bool Update() {
 			int motion = AppData.MOTION_IDLE;
 			while (commands_.Size() > 0) {
@@ -86,6 +108,11 @@ namespace battle {
 				} else if (cmd[0] == CMD_MOVE) {
 					if ((int)x_ != cmd[1] || (int)z_ != cmd[2]) {
 						motion = (flag_ & FLAG_DASH) != 0 ? AppData.MOTION_RUN : AppData.MOTION_WALK;
+						break;
+					}
+				} else if (cmd[0] == CMD_MOTION) {
+					if (--cmd[2] > 0) {
+						motion = cmd[1];
 						break;
 					}
 				}

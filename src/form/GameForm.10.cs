@@ -42,6 +42,15 @@ namespace form
 					ChangeState(STATE_MAIN);
 				}
 			}
+			// 行軍が着けば合戦へ（結果は戻ってきた Init が当てはめる）
+			if (apdat_.warLord_ != -1 && apdat_.warMarchTime_ >= apdat_.warMarchTimeMax_ && Active() && (state_ == STATE_MAIN || state_ == STATE_WORLD))
+			{
+				if (apdat_.frmAction_ == null)
+				{
+					apdat_.frmAction_ = new ActionForm();
+				}
+				return formMan_.ChangeCurrentForm(apdat_.frmAction_);
+			}
 			loopCounter_ = (loopCounter_ + 1) % int.MaxValue;
 			if (cursorHideWait_ > 0)
 			{
@@ -97,7 +106,7 @@ namespace form
 
 		/// <summary>
 		/// 時間を seconds 秒進める。1日（86400秒）で週 ints[7]、4週で月 ints[6]、12か月で年 ints[5] が進み、
-		/// 季節が変わると季節表示を動かす。行軍中は行軍時間も進める.
+		/// 季節が変わると季節表示を動かす。月が変わると施設の維持費を払う。行軍中は行軍時間も進める.
 		/// </summary>
 		public void ProgressTime(int seconds, int frameCount)
 		{
@@ -122,6 +131,7 @@ namespace form
 			}
 			ints[AppData.SAVEI_WEEK] = 0;
 			ints[AppData.SAVEI_PROGRESS_MONTH]++;
+			apdat_.SubMoney(apdat_.GetUpkeep(), AppData.REPORT_MAINTENANCE);
 			apdat_.checkScriptIndex_[AppData.TIMING_MONTH] = 0;
 			if (++ints[AppData.SAVEI_MONTH] >= 12)
 			{
@@ -133,6 +143,36 @@ namespace form
 				seasonFrame_ = 0;
 				apdat_.checkScriptIndex_[AppData.TIMING_3MONTH] = 0;
 			}
+		}
+
+		/// <summary>
+		/// force（キャラ番号）を連れて lord へ出陣する。行軍費を払い、出陣した者は戦に出て町から消え、次の出陣の顔ぶれとして残る.
+		/// </summary>
+		public void Departure(LordData lord, int[] force)
+		{
+			int cost = 0;
+			string list = "";
+			foreach (int id in force)
+			{
+				Character c = apdat_.characters_[id];
+				cost += c.GetMarchCost(lord);
+				list += (list.Length > 0 ? "," : "") + id;
+				c.ChangeState(Character.STATE_WAR);
+				for (int i = apdat_.humans_[0].elementCount - 1; i >= 0; i--)
+				{
+					Human h = (Human)apdat_.humans_[0].elementData[i];
+					if (h.characterIndex_ == id)
+					{
+						apdat_.RemoveHuman(h);
+					}
+				}
+			}
+			apdat_.SubMoney(cost, AppData.REPORT_BATTLE);
+			apdat_.warBattleForce_ = force;
+			apdat_.save_.strs[AppData.SAVES_BATTLEFORCE] = list;
+			apdat_.StartWar(lord);
+			apdat_.save_.ints[AppData.SAVEI_TALK_CHARA] = apdat_.GetBattleForceTalker();
+			apdat_.ExecEvent(lord.type_ == 4 ? AppData.EVENT_EXTERMINATION_START : lord.type_ == 5 ? AppData.EVENT_DEPATURE_FINAL : AppData.EVENT_WAR_START);
 		}
 
 		//====================
@@ -240,13 +280,17 @@ namespace form
 			return getCellLocation_tmp;
 		}
 
-		/// <summary>道を敷く（撤去する）範囲の最後のマス、範囲がなければカーソルのマス.</summary>
+		/// <summary>道を敷く（撤去する）範囲のカーソル側の端（GetBuildRoadList と同じく長い方の軸に揃える）、始点がなければカーソルのマス.</summary>
 		public int[] GetBuildRoadLastLocation()
 		{
-			Vector list = GetBuildRoadList();
-			int[] pos = list.Size() > 0 ? (int[])list.ElementAt(list.Size() - 1) : GetCurCellLocation();
+			int[] pos = GetCurCellLocation();
 			getBuildRoadLastLocation_result[0] = pos[0];
 			getBuildRoadLastLocation_result[1] = pos[1];
+			if (buildRoadStartX_ != -1)
+			{
+				bool row = JMath.Abs(pos[0] - buildRoadStartX_) > JMath.Abs(pos[1] - buildRoadStartY_);
+				getBuildRoadLastLocation_result[row ? 1 : 0] = row ? buildRoadStartY_ : buildRoadStartX_;
+			}
 			return getBuildRoadLastLocation_result;
 		}
 

@@ -296,6 +296,7 @@ namespace form
 						else
 						{
 							this.apdat_.PlaySe(6);
+							this.apdat_.SubMoney((long)destructRoadPrice, 2);
 							this.BuildBefore();
 							Vector buildRoadList = this.GetBuildRoadList();
 							int i = 0;

@@ -510,6 +510,7 @@ namespace form
 					apdat_.chipModels_[buildNo_].new_=false;
 				}/* end if */
 			}/* end if */
+			LostwayCheck();
 		}
 		
 	public void StartCatch(Human human)

@@ -6,8 +6,8 @@ using surface;
 namespace form {
 	/// <summary>
 	/// Dialogs and menus pushed over another form. The type number picks the screen:
-	/// 0 a message (MakeDialog, MakeNoMymenu), 1 a message with choices, 2 the game's main menu (build, road, destruct,
-	/// save, to the title: the first two only set result_ for now), 4 a talk (MakeTalkForm),
+	/// 0 a message (MakeDialog, MakeNoMymenu), 1 a message with choices, 2 the game's main menu (build with its list of models
+	/// on page_ 1, road, destruct, move, save, the world map), 4 a talk (MakeTalkForm),
 	/// 13 the end of the game, 16 a save slot's menu, 18 a chip, 20 buying a territory, 21 a villager, 24 a new villager,
 	/// 27 the lord list, 35 the new game, 47 an animal joining, 48 a traveller.
 	/// On closing it sets result_ (the chosen index, -1 when cancelled) and pops itself.
@@ -29,13 +29,19 @@ namespace form {
 		const int TYPE_TRAVELLER = 48;
 		/// <summary>The touch value type of the cursor (low 16 bits the row).</summary>
 		const int TOUCH_CURSOR = 65536;
+		const int MENU_BUILD = 0;
+		const int MENU_ROAD = 1;
 		const int MENU_DESTRUCT = 2;
-		const int MENU_SAVE = 3;
-		const int MENU_TITLE = 4;
-		static readonly string[] MENU_ITEMS = { "建設", "道路", "撤去", "セーブ", "タイトルへ" };
+		const int MENU_REPLACE = 3;
+		const int MENU_SAVE = 4;
+		const int MENU_MAP = 5;
+		/// <summary>The main menu's items; the last (the world map) only when AppData.FLAG_MAP is set.</summary>
+		static readonly string[] MENU_ITEMS = { "建設", "道路", "撤去", "配置換え", "セーブ", "全国地図" };
 		static readonly string[] SAVESLOT_ITEMS = { "続きから", "始めから", "削除" };
 		static readonly string[] NEWGAME_LABELS = { "里の名前", "一族の名前", "頭領", "はじめる" };
 		static readonly int[] NEWGAME_LENGTHS = { 8, 6, 6 };
+		/// <summary>What a person (21, 48) is doing, by Human.state_; &lt;0&gt; is the workplace or the shop.</summary>
+		static readonly string[] DOINGS = { "出歩いている", "出かけている", "<0>で働いている", "家で休んでいる", "", "家で修行している", "<0>で買い物をしている", "<0>で木を切っている", "<0>で鉱石を掘っている" };
 
 		public int type_;
 		public int x_ = -1;
@@ -58,6 +64,10 @@ namespace form {
 		string[] lines_;
 		string[] items_;
 		int cursor_;
+		bool highScore_;
+		/// <summary>27: the villagers who can march (null on the lord's page) and which of them are chosen.</summary>
+		int[] force_;
+		bool[] chosen_;
 
 		public SubForm() : this(TYPE_DIALOG) {
 		}
@@ -120,6 +130,16 @@ namespace form {
 			base.Init();
 			result_ = -1;
 			cursor_ = type_ == TYPE_MENU ? value1_ : 0;
+			if (type_ == TYPE_MENU) {
+				page_ = 0;
+			}
+			// 終わりの資金がハイスコアを超えれば村の名前とともにシステムデータに残す
+			if (type_ == TYPE_END && apdat_.save_.lngs[0] > apdat_.sysSave_.lngs[AppData.SYSSAVEL_HIGHSCORE]) {
+				apdat_.sysSave_.lngs[AppData.SYSSAVEL_HIGHSCORE] = apdat_.save_.lngs[0];
+				apdat_.sysSave_.strs[AppData.SYSSAVES_HIGHSCORE_NAME] = apdat_.save_.strs[0];
+				apdat_.SaveSystem();
+				highScore_ = true;
+			}
 			MakeContents();
 			bool back = items_ != null || IsMenu();
 			SetSoftLabel(AppData.softLabels_[AppData.SOFT_NONE], AppData.softLabels_[back ? AppData.SOFT_MODORU : AppData.SOFT_NONE]);
@@ -143,7 +163,18 @@ namespace form {
 				lines.Add(message_);
 				break;
 			case TYPE_MENU:
-				items_ = MENU_ITEMS;
+				title_ = null;
+				items_ = apdat_.Check(AppData.FLAG_MAP) ? MENU_ITEMS : new List<string>(MENU_ITEMS).GetRange(0, MENU_MAP).ToArray();
+				if (page_ == 1) {
+					// 建設の一覧: 型の名前・値段と、個数制限のある型は残り、ほかは建てた数
+					title_ = MENU_ITEMS[MENU_BUILD];
+					items_ = new string[list1_.Length];
+					for (int i = 0; i < items_.Length; i++) {
+						data.ChipModel cm = apdat_.chipModels_[list1_[i]];
+						string args = cm.name_ + "\t" + YEN(cm.price_) + "\t" + (cm.Check(0x80) ? cm.haveNum_ : cm.buildCount_);
+						items_[i] = (cm.new_ ? "NEW " : "") + LT(cm.Check(0x80) ? "<0> <1> 残り<2>" : "<0> <1> 建設<2>", args);
+					}
+				}
 				break;
 			case TYPE_END:
 				title_ = apdat_.save_.strs[0];
@@ -153,7 +184,20 @@ namespace form {
 				items_ = SAVESLOT_ITEMS;
 				break;
 			case TYPE_CHIP:
-				title_ = mapchip_.GetModel().name_;
+				// 施設の名前と、店なら売る品、ほかは作る品
+				game.Building b = mapchip_.GetBuilding();
+				title_ = b.name_;
+				bool shop = b.model_.type_ == 3 || b.model_.type_ == 5;
+				int[] made = b.model_.type_ == 5 ? b.model_.productItems_ : new int[] { b.GetProductItem() };
+				List<string> names = new List<string>();
+				foreach (int item in made) {
+					if (item != -1) {
+						names.Add(apdat_.itemData_[item].name_);
+					}
+				}
+				if (names.Count > 0) {
+					lines.Add(LT(shop ? "販売 <0>" : "生産 <0>", string.Join("、", names)));
+				}
 				break;
 			case TYPE_TERRITORY:
 				title_ = territoryData_.name_;
@@ -164,8 +208,22 @@ namespace form {
 			case TYPE_TRAVELLER:
 				data.Character c = human_.GetCharacter();
 				title_ = c.name_;
-				lines.Add(data.Character.JOBNAME[c.job_]);
-				lines.Add(LT("レベル <0>", "" + c.level_));
+				lines.Add(data.Character.JOBNAME[c.job_] + " " + LT("レベル <0>", "" + c.level_));
+				string status = LT("体力 <0>/<1>", human_.power_ + "\t" + human_.GetPowerMax());
+				for (int i = 1; i < data.Character.MAIN_STATUS.Length; i++) {
+					status += " " + data.Character.STATUSNAME[i] + " " + c.GetStatus(data.Character.MAIN_STATUS[i]);
+				}
+				lines.Add(status);
+				for (int i = 0; i < data.Character.EQUIP_END; i++) {
+					data.ItemData item = c.GetEquip(i);
+					lines.Add(data.Character.EQUIPNAME_LONG2[i] + " " + (item == null ? "なし" : item.name_));
+				}
+				if (type_ == TYPE_VILLAGER) {
+					lines.Add(LT("住まい <0>", human_.house_ == null ? "なし" : human_.house_.name_));
+				}
+				game.Building at = type_ == TYPE_TRAVELLER ? human_.visit_ : human_.workshop_;
+				string doing = human_.state_ == 0 && at != null && type_ == TYPE_TRAVELLER ? "<0>へ向かっている" : DOINGS[human_.state_];
+				lines.Add(LT(doing, at == null ? "" : at.name_));
 				break;
 			case TYPE_NEW_VILLAGER:
 				title_ = chara_.name_;
@@ -174,9 +232,25 @@ namespace form {
 			case TYPE_LORDS:
 				data.LordData lord = apdat_.lordData_[list1_[page_]];
 				title_ = lord.name_ + " " + (page_ + 1) + "/" + list1_.Length;
-				lines.Add(lord.fname_);
-				if (lord.state_ == 1 || lord.state_ == 2) {
-					lines.Add(lord.state_ == 1 ? "協力" : "敵対");
+				lines.Add(lord.fname_ + " " + (lord.id_ == 0 ? "協力" : lord.state_ == 2 ? "攻略" : "敵対"));
+				for (int i = 0; i < data.LordData.SOLDIERTYPENAMES.Length; i++) {
+					lines.Add(data.LordData.SOLDIERTYPENAMES[i] + " " + lord.GetSoldierPowerMax(i));
+				}
+				if (force_ != null) {
+					int cost = 0;
+					int num = 0;
+					items_ = new string[force_.Length + 1];
+					for (int i = 0; i < force_.Length; i++) {
+						data.Character fc = apdat_.characters_[force_[i]];
+						items_[i] = (chosen_[i] ? "● " : "○ ") + fc.name_ + " " + LT("レベル <0>", "" + fc.level_);
+						cost += chosen_[i] ? fc.GetMarchCost(lord) : 0;
+						num += chosen_[i] ? 1 : 0;
+					}
+					items_[force_.Length] = "出陣する";
+					lines.Add(LT("出陣 <0>/<1>人 行軍費 <2>", num + "\t" + apdat_.GetBattleForceMax(lord) + "\t" + YEN(cost)));
+				} else if (lord.state_ == 1 && lord != apdat_.lordGeneral_ && apdat_.warLord_ == -1) {
+					lines.Add(LT("行軍 <0>日", "" + lord.GetMarchTime() / 86400));
+					items_ = new string[] { "出陣" };
 				}
 				break;
 			case TYPE_ANIMAL:
@@ -206,7 +280,7 @@ namespace form {
 				}
 			}
 			int lr = canvas_.CheckKeyRepeat(65536) ? -1 : canvas_.CheckKeyRepeat(262144) ? 1 : 0;
-			if (lr != 0 && type_ == TYPE_LORDS) {
+			if (lr != 0 && type_ == TYPE_LORDS && force_ == null) {
 				page_ = (page_ + lr + list1_.Length) % list1_.Length;
 				MakeContents();
 			} else if (lr != 0 && type_ == TYPE_NEWGAME && list1_.Length > 0) {
@@ -240,15 +314,32 @@ namespace form {
 				}
 				return Close(1);
 			case TYPE_MENU:
+				GameForm game = apdat_.frmGame_;
+				if (page_ == 1) {
+					Close(cursor_);
+					game.BuildMode(list1_[cursor_], true, null, 0);
+					return true;
+				}
+				if (cursor_ == MENU_BUILD) {
+					value1_ = cursor_;
+					list1_ = BuildList(false);
+					page_ = 1;
+					cursor_ = 0;
+					MakeContents();
+					return true;
+				}
 				Close(cursor_);
-				if (cursor_ == MENU_DESTRUCT) {
-					apdat_.frmGame_.DestructMode();
+				if (cursor_ == MENU_ROAD) {
+					game.BuildMode(BuildList(true)[0], true, null, 0);
+				} else if (cursor_ == MENU_DESTRUCT) {
+					game.DestructMode();
+				} else if (cursor_ == MENU_REPLACE) {
+					game.ReplaceMode(null);
 				} else if (cursor_ == MENU_SAVE) {
 					apdat_.SaveGame(AppData.currentSaveSlot_, false);
 					return Push(MakeDialog("セーブしました"));
-				} else if (cursor_ == MENU_TITLE) {
-					apdat_.SaveGame(AppData.currentSaveSlot_, true);
-					return formMan_.ChangeCurrentForm(apdat_.frmTitle_);
+				} else if (cursor_ == MENU_MAP) {
+					game.ChangeState(GameForm.STATE_WORLD);
 				}
 				return true;
 			case TYPE_TERRITORY:
@@ -262,18 +353,94 @@ namespace form {
 				Close(0);
 				apdat_.SubMoney(territoryData_.price_);
 				apdat_.frmGame_.OpenTerritory(territoryData_.id_);
-				apdat_.ExecuteScript(territoryData_.execsScript_, true, territoryData_.name_, null, 0);
 				return true;
+			case TYPE_END:
+				Close(0);
+				apdat_.ExecEvent(highScore_ ? AppData.EVENT_ED_HIGHSCORE : AppData.EVENT_ED_LOWSCORE);
+				apdat_.ExecEvent(AppData.EVENT_ED_FIN);
+				return true;
+			case TYPE_LORDS:
+				return items_ == null || SelectForce(apdat_.lordData_[list1_[page_]]);
 			}
 			return Close(items_ == null ? 0 : cursor_);
 		}
 
+		/// <summary>
+		/// 27: 出陣 lists the villagers at home, the last force chosen first (at most GetBattleForceMax); select marks them,
+		/// 出陣する pays the march and sends them (GameForm.Departure).
+		/// </summary>
+		bool SelectForce(data.LordData lord) {
+			int max = apdat_.GetBattleForceMax(lord);
+			if (force_ == null) {
+				List<int> list = new List<int>();
+				foreach (data.Character c in apdat_.characters_) {
+					if (c.state_ == data.Character.STATE_VILLAGE && (c.type_ == data.Character.TYPE_VILLAGER || c.type_ == data.Character.TYPE_ANIMAL)) {
+						list.Add(c.id_);
+					}
+				}
+				if (list.Count == 0) {
+					Close(-1);
+					apdat_.ExecEvent(AppData.EVENT_BATTLEFORCE_EMPTY);
+					return true;
+				}
+				force_ = list.ToArray();
+				chosen_ = new bool[force_.Length];
+				int[] last = AppData.GetIntArray(apdat_.save_.strs[AppData.SAVES_BATTLEFORCE]);
+				for (int i = 0; i < force_.Length; i++) {
+					chosen_[i] = System.Array.IndexOf(last, force_[i]) >= 0 && Chosen().Length < max;
+				}
+				if (Chosen().Length == 0) {
+					for (int i = 0; i < force_.Length; i++) {
+						chosen_[i] = i < max;
+					}
+				}
+				cursor_ = force_.Length;
+			} else if (cursor_ < force_.Length) {
+				chosen_[cursor_] = !chosen_[cursor_] && Chosen().Length < max;
+			} else if (Chosen().Length > 0) {
+				int cost = 0;
+				foreach (int id in Chosen()) {
+					cost += apdat_.characters_[id].GetMarchCost(lord);
+				}
+				if (!apdat_.CheckMoney(cost)) {
+					return Push(MakeDialog("資金が足りません"));
+				}
+				int[] force = Chosen();
+				Close(cursor_);
+				apdat_.frmGame_.Departure(lord, force);
+				return true;
+			}
+			MakeContents();
+			return true;
+		}
+
+		int[] Chosen() {
+			List<int> list = new List<int>();
+			for (int i = 0; i < force_.Length; i++) {
+				if (chosen_[i]) {
+					list.Add(force_[i]);
+				}
+			}
+			return list.ToArray();
+		}
+
 		bool Close(int result) {
 			result_ = result;
-			if (type_ == TYPE_MENU && result >= 0) {
+			if (type_ == TYPE_MENU && result >= 0 && page_ == 0) {
 				value1_ = result;
 			}
 			return formMan_.Pop();
+		}
+
+		/// <summary>The ids of the models the player may build: found, in stock when limited (0x80), laid in lines (0x200) or not.</summary>
+		int[] BuildList(bool line) {
+			List<int> ids = new List<int>();
+			foreach (data.ChipModel cm in apdat_.chipModels_) {
+				if (cm != null && !cm.CheckNotFind() && cm.Check(0x200) == line && (!cm.Check(0x80) || cm.haveNum_ > 0)) {
+					ids.Add(cm.id_);
+				}
+			}
+			return ids.ToArray();
 		}
 
 		/// <summary>A name without the "\b" that marks a proposed name.</summary>

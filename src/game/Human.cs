@@ -645,7 +645,8 @@ namespace game {
 			}
 		}
 
-		// A counted building of the type (-1: any workplace) that nobody lives or works in.
+		// A counted building of the type (-1: any workplace) that nobody else lives or works in
+		// (a person reset after an error finds the house that still names them again).
 		private Building SearchVacant(int type) {
 			Map map = AppData.GetInstance().map_;
 			for (int t = 0; t < map.modelTypeTable_.Length; t++) {
@@ -655,7 +656,7 @@ namespace game {
 				FastVector list = map.modelTypeTable_[t];
 				for (int i = 0; i < list.elementCount; i++) {
 					Building b = (Building)list.elementData[i];
-					if (b.human_ == null && !b.IsConstructing() && (type != -1 || b.model_.Check(0x8000))) {
+					if ((b.human_ == null || b.human_ == this) && !b.IsConstructing() && (type != -1 || b.model_.Check(0x8000))) {
 						return b;
 					}
 				}
@@ -738,7 +739,7 @@ namespace game {
 		//==================== save
 
 		public void Serialize(OutputStream os) {
-			int[] v = { type_, state_, id_, characterIndex_, (int)(x_ * 16), (int)(y_ * 16), direct_, flag_, hideCount_, frame_,
+			int[] v = { type_, state_, id_, characterIndex_, System.BitConverter.SingleToInt32Bits(x_), System.BitConverter.SingleToInt32Bits(y_), direct_, flag_, hideCount_, frame_,
 				power_, powerDecimal_, exitGate_, visitCount_, fukidashiNo_, fukidashiTime_, buyItem_, buyNum_,
 				queueXi_, queueYi_, queueIndex_, queueType_, queueDirection_ };
 			for (int i = 0; i < v.Length; i++) {
@@ -747,14 +748,7 @@ namespace game {
 			WriteBuilding(os, house_);
 			WriteBuilding(os, workshop_);
 			WriteBuilding(os, visit_);
-			StreamUtil.WriteInt(os, script_.elementCount);
-			for (int i = 0; i < script_.elementCount; i++) {
-				int[] cmd = (int[])script_.elementData[i];
-				StreamUtil.WriteInt(os, cmd.Length);
-				for (int j = 0; j < cmd.Length; j++) {
-					StreamUtil.WriteInt(os, cmd[j]);
-				}
-			}
+			AppData.GetInstance().SerializeScripts(os, script_);
 		}
 
 		private static void WriteBuilding(OutputStream os, Building b) {
@@ -775,8 +769,8 @@ namespace game {
 			state_ = v[1];
 			id_ = v[2];
 			characterIndex_ = v[3];
-			x_ = lastX_ = v[4] / 16f;
-			y_ = lastY_ = v[5] / 16f;
+			x_ = lastX_ = System.BitConverter.Int32BitsToSingle(v[4]);
+			y_ = lastY_ = System.BitConverter.Int32BitsToSingle(v[5]);
 			direct_ = v[6];
 			flag_ = v[7];
 			hideCount_ = v[8];
@@ -803,14 +797,7 @@ namespace game {
 				workshop_.human_ = this;
 			}
 			visit_ = ReadBuilding(input);
-			script_ = new FastVector();
-			for (int i = StreamUtil.ReadInt(input); i > 0; i--) {
-				int[] cmd = new int[StreamUtil.ReadInt(input)];
-				for (int j = 0; j < cmd.Length; j++) {
-					cmd[j] = StreamUtil.ReadInt(input);
-				}
-				script_.AddElement(cmd);
-			}
+			script_ = AppData.GetInstance().DeserializeScripts(input);
 			UpdateDrawPosition();
 		}
 

@@ -828,7 +828,9 @@ namespace main
 		}
 
 		/// <summary>
-		/// 台本を line 行目から実行する。命令 {0} 何もしない、{9, 品物} 品物を入手、{10, キャラ} キャラを発見、
+		/// 台本を line 行目から実行する。命令 {0} 何もしない、{1, 番号} 数値引数 argi[番号] のお金を入手、
+		/// {2, 時(-1 はいつでも), フレーム} 残りを遅らせる（イベントの台本のみ）、{3, 状態} 村の画面をその状態の場面にする、
+		/// {9, 品物} 品物を入手（popup なら知らせる）、{10, キャラ} キャラを発見、
 		/// {15, キャラ} キャラが村に加わる、{25[, 文字列表番号]} 会話（番号なしはキャラの特別会話、話し手は save_.ints[13]）.
 		/// </summary>
 		public void ExecuteScript(int[][] script, bool popup, string args, int[] argi, int line)
@@ -840,12 +842,39 @@ namespace main
 				{
 				case 0:
 					break;
+				case 1:
+					AddMoney(argi[cmd[1]]);
+					break;
+				case 2:
+					DelayEvent q = new DelayEvent();
+					for (int e = 0; e < eventData_.Length; e++)
+					{
+						if (eventData_[e] != null && eventData_[e].execsScript_ == script)
+						{
+							q.delayId_ = e;
+						}
+					}
+					q.line_ = i + 1;
+					q.args_ = args;
+					q.argi_ = argi;
+					q.rideChara_ = save_.ints[SAVEI_TALK_CHARA];
+					q.hour_ = cmd[1];
+					q.wait_ = cmd[2];
+					delayEvents_.AddElement(q);
+					return;
+				case 3:
+					frmGame_.ChangeState(cmd[1]);
+					break;
 				case 9:
 					ItemData item = itemData_[cmd[1]];
 					item.Find(true);
 					if (item.state_ == 3)
 					{
 						item.stock_++;
+					}
+					if (popup)
+					{
+						AddPopupMessage(POPUP_ASSIST, MyFormBase.LT("<0>『<co=0,0,200><1></co>』を入手", (item.CheckEquip() ? Character.EQUIPNAME_LONG[item.GetEquipPosition()] : "") + "\t" + item.name_));
 					}
 					break;
 				case 10:
@@ -865,8 +894,6 @@ namespace main
 						Push(SubForm.MakeTalkForm(talker, Replace(text, args), null));
 					}
 					break;
-				default:
-					throw new System.NotImplementedException("script command " + cmd[0]);
 				}
 			}
 		}
@@ -876,16 +903,22 @@ namespace main
 			return eventData_[delayId].execsScript_;
 		}
 
-		/// <summary>条件をすべて満たせば true（条件なしも true）。条件 {0} は自動では満たさない印.</summary>
+		/// <summary>条件をすべて満たせば true（条件なしも true）。条件 {0} は自動では満たさない印、{1, 月数} 始めてから月数が経った.</summary>
 		public bool CheckTermScript(int[][] terms)
 		{
 			foreach (int[] cmd in terms)
 			{
-				if (cmd[0] != 0)
+				switch (cmd[0])
 				{
-					throw new System.NotImplementedException("term command " + cmd[0]);
+				case 1:
+					if (save_.ints[SAVEI_PROGRESS_MONTH] < cmd[1])
+					{
+						return false;
+					}
+					break;
+				default:
+					return false;
 				}
-				return false;
 			}
 			return true;
 		}

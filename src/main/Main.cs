@@ -83,12 +83,13 @@ namespace main {
 				// their setting or key holds.
 				formManager.SetTargetFps(20);
 				formManager.Execute();
+				apdat.PlaySeFinal();
 				if (jingle_ != null) {
 					if ((jingle_.GetState() == 3) ||
 						(jingle_.GetState() == 0)) {
-						// Post-decrement: with the default wait of 20, the jingle is cleared on
-						// the 21st update in state 0 or 3, which also restores music volume.
-						if (jingleWait_-- <= 0) {
+						// With the default wait of 20, the jingle is cleared on the 20th update in
+						// state 0 or 3, which also restores music volume.
+						if (--jingleWait_ <= 0) {
 							SetJingle(null);
 						}
 					}
@@ -182,6 +183,11 @@ namespace main {
 		protected override void OnSuspend()
 		{
 			AnalyticsTracker.DispatchPageView();
+			// A game left by the app's suspend is kept as the slot's interrupted (auto) save.
+			AppData apdat = AppData.GetInstance();
+			if (apdat.save_ != null && FormManager.GetInstance().GetFormIndex(apdat.frmGame_) != -1) {
+				apdat.SaveGame(AppData.currentSaveSlot_, true);
+			}
 		}
 
 		protected override void OnDestroy()

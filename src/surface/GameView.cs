@@ -20,6 +20,7 @@ namespace surface {
 		FormBase drawing_;
 		int touchId_ = -1;
 		int firstTouchId_ = -1;
+		int x_, y_, scaleRatio_ = 100;
 		FastVector effects_ = new FastVector();
 
 		public static GameView GetInstance() {
@@ -31,16 +32,23 @@ namespace surface {
 
 		/// <summary>The view's left edge on the screen.</summary>
 		public int GetX() {
-			return 0;
+			return x_;
 		}
 
 		public int GetY() {
-			return 0;
+			return y_;
 		}
 
 		/// <summary>Screen pixels per game pixel, in percent.</summary>
 		public int GetScaleRatio() {
-			return 100;
+			return scaleRatio_;
+		}
+
+		/// <summary>Places the view on the device screen (the console screen is the game area itself: 0, 0, 100).</summary>
+		public void SetPlacement(int x, int y, int scaleRatio) {
+			x_ = x;
+			y_ = y;
+			scaleRatio_ = scaleRatio;
 		}
 
 		public int GetGameWidth() {

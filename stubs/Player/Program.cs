@@ -70,6 +70,15 @@ namespace Player {
 			Frame();
 		}
 
+		// Two fingers at (x, y) pinch by n: the change in their distance (spreading is positive).
+		public void Pinch (int x, int y, int n) {
+			Canvas canvas = Canvas.GetInstance();
+			canvas.PostTouch(new TouchEvent(TouchEvent.DOWN, x, y, 0, 0));
+			canvas.PostTouch(new TouchEvent(TouchEvent.PINCH, x, y, 0, 0) { pinch = n });
+			canvas.PostTouch(new TouchEvent(TouchEvent.UP, x, y, 0, 0));
+			Frame();
+		}
+
 		// The form stack, each text drawn in the last frame with its position, and the soft labels.
 		public string Screen () {
 			StringBuilder sb = new StringBuilder();
@@ -100,13 +109,16 @@ namespace Player {
 			case "key": Key(w[1]); return true;
 			case "touch": Touch(int.Parse(w[1]), int.Parse(w[2])); return true;
 			case "drag": Drag(int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4])); return true;
+			case "pinch": Pinch(int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3])); return true;
 			case "text": kfw.panel.MainPanel.QueueText(line.Trim().Substring(4).Trim()); return true;
 			case "screen": Out.Write(Screen()); return true;
 			}
 			return false;
 		}
 
+		// The app goes to the background, then ends, as the engine closes it.
 		public void End () {
+			App.Suspend();
 			App.Destroy();
 		}
 	}
