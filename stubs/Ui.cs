@@ -1024,6 +1024,8 @@ namespace kairo.unity.util {
 		public static void Draw(Graphics g, string str, int x, int y, int w, int h, int color, int flags, int anchor) {
 			Font font = g.GetFont(null);
 			List<string> lines = new List<string>();
+			// Colour tags (<co=r,g,b>…</co>) only colour their text, which this renderer does not keep.
+			str = System.Text.RegularExpressions.Regex.Replace(str, "</?co[^>]*>", "");
 			foreach (string para in str.Replace("<br>", "\n").Split('\n')) {
 				string line = "";
 				foreach (char c in para) {

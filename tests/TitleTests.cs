@@ -133,6 +133,27 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AGameLeftByTheAppsSuspendIsTheInterruptedSave () {
+			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			try {
+				using (Game game = new Game(dir)) {
+					game.NewGame("桃源郷", "山田", "太郎");
+				}
+				using (Game game = new Game(dir)) {
+					ToSlots(game);
+					Assert.Contains("桃源郷", game.Screen);
+					Assert.Contains("空きスロット", game.Screen);
+					game.Runner.Key("up");
+					game.Runner.Key("select");
+					game.Until(() => FormManager.GetInstance().GetForm(0) is GameForm);
+					Assert.Equal("山田", game.Data.save_.strs[AppData.SAVES_FAMILY_NAME]);
+				}
+			} finally {
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
 		public void DeleteEmptiesTheSlotAndLeavesTheInterruptedGame () {
 			string dir = Saved(false, true);
 			try {

@@ -503,8 +503,8 @@ namespace main
 			}
 			foreach (LordData lord in lordData_)
 			{
-				// 出現する敵（種類4・5）は現れている間だけ地図に載る
-				if (lord.position_.Length == 0 || ((lord.type_ == 4 || lord.type_ == 5) && lord.state_ != LordData.ST_HIDDEN_CONNECT))
+				// 出現する敵（種類4・5）は現れている間だけ、豪族（種類2）は倒されるまで地図に載る
+				if (lord.position_.Length == 0 || ((lord.type_ == 4 || lord.type_ == 5) && lord.state_ != LordData.ST_HIDDEN_CONNECT) || (lord.type_ == 2 && lord.state_ == LordData.ST_ALIVE))
 				{
 					continue;
 				}
@@ -829,7 +829,7 @@ namespace main
 
 		/// <summary>
 		/// 台本を line 行目から実行する。命令 {0} 何もしない、{1, 番号} 数値引数 argi[番号] のお金を入手、
-		/// {2, 時(-1 はいつでも), フレーム} 残りを遅らせる（イベントの台本のみ）、{3, 状態} 村の画面をその状態の場面にする、
+		/// {2, 時(-1 はいつでも), フレーム} 残りを遅らせる（イベントの台本のみ）、{3, 状態[, 対象]} 村の画面をその状態の場面にする（11 攻め落とす領地、9 現れる勢力）、
 		/// {9, 品物} 品物を入手（popup なら知らせる）、{10, キャラ} キャラを発見、
 		/// {15, キャラ} キャラが村に加わる、{25[, 文字列表番号]} 会話（番号なしはキャラの特別会話、話し手は save_.ints[13]）.
 		/// </summary>
@@ -863,6 +863,15 @@ namespace main
 					delayEvents_.AddElement(q);
 					return;
 				case 3:
+					if (cmd[1] == GameForm.STATE_CAPTURE)
+					{
+						frmGame_.StartCapture(territoryData_[cmd[2]]);
+						break;
+					}
+					if (cmd[1] == GameForm.STATE_WORLD_APPEAR)
+					{
+						frmGame_.openLord_ = lordData_[cmd[2]];
+					}
 					frmGame_.ChangeState(cmd[1]);
 					break;
 				case 9:
