@@ -100,6 +100,8 @@ namespace Tests {
 				Assert.Equal(GameForm.STATE_TERRITORY, d.frmGame_.state_);
 				WaitFor(g, "「東の原」を手に入れました！", 40);
 				Assert.Equal(2, d.territoryData_[1].state_);
+				// Event 110's script opens the world map: its soft key shows once the talk is closed
+				Assert.True(d.Check(AppData.FLAG_MAP));
 				// The territory's script {9, 4} found the item and told of it, once
 				Assert.Equal(1, d.itemData_[4].state_);
 				Assert.Equal(1, d.popupMessages_.elementCount);
