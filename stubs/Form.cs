@@ -208,9 +208,6 @@ namespace kairo.unity.form {
 	}
 
 	public class NotPermitException : Exception {
-		public NotPermitException(string message) : base(message) {
-		}
-
 		public string DisplayMessage {
 			get { return Message; }
 		}

@@ -1,6 +1,6 @@
 // Stand-in for the framework's drawing helpers: easing curves and 2D matrices (kairo.unity.graph),
 // the engine's render textures and draw depth (kairo.unity.graphics: Offscreen calls the render
-// callbacks it is given, into a blank image; MeshManager keeps the depth asked for).
+// callbacks it is given, into a blank image).
 using System;
 using kairo.unity.ui;
 
@@ -56,13 +56,11 @@ namespace kairo.unity.graphics {
 		public delegate bool RenderMethod(Graphics g, Offscreen offscreen);
 		public delegate void GetLayoutMethod(out int width, out int height, out Image.Format format, out Image.Filter filterMode);
 
-		private static float lowDepthScaling_ = 1f;
 		private readonly RenderMethod dynamics_, statics_;
 		private readonly GetLayoutMethod layout_;
 		private Image image_;
 		private Graphics graphics_;
 		private int renderedFrame_ = -1;
-		private float[] staticsTransform_, dynamicsTransform_;
 		public bool IsEmpty = true;
 
 		private Offscreen(RenderMethod dynamics, RenderMethod statics, GetLayoutMethod layout) {
@@ -76,7 +74,6 @@ namespace kairo.unity.graphics {
 		}
 
 		public static void SetLowDepthScaling(float scaling) {
-			lowDepthScaling_ = scaling;
 		}
 
 		public Image Image {
@@ -108,11 +105,9 @@ namespace kairo.unity.graphics {
 		}
 
 		public void SetStaticsTransform(float x, float y, float z, float sx, float sy) {
-			staticsTransform_ = new float[] { x, y, z, sx, sy };
 		}
 
 		public void SetDynamicsTransform(float x, float y, float z, float sx, float sy) {
-			dynamicsTransform_ = new float[] { x, y, z, sx, sy };
 		}
 
 		// The blank image has nothing to clear.
@@ -128,16 +123,10 @@ namespace kairo.unity.graphics {
 	}
 
 	public class MeshManager {
-		private int depth_;
-		private bool front_;
-
 		public void SetDepth(int depth, bool front) {
-			depth_ = depth;
-			front_ = front;
 		}
 
 		public void SetDepthFront() {
-			front_ = true;
 		}
 	}
 }

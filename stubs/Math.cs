@@ -52,11 +52,10 @@ namespace kairo.unity.math {
 
 namespace kairo.unity.m3d4.util3d {
 	public class Vector3D {
-		private float x_, y_, z_;
+		private float x_, z_;
 
 		public void Set(float x, float y, float z) {
 			x_ = x;
-			y_ = y;
 			z_ = z;
 		}
 

@@ -7,14 +7,13 @@ namespace kfw.panel {
 	public class MainPanel {
 		public delegate void OnFinishMethod(string text);
 		private static readonly Queue<string> queued_ = new Queue<string>();
-		private readonly string label_, defaultText_;
+		private readonly string defaultText_;
 		private readonly int maxLength_;
 
 		public MainPanel() : this("", "", 14, 2, null) {
 		}
 
 		public MainPanel(string label, string defaultText, int maxLength, int mode, object option) {
-			label_ = label;
 			defaultText_ = defaultText ?? "";
 			maxLength_ = maxLength;
 		}

@@ -21,15 +21,11 @@ namespace kairo.unity.ui {
 		private int originX_, originY_;
 		private float[] clip_;
 		private readonly Stack<float[]> clips_ = new Stack<float[]>();
-		private float[] imageClip_;
 		private Font font_ = new Font();
 		private int[] renderMode_ = { 0, 255, 0 };
 		private readonly Stack<int[]> renderModes_ = new Stack<int[]>();
 		private readonly Stack<Matrix> matrices_ = new Stack<Matrix>();
 		private readonly Stack<int[]> localCoords_ = new Stack<int[]>();
-		private int flipMode_;
-		private float cameraDepth_;
-		private bool sharpness_;
 		private readonly MeshManager mesh_ = new MeshManager();
 
 		// Back to the state at the start of a frame: no text, no origin, clip, matrix or blending.
@@ -38,11 +34,9 @@ namespace kairo.unity.ui {
 			originX_ = originY_ = 0;
 			clip_ = null;
 			clips_.Clear();
-			imageClip_ = null;
 			renderMode_ = new int[] { 0, 255, 0 };
 			renderModes_.Clear();
 			matrices_.Clear();
-			flipMode_ = 0;
 		}
 
 		public static int GetColorOfRGB(int r, int g, int b) {
@@ -127,10 +121,6 @@ namespace kairo.unity.ui {
 			DrawString(str, x, y, anchor);
 		}
 
-		public void DrawStringBold(TextFormat format, string str, float x, float y, int edgeColor) {
-			DrawString(format, str, x, y, 0);
-		}
-
 		public void DrawStringBold(TextFormat format, string str, float x, float y, int edgeColor, int anchor) {
 			DrawString(format, str, x, y, anchor);
 		}
@@ -163,11 +153,9 @@ namespace kairo.unity.ui {
 		}
 
 		public void SetImageClip(float x, float y, float w, float h) {
-			imageClip_ = new float[] { x, y, w, h };
 		}
 
 		public void ClearImageClip() {
-			imageClip_ = null;
 		}
 
 		// Operator 0 copies, 1 blends (src and dst ratios out of 255), 2 multiplies.
@@ -223,11 +211,9 @@ namespace kairo.unity.ui {
 		}
 
 		public void SetFlipMode(int mode) {
-			flipMode_ = mode;
 		}
 
 		public void SetCameraDepth(float depth) {
-			cameraDepth_ = depth;
 		}
 
 		public MeshManager GetMeshManager() {
@@ -235,11 +221,9 @@ namespace kairo.unity.ui {
 		}
 
 		public void SetSharpnessEnable(bool enable) {
-			sharpness_ = enable;
 		}
 
 		public void SetSharpnessEnable(bool enable, int level, int width, int height) {
-			sharpness_ = enable;
 		}
 
 		// Drawing with blank images and no pixels: nothing to do.
@@ -352,13 +336,10 @@ namespace kairo.unity.ui {
 	// A blank image of a given size.
 	public class Image {
 		public enum Format { ARGB4444, ARGB8888 }
-		public enum Filter { NEAREST, LINEAR }
+		public enum Filter { NEAREST }
 
 		private readonly int width_, height_;
 		private Graphics graphics_;
-		private int transparentColor_;
-		private bool transparent_;
-		private bool disposed_;
 
 		public Image(int width, int height) {
 			width_ = width;
@@ -385,15 +366,12 @@ namespace kairo.unity.ui {
 		}
 
 		public void SetTransparentColor(int color) {
-			transparentColor_ = color;
 		}
 
 		public void SetTransparentEnabled(bool enabled) {
-			transparent_ = enabled;
 		}
 
 		public void Dispose() {
-			disposed_ = true;
 			graphics_ = null;
 		}
 	}
@@ -545,7 +523,6 @@ namespace kairo.unity.ui {
 		public Seb[] seb = new Seb[0];
 		public SoundBase[] sound = new SoundBase[0];
 		private readonly string imgName_, sebName_, sndName_;
-		private int recordNameBits_;
 
 		public ResourceManager(string imgName) : this(imgName, null, null, null, null, null, null) {
 		}
@@ -557,7 +534,6 @@ namespace kairo.unity.ui {
 		}
 
 		public ResourceManager SetRecordNameBits(int bits) {
-			recordNameBits_ = bits;
 			return this;
 		}
 
@@ -652,12 +628,10 @@ namespace kairo.unity.ui {
 	// The system message box: Show prints "[dialog] <title>: <text>" and keeps it in Shown.
 	public class Dialog {
 		public static readonly List<(string title, string text)> Shown = new List<(string title, string text)>();
-		private readonly int type_;
 		private readonly string title_;
 		private string text_ = "";
 
 		public Dialog(int type, string title) {
-			type_ = type;
 			title_ = title;
 		}
 
@@ -674,10 +648,10 @@ namespace kairo.unity.ui {
 	}
 
 	// A touch as the form gets it: type DOWN, MOVE (dx, dy since the last event), CLICK (a tap), UP,
-	// PINCH (pinch), CANCEL; component is the touch region hit where the gesture began.
+	// PINCH (pinch); component is the touch region hit where the gesture began.
 	// TAP (x, y) and DRAG (x, y by dx, dy) are whole gestures the Player posts; Canvas splits them.
 	public class TouchEvent {
-		public const int DOWN = 0, UP = 1, CANCEL = 3, CLICK = 5, MOVE = 8, PINCH = 12, TAP = -1, DRAG = -2;
+		public const int DOWN = 0, UP = 1, CLICK = 5, MOVE = 8, PINCH = 12, TAP = -1, DRAG = -2;
 		public int type, x, y, dx, dy, pinch;
 		public TouchComponent component;
 
@@ -695,7 +669,6 @@ namespace kairo.unity.ui {
 	public class TouchComponent {
 		public delegate void Handler(TouchEvent e);
 		public int id, value, x, y, w, h;
-		public TouchOption option;
 		public Handler handler;
 
 		public TouchComponent(int id, int x, int y, int w, int h, int value, TouchOption option, Handler handler) {
@@ -705,7 +678,6 @@ namespace kairo.unity.ui {
 			this.w = w;
 			this.h = h;
 			this.value = value;
-			this.option = option;
 			this.handler = handler;
 		}
 
@@ -714,20 +686,16 @@ namespace kairo.unity.ui {
 		}
 	}
 
-	// How a touch region reacts: flag bits and the drag steps in x and y.
 	public class TouchOption {
-		public int flag, dragX, dragY;
-
 		public static TouchOption Create(int flag) {
-			return new TouchOption { flag = flag };
+			return new TouchOption();
 		}
 
 		public static TouchOption Drag(int x, int y) {
-			return new TouchOption { dragX = x, dragY = y };
+			return new TouchOption();
 		}
 
 		public TouchOption Flag(int flag) {
-			this.flag |= flag;
 			return this;
 		}
 	}
@@ -748,9 +716,6 @@ namespace kairo.unity.ui {
 		private List<TouchComponent> drawing_ = new List<TouchComponent>();
 		private TouchComponent gesture_;
 		private string softLabelL_ = "", softLabelR_ = "";
-		private int background_;
-		private bool linearFilter_;
-		private IApplication display_;
 
 		public static Canvas GetInstance() {
 			if (instance_ == null) {
@@ -891,15 +856,12 @@ namespace kairo.unity.ui {
 		}
 
 		public void SetBackground(int color) {
-			background_ = color;
 		}
 
 		public void SetDisplayCurrent(IApplication app) {
-			display_ = app;
 		}
 
 		public void SetLinearFilterEnable(bool enable) {
-			linearFilter_ = enable;
 		}
 
 		public static void OpenBrowser(string url) {
@@ -908,7 +870,7 @@ namespace kairo.unity.ui {
 		}
 	}
 
-	// The application and its life cycle. The engine side (Create, Update, Draw, Suspend, Resume,
+	// The application and its life cycle. The engine side (Create, Update, Draw, Suspend,
 	// Destroy) is what the Player calls.
 	public abstract class IApplication {
 		public delegate object UIMethod();
@@ -1003,10 +965,6 @@ namespace kairo.unity.ui {
 
 		public void Suspend() {
 			OnSuspend();
-		}
-
-		public void Resume() {
-			OnResume();
 		}
 
 		public void Destroy() {

@@ -19,7 +19,6 @@ namespace battle {
 		const int APPEAR_FRAMES = 8;
 		const int APPEAR_HEIGHT = 6;
 
-		public int side_;
 		public int charaId_;
 		public float x_;
 		public float z_;
@@ -42,7 +41,6 @@ namespace battle {
 
 		/// <param name="side">0 the own side (faces right), 1 the enemy side (faces left)</param>
 		public Fighter(int side, int charaId) {
-			side_ = side;
 			charaId_ = charaId;
 			direct_ = side;
 		}
