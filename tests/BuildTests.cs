@@ -226,11 +226,7 @@ namespace Tests {
 					Assert.Contains("セーブしました", g.Screen);
 				}
 				using (Game g = new Game(dir)) {
-					g.ToTitle();
-					g.Runner.Key("select");
-					g.Runner.Key("select");
-					g.Runner.Key("select");   // 続きから
-					g.Until(() => g.Top is GameForm);
+					g.Continue();
 					Assert.Equal(SHOP, Chip(g, 7, 6).GetModelId());
 					Assert.Same(Chip(g, 7, 6).GetBuilding(), Chip(g, 8, 6).GetBuilding());
 				}

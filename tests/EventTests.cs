@@ -238,11 +238,7 @@ namespace Tests {
 					g.Data.SaveGame(0, false);
 				}
 				using (Game g = new Game(dir)) {
-					g.ToTitle();
-					g.Runner.Key("select");
-					g.Runner.Key("select");
-					g.Runner.Key("select");
-					g.Until(() => g.Top is GameForm);
+					g.Continue();
 					g.Data.save_.ints[AppData.SAVEI_TALK_CHARA] = 0;
 					g.Until(() => g.Data.frmGame_.state_ == GameForm.STATE_TERRITORY_ENABLE, 200);
 					Assert.Equal(AppData.CHARA_GENERAL, g.Data.save_.ints[AppData.SAVEI_TALK_CHARA]);

@@ -76,6 +76,15 @@ namespace Tests {
 			Until(() => Top is form.GameForm);
 		}
 
+		// From the title: スタート, the first slot's saved game, 続きから; ends with the game screen on top.
+		public void Continue () {
+			ToTitle();
+			Runner.Key("select");
+			Runner.Key("select");
+			Runner.Key("select");
+			Until(() => Top is form.GameForm);
+		}
+
 		public void Dispose () {
 			Runner.End();
 			if (own_) {

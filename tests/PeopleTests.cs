@@ -154,11 +154,7 @@ namespace Tests {
 					before = People(game.Data);
 				}
 				using (Game game = new Game(dir)) {
-					game.ToTitle();
-					game.Runner.Key("select");
-					game.Runner.Key("select");
-					game.Runner.Key("select");
-					Run(game, () => game.Top is GameForm);
+					game.Continue();
 					Assert.Equal(before, People(game.Data));
 					Human leader = (Human)game.Data.allHumans_.elementData[0];
 					Assert.Same(leader, leader.house_.human_);

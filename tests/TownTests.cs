@@ -154,11 +154,7 @@ namespace Tests {
 					saved = Date(game.Data);
 				}
 				using (Game game = new Game(dir)) {
-					game.ToTitle();
-					game.Runner.Key("select");
-					game.Runner.Key("select");
-					game.Runner.Key("select");
-					game.Until(() => game.Top is GameForm);
+					game.Continue();
 					Assert.InRange(Date(game.Data) - saved, 0, 10 * 240);
 					GameForm gf = game.Data.frmGame_;
 					int ox = gf.GetViewOffsetX();
