@@ -93,6 +93,11 @@ namespace kairo.unity.util {
 			Mute[channel] = mute;
 		}
 
+		// What channel 0 plays now: the music, or null.
+		public SoundBase Music() {
+			return playing_.Find(s => s.GetSoundType() == 0 && s.GetState() == 2);
+		}
+
 		// Called once a frame by the engine.
 		public void Update() {
 			playing_.RemoveAll(s => !s.Tick());

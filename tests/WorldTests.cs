@@ -117,6 +117,30 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void TheTownHasItsMusicAndTheBattlesJingleMutesItUntilItEnds () {
+			using (Game game = new Game()) {
+				game.NewGame();
+				Assert.Contains("music: 1 at 153", game.Screen);
+				game.Data.On(AppData.FLAG_MAP);
+				game.Data.frmGame_.SetStateSoftLabel();
+				game.Runner.Key("soft1");
+				Close(game);
+				Assert.Contains("music: 2 at 153", game.Screen);
+				game.Runner.Key("soft1");
+				Assert.Contains("music: 1 at 153", game.Screen);
+				game.Runner.Key("soft1");
+				Depart(game, KASUMI);
+				game.Data.warMarchTime_ = game.Data.warMarchTimeMax_;
+				game.Until(() => Main.GetJingle() != null, 3000);
+				game.Runner.Frame();
+				Assert.Contains("music: 1 at 0", game.Screen);
+				game.Until(() => Main.GetJingle() == null, 3000);
+				game.Runner.Frame();
+				Assert.Contains("music: 1 at 153", game.Screen);
+			}
+		}
+
+		[Fact]
 		public void AWeakForceLosesAndTheLordStaysHostile () {
 			using (Game game = new Game()) {
 				World(game);

@@ -94,7 +94,7 @@ namespace form {
 				if (Standing(pop_) == 0 || Standing(allFighters_) == 0) {
 					result_ = Standing(pop_) == 0 ? 0 : 1;
 					frame_ = 0;
-					apdat_.PlaySe(result_ == 0 ? AppData.RESSOUND_SND_WIN : AppData.RESSOUND_SND_LOSE);
+					apdat_.PlayJingle(result_ == 0 ? AppData.RESSOUND_SND_WIN : AppData.RESSOUND_SND_LOSE);
 				}
 			} else if (frame_ >= RESULT_FRAMES || canvas_.CheckKeyPulse(1048576)) {
 				return End();

@@ -454,6 +454,7 @@ namespace form
 				ResetOffscreenWorld();
 			} else if (CheckWorldMode(state_)) {
 				ResetOffscreen();
+				apdat_.PlayBgm(apdat_.GetMainBGM());
 			}
 			SetStateSoftLabel(state);
 			int stateBackup = state_;

@@ -380,6 +380,7 @@ namespace form {
             resetOffscreen_ = true;
             ResetOffscreen();
             ResetOffscreenWorld();
+            apdat_.PlayBgm(apdat_.GetMainBGM());
             // A world-mode start state is dropped unless apdat_.Check(16) holds, falling back to
             // STATE_MAIN.
             if (initState_ != -1 && CheckWorldMode(initState_) && !apdat_.Check(16))

@@ -79,7 +79,8 @@ namespace Player {
 			Frame();
 		}
 
-		// The form stack, each text drawn in the last frame with its position, and the soft labels.
+		// The form stack, each text drawn in the last frame with its position, the soft labels, and the music
+		// on channel 0 with its volume.
 		public string Screen () {
 			StringBuilder sb = new StringBuilder();
 			FormManager fm = FormManager.GetInstance();
@@ -95,6 +96,9 @@ namespace Player {
 			if (top != null) {
 				sb.Append("soft: ").Append(string.Join(" | ", top.GetSoftLabels())).Append('\n');
 			}
+			kairo.unity.util.SoundPlayer sound = kairo.unity.util.SoundPlayer.GetInstance();
+			kairo.unity.sound.SoundBase music = sound.Music();
+			sb.Append("music: ").Append(music == null ? "-" : music.Index + " at " + (sound.Mute[0] ? 0 : sound.Volume[0])).Append('\n');
 			return sb.ToString();
 		}
 
