@@ -129,6 +129,35 @@ namespace Tests {
 			}
 		}
 
+		// A new user's run: 東の原 bought after two drags east, then played on; the enable scene a month on
+		// aims at 西の山 left of the view, which comes up for sale and is bought, and the months go on.
+		[Fact]
+		public void AfterTheFirstLandTheEnableSceneShowsTheWestLandWhichCanBeBoughtAndTheMonthsGoOn () {
+			using (Game g = new Game()) {
+				g.NewGame();
+				AppData d = g.Data;
+				g.Runner.Drag(200, 200, 100, 150);
+				g.Runner.Drag(200, 200, 100, 150);
+				g.Runner.Key("select");
+				g.Runner.Key("select");
+				WaitFor(g, "新しい領地が見えるようになりました。");
+				CloseTalks(g);
+				Assert.Equal(1, d.territoryData_[4].state_);
+				d.save_.lngs[AppData.SAVEL_MONEY] = 5000;
+				g.Runner.Key("select");
+				Assert.Contains("西の山", g.Screen);
+				g.Runner.Key("select");
+				WaitFor(g, "「西の山」を手に入れました！", 40);
+				Assert.Equal(2, d.territoryData_[4].state_);
+				int month = d.save_.ints[AppData.SAVEI_MONTH];
+				g.Until(() => {
+					g.Runner.Key("select");
+					return d.save_.ints[AppData.SAVEI_MONTH] == month + 3;
+				}, 8000);
+				Assert.IsType<GameForm>(g.Top);
+			}
+		}
+
 		[Fact]
 		public void TerritoryEnableSceneStartedByAScriptShowsTheHiddenLand () {
 			using (Game g = new Game()) {

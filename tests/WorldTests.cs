@@ -190,6 +190,70 @@ namespace Tests {
 			}
 		}
 
+		// After the 野寺 win the game is saved from the menu and left (the interrupted save); each continue comes
+		// back (within a minute: a road trace from a lord off the map never ends) with the lords as they stood.
+		[Fact]
+		public void ContinuingAfterASideLordsWinBringsBackTheWorldAsItStood () {
+			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametest-" + System.Guid.NewGuid().ToString("N"));
+			try {
+				string lords;
+				using (Game game = new Game(dir)) {
+					World(game);
+					Leader(game, true);
+					Depart(game, NODERA);
+					Fight(game);
+					game.Until(() => game.Top is SubForm);
+					Close(game);
+					// the menu's セーブ, second from its end
+					game.Runner.Key("soft2");
+					game.Runner.Key("up");
+					game.Runner.Key("up");
+					game.Runner.Key("select");
+					Assert.Contains("セーブしました", game.Screen);
+					Close(game);
+					lords = Lords(game.Data);
+				}
+				foreach (bool auto in new[] { false, true }) {
+					using (Game game = new Game(dir)) {
+						game.ToTitle();
+						game.Runner.Key("select");
+						game.Runner.Key(auto ? "up" : "select");
+						Assert.True(System.Threading.Tasks.Task.Run(() => {
+							game.Runner.Key("select");
+							game.Until(() => game.Top is GameForm);
+						}).Wait(60000));
+						AppData d = game.Data;
+						Assert.Equal(lords, Lords(d));
+						Assert.Equal(-1, d.worldMapLord_[d.lordData_[NODERA].position_[1]][d.lordData_[NODERA].position_[0]]);
+						game.Runner.Key("soft1");
+						Assert.Equal(GameForm.STATE_WORLD, d.frmGame_.state_);
+						Close(game);
+						game.Runner.Key("soft1");
+						Assert.Equal(GameForm.STATE_MAIN, d.frmGame_.state_);
+						int time = d.save_.ints[AppData.SAVEI_TIME];
+						game.Runner.Frames(30);
+						Assert.NotEqual(time, d.save_.ints[AppData.SAVEI_TIME]);
+					}
+				}
+			} finally {
+				System.IO.Directory.Delete(dir, true);
+			}
+		}
+
+		// Each lord's state and the cell of the world map that holds it.
+		static string Lords (AppData d) {
+			string s = "";
+			foreach (LordData l in d.lordData_) {
+				int at = -1;
+				for (int y = 0; y < d.worldMapLord_.Length; y++) {
+					int x = System.Array.IndexOf(d.worldMapLord_[y], l.id_);
+					at = x == -1 ? at : y * 1000 + x;
+				}
+				s += l.name_ + ":" + l.state_ + "@" + at + " ";
+			}
+			return s;
+		}
+
 		[Fact]
 		public void EventsPlaceALordCaptureLandAndLetVillagersJoin () {
 			using (Game game = new Game()) {

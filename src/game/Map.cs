@@ -560,8 +560,8 @@ namespace game {
 		}
 
 		/// <summary>
-		/// Hidden territories that owned land reaches on foot (or over a bridge) come up for sale;
-		/// the view then grows to cover them.
+		/// Hidden territories that owned land reaches on foot (or over a bridge) come up for sale,
+		/// those with a flag only once the game's flag is on; the view then grows to cover them.
 		/// </summary>
 		public void UpdateFindTerritory() {
 			AppData apdat = AppData.GetInstance();
@@ -580,7 +580,7 @@ namespace game {
 						}
 						MapChip next = mapchips_[ny][nx];
 						TerritoryData t = next.GetTerritoryData();
-						if (t != null && t.state_ == 0 && CanStand(next) && CheckSameEdge(mc, next, d)) {
+						if (t != null && t.state_ == 0 && (t.flag_ == 0 || apdat.Check(t.flag_)) && CanStand(next) && CheckSameEdge(mc, next, d)) {
 							t.ChangeState(1);
 						}
 					}

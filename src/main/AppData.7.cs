@@ -503,8 +503,8 @@ namespace main
 			}
 			foreach (LordData lord in lordData_)
 			{
-				// 出現する敵（種類4・5）は現れている間だけ、豪族（種類2）は倒されるまで地図に載る
-				if (lord.position_.Length == 0 || ((lord.type_ == 4 || lord.type_ == 5) && lord.state_ != LordData.ST_HIDDEN_CONNECT) || (lord.type_ == 2 && lord.state_ == LordData.ST_ALIVE))
+				// 出現する敵（種類4・5）は現れている間だけ地図に載る。倒した豪族（種類2）は街道を作る間だけ載る
+				if (lord.position_.Length == 0 || ((lord.type_ == 4 || lord.type_ == 5) && lord.state_ != LordData.ST_HIDDEN_CONNECT))
 				{
 					continue;
 				}
@@ -515,6 +515,13 @@ namespace main
 			WorldMapExpand();
 			WorldMapSeaUpdate();
 			WorldMapRoadUpdate();
+			foreach (LordData lord in lordData_)
+			{
+				if (lord.type_ == 2 && lord.state_ == LordData.ST_ALIVE && lord.position_.Length != 0)
+				{
+					worldMapLord_[lord.position_[1]][lord.position_[0]] = -1;
+				}
+			}
 		}
 
 		void WriteGameBins()
