@@ -19,21 +19,16 @@ namespace kairo.unity.ui {
 		public List<(string text, int x, int y)> Texts = new List<(string text, int x, int y)>();
 		private int color_;
 		private int originX_, originY_;
-		private float[] clip_;
-		private readonly Stack<float[]> clips_ = new Stack<float[]>();
 		private Font font_ = new Font();
 		private int[] renderMode_ = { 0, 255, 0 };
 		private readonly Stack<int[]> renderModes_ = new Stack<int[]>();
 		private readonly Stack<Matrix> matrices_ = new Stack<Matrix>();
-		private readonly Stack<int[]> localCoords_ = new Stack<int[]>();
 		private readonly MeshManager mesh_ = new MeshManager();
 
-		// Back to the state at the start of a frame: no text, no origin, clip, matrix or blending.
+		// Back to the state at the start of a frame: no text, no origin, matrix or blending.
 		public void Reset() {
 			Texts.Clear();
 			originX_ = originY_ = 0;
-			clip_ = null;
-			clips_.Clear();
 			renderMode_ = new int[] { 0, 255, 0 };
 			renderModes_.Clear();
 			matrices_.Clear();
@@ -125,31 +120,17 @@ namespace kairo.unity.ui {
 			DrawString(format, str, x, y, anchor);
 		}
 
+		// Clips are not kept: the text records take no notice of them.
 		public void SetClip(float x, float y, float w, float h) {
-			clip_ = new float[] { x + originX_, y + originY_, w, h };
 		}
 
 		public void ClearClip() {
-			clip_ = null;
 		}
 
-		// Narrows the clip to its overlap with the rectangle; push keeps the old clip for PopClip.
 		public void ClipRect(float x, float y, float w, float h, bool push) {
-			if (push) {
-				clips_.Push(clip_);
-			}
-			float x1 = x + originX_, y1 = y + originY_, x2 = x1 + w, y2 = y1 + h;
-			if (clip_ != null) {
-				x1 = Math.Max(x1, clip_[0]);
-				y1 = Math.Max(y1, clip_[1]);
-				x2 = Math.Min(x2, clip_[0] + clip_[2]);
-				y2 = Math.Min(y2, clip_[1] + clip_[3]);
-			}
-			clip_ = new float[] { x1, y1, Math.Max(0, x2 - x1), Math.Max(0, y2 - y1) };
 		}
 
 		public void PopClip() {
-			clip_ = clips_.Count > 0 ? clips_.Pop() : null;
 		}
 
 		public void SetImageClip(float x, float y, float w, float h) {
@@ -198,7 +179,6 @@ namespace kairo.unity.ui {
 
 		// Turns x, y into the coordinates of the pushed matrix until EndLocalCoordination.
 		public void BeginLocalCoordination(ref int x, ref int y) {
-			localCoords_.Push(new int[] { x, y });
 			if (matrices_.Count > 0) {
 				Matrix m = matrices_.Peek();
 				x = (int)m.InverseX(x);
@@ -207,7 +187,6 @@ namespace kairo.unity.ui {
 		}
 
 		public void EndLocalCoordination() {
-			localCoords_.Pop();
 		}
 
 		public void SetFlipMode(int mode) {
@@ -981,9 +960,26 @@ namespace kairo.unity.util {
 	public class TextLayout {
 		public static void Draw(Graphics g, string str, int x, int y, int w, int h, int color, int flags, int anchor) {
 			Font font = g.GetFont(null);
-			List<string> lines = new List<string>();
 			// Colour tags (<co=r,g,b>…</co>) only colour their text, which this renderer does not keep.
-			str = System.Text.RegularExpressions.Regex.Replace(str, "</?co[^>]*>", "");
+			string[] lines = Wrap(font, System.Text.RegularExpressions.Regex.Replace(str, "</?co[^>]*>", ""), w);
+			int lh = font.GetHeight();
+			int top = y;
+			if ((anchor & 32) != 0) {
+				top = y + (h - lines.Length * lh) / 2;
+			} else if ((anchor & 64) != 0) {
+				top = y + h - lines.Length * lh;
+			}
+			g.SetColor(color);
+			for (int i = 0; i < lines.Length; i++) {
+				int lw = font.StringWidth(lines[i]);
+				int lx = (anchor & 2) != 0 ? x + (w - lw) / 2 : (anchor & 4) != 0 ? x + w - lw : x;
+				g.DrawString(lines[i], lx, top + i * lh);
+			}
+		}
+
+		// The lines of str: broken at "\n" / "<br>" and where a line gets wider than w.
+		public static string[] Wrap(Font font, string str, int w) {
+			List<string> lines = new List<string>();
 			foreach (string para in str.Replace("<br>", "\n").Split('\n')) {
 				string line = "";
 				foreach (char c in para) {
@@ -995,19 +991,7 @@ namespace kairo.unity.util {
 				}
 				lines.Add(line);
 			}
-			int lh = font.GetHeight();
-			int top = y;
-			if ((anchor & 32) != 0) {
-				top = y + (h - lines.Count * lh) / 2;
-			} else if ((anchor & 64) != 0) {
-				top = y + h - lines.Count * lh;
-			}
-			g.SetColor(color);
-			for (int i = 0; i < lines.Count; i++) {
-				int lw = font.StringWidth(lines[i]);
-				int lx = (anchor & 2) != 0 ? x + (w - lw) / 2 : (anchor & 4) != 0 ? x + w - lw : x;
-				g.DrawString(lines[i], lx, top + i * lh);
-			}
+			return lines.ToArray();
 		}
 	}
 }

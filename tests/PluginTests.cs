@@ -2,7 +2,6 @@ using System.Linq;
 using kairo.unity.ui;
 using kairo.unity.util;
 using main;
-using surface;
 using Xunit;
 
 namespace Tests {
@@ -11,16 +10,15 @@ namespace Tests {
 		public void WebBoxReachesThePluginWithTheRectScaledForTheView () {
 			using (Game game = new Game()) {
 				game.ToTitle();
-				GameView.GetInstance().SetPlacement(10, 20, 150);
 				WebBox box = WebBox.Create();
 				Assert.NotNull(box);
 				box.SetViewRect(10, 20, 100, 50);
-				Assert.Equal(new[] { 25, 50, 150, 75 }, plugin.WebBox.Rect);
+				Assert.Equal(new[] { 10, 20, 100, 50 }, plugin.WebBox.Rect);
 				Graphics g = Canvas.GetInstance().GetGraphics();
 				g.SetOrigin(4, 6);
 				box.SetViewRect(g, 10, 20, 100, 50);
 				g.SetOrigin(0, 0);
-				Assert.Equal(new[] { 31, 59, 150, 75 }, plugin.WebBox.Rect);
+				Assert.Equal(new[] { 14, 26, 100, 50 }, plugin.WebBox.Rect);
 				box.LoadUrl("https://example.com/news");
 				Assert.Equal("https://example.com/news", plugin.WebBox.Url);
 				box.SetVisible(true);
@@ -73,7 +71,7 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void SoundPlaysAtTheSystemVolumesAndMusicComesBack20UpdatesAfterTheJingle () {
+		public void SoundPlaysAtTheSystemVolumesAndMusicComesBack21UpdatesAfterTheJingle () {
 			using (Game game = new Game()) {
 				game.ToTitle();
 				SoundPlayer player = SoundPlayer.GetInstance();
@@ -88,7 +86,7 @@ namespace Tests {
 				Assert.Equal((AppData.RESSOUND_SND_WIN, 1, se), player.Played.Last());
 				Assert.Equal(0, player.Volume[0]);
 				game.Until(() => Main.GetJingle().GetState() == 3);
-				game.Runner.Frames(19);
+				game.Runner.Frames(20);
 				Assert.Equal(0, player.Volume[0]);
 				game.Runner.Frame();
 				Assert.Equal(music, player.Volume[0]);

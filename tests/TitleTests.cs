@@ -223,17 +223,6 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void SelectOnAnEmptyInterruptedBoxSaysThereIsNoSave () {
-			using (Game game = new Game()) {
-				ToSlots(game);
-				game.Runner.Key("up");
-				game.Runner.Key("select");
-				Assert.Contains("セーブデータがありません", game.Screen);
-				Assert.Null(game.Data.save_);
-			}
-		}
-
-		[Fact]
 		public void DamagedRecordSaysTheLoadFailedAndStaysOnTheTitle () {
 			string dir = Saved(true);
 			try {

@@ -138,7 +138,7 @@ namespace Tests {
 				game.Runner.Key("select");
 				Assert.Same(gf, game.Top);
 				Assert.True(Date(game.Data) > date);
-				Assert.Equal(new[] { "", "メニュー" }, gf.GetSoftLabels());
+				Assert.Contains("soft:  | メニュー", game.Screen);
 			}
 		}
 

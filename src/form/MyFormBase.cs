@@ -1,5 +1,5 @@
-using System.Collections.Generic;
-using System.Text;
+using java.lang;
+using java.util;
 using kairo.unity.form;
 using kairo.unity.ui;
 using kairo.unity.util;
@@ -17,9 +17,10 @@ namespace form {
 		public GameView view_;
 		public IApplication app_;
 		public SubForm dialog_;
-		// left, right, then the two extra soft keys (null when absent)
-		string[] softLabels_ = { "", "", null, null };
-		Dictionary<int, int> touchValues_ = new Dictionary<int, int>();
+		// left, right
+		string[] softLabels_ = { "", "" };
+		// {type, value} pairs
+		Vector touchValues_ = new Vector();
 
 		public MyFormBase(int formId) : base(formId) {
 			canvas_ = Canvas.GetInstance();
@@ -56,12 +57,24 @@ namespace form {
 		}
 
 		public override int GetTouchValue(int type, int index) {
-			int v;
-			return touchValues_.TryGetValue(type, out v) ? v : 0;
+			for (int i = 0; i < touchValues_.Size(); i++) {
+				int[] tv = (int[])touchValues_.ElementAt(i);
+				if (tv[0] == type) {
+					return tv[1];
+				}
+			}
+			return 0;
 		}
 
 		public override void SetTouchValue(int type, int value) {
-			touchValues_[type] = value;
+			for (int i = 0; i < touchValues_.Size(); i++) {
+				int[] tv = (int[])touchValues_.ElementAt(i);
+				if (tv[0] == type) {
+					tv[1] = value;
+					return;
+				}
+			}
+			touchValues_.AddElement(new int[] { type, value });
 		}
 
 		/// <summary>The tap of a region drawn by this form (see GameView); true when the form lets the view act on it.</summary>
@@ -77,22 +90,12 @@ namespace form {
 			SetSoftLabel(left, right, null, null);
 		}
 
+		/// <summary>The two extra soft keys are not shown here.</summary>
 		public void SetSoftLabel(string left, string right, string left2, string right2) {
-			softLabels_ = new string[] { left ?? "", right ?? "", left2, right2 };
+			softLabels_ = new string[] { left, right };
 			if (formMan_.GetTopForm() == this) {
 				ApplySoftLabel();
 			}
-		}
-
-		/// <summary>The soft labels this form shows: left, right, then the extra ones it has.</summary>
-		public string[] GetSoftLabels() {
-			List<string> list = new List<string>();
-			foreach (string s in softLabels_) {
-				if (s != null) {
-					list.Add(s);
-				}
-			}
-			return list.ToArray();
 		}
 
 		void ApplySoftLabel() {
@@ -115,32 +118,33 @@ namespace form {
 		/// tab-separated args. An empty format leaves the args as they are.
 		/// </summary>
 		public static string LT(string fmt, string tabArgs) {
-			if (string.IsNullOrEmpty(fmt)) {
-				return tabArgs ?? "";
+			if (StringEx.Length(fmt) == 0) {
+				return tabArgs;
 			}
-			string[] args = (tabArgs ?? "").Split('\t');
+			string[] args = StringUtil.Split(tabArgs, "\t");
 			string s = Language.LT(fmt);
-			StringBuilder sb = new StringBuilder();
-			for (int i = 0; i < s.Length; i++) {
-				char c = s[i];
+			int len = StringEx.Length(s);
+			string result = string.Empty;
+			for (int i = 0; i < len; i++) {
+				char c = StringEx.CharAt(s, i);
 				char close = c == '<' ? '>' : c == '%' ? '%' : '\0';
 				if (close != '\0') {
 					int n = 0;
 					int j = i + 1;
-					for (; j < s.Length && Digit(s[j]) >= 0; j++) {
-						n = n * 10 + Digit(s[j]);
+					for (; j < len && Digit(StringEx.CharAt(s, j)) >= 0; j++) {
+						n = n * 10 + Digit(StringEx.CharAt(s, j));
 					}
-					if (j > i + 1 && j < s.Length && s[j] == close) {
+					if (j > i + 1 && j < len && StringEx.CharAt(s, j) == close) {
 						if (n < args.Length) {
-							sb.Append(args[n]);
+							result += args[n];
 						}
 						i = j;
 						continue;
 					}
 				}
-				sb.Append(c);
+				result += c;
 			}
-			return sb.ToString();
+			return result;
 		}
 
 		static int Digit(char c) {
@@ -160,10 +164,10 @@ namespace form {
 
 		/// <summary>The format s with its font size made small enough that str fits in width.</summary>
 		public static TextFormat LF(string s, Graphics g, string str, int width) {
-			string[] parts = (s ?? "").Split(',');
+			string[] parts = StringUtil.Split(s, ",");
 			Font font = g.GetFont(null);
-			int size = parts[0].Length > 0 ? int.Parse(parts[0]) : font.GetSize();
-			string rest = s != null && s.IndexOf(',') >= 0 ? s.Substring(s.IndexOf(',')) : "";
+			int size = StringEx.Length(parts[0]) > 0 ? JInteger.ParseInt(parts[0]) : font.GetSize();
+			string rest = s.IndexOf(',') >= 0 ? s.Substring(s.IndexOf(',')) : "";
 			TextFormat lf = TextFormat.Create(size + rest);
 			while (size > 8 && font.StringWidth(lf, str) > width) {
 				size--;
@@ -174,7 +178,10 @@ namespace form {
 
 		/// <summary>Money as text: the yen mark and the digits in groups of three.</summary>
 		public static string YEN(long v) {
-			return (v < 0 ? "-" : "") + "¥" + System.Math.Abs(v).ToString("#,0", System.Globalization.CultureInfo.InvariantCulture);
+			if (v < 0) {
+				return "-¥" + AppData.CommaSeparate(-v);
+			}
+			return "¥" + AppData.CommaSeparate(v);
 		}
 
 		public static bool Jp() {

@@ -1,4 +1,5 @@
 using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 
 namespace form {
@@ -45,7 +46,7 @@ namespace form {
 				string name = apdat_.sysSave_.strs[SCORES[i][1]];
 				g.SetColor(30, 30, 30);
 				g.DrawString(TITLES[i], 16, y);
-				g.DrawString(string.IsNullOrEmpty(name) ? "------" : name, 24, y + 18);
+				g.DrawString(name == null || StringEx.Length(name) == 0 ? "------" : name, 24, y + 18);
 				g.DrawString(i == 1 ? YEN(score) : "" + score, width - 16, y + 18, 4);
 				y += 56;
 			}

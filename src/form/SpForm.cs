@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using kairo.unity.util;
 using kairo.unity.ui;
 
 namespace form {
@@ -35,12 +35,11 @@ namespace form {
 			g.SetColor(0, 0, 0);
 			g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
 			Font font = g.GetFont(null);
-			List<string> lines = new List<string>();
-			SubForm.Wrap(font, ("" + e_).Replace("\r", ""), view_.GetGameWidth() - 4, lines);
-			top_ = Math.Min(top_, Math.Max(lines.Count - 1, 0));
+			string[] lines = TextLayout.Wrap(font, ("" + e_).Replace("\r", ""), view_.GetGameWidth() - 4);
+			top_ = Math.Min(top_, Math.Max(lines.Length - 1, 0));
 			g.SetColor(255, 255, 255);
 			int y = 2;
-			for (int i = top_; i < lines.Count && y < view_.GetGameHeight(); i++) {
+			for (int i = top_; i < lines.Length && y < view_.GetGameHeight(); i++) {
 				g.DrawString(lines[i], 2, y);
 				y += font.GetHeight() + 2;
 			}

@@ -1,5 +1,7 @@
-using System.Collections.Generic;
+using java.lang;
+using java.util;
 using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using surface;
 
@@ -61,7 +63,7 @@ namespace form {
 		string[] choices_;
 		int talker_ = -1;
 		string title_;
-		string[] lines_;
+		Vector lines_;
 		string[] items_;
 		int cursor_;
 		bool highScore_;
@@ -94,7 +96,7 @@ namespace form {
 		public static SubForm MakeDialog(string msg, string choices, int type) {
 			SubForm form = new SubForm(choices == null ? TYPE_DIALOG : type);
 			form.message_ = msg;
-			form.choices_ = choices == null ? null : choices.Split('\t');
+			form.choices_ = choices == null ? null : StringUtil.Split(choices, "\t");
 			return form;
 		}
 
@@ -148,23 +150,27 @@ namespace form {
 
 		/// <summary>Fills title_, lines_ and items_ for the type.</summary>
 		void MakeContents() {
-			List<string> lines = new List<string>();
+			Vector lines = new Vector();
 			items_ = null;
 			switch (type_) {
 			case TYPE_DIALOG:
 			case TYPE_CHOICE:
-				lines.Add(message_);
+				lines.AddElement(message_);
 				items_ = choices_;
 				break;
 			case TYPE_TALK:
-				if (string.IsNullOrEmpty(title_)) {
+				if (title_ == null || StringEx.Length(title_) == 0) {
 					title_ = apdat_.characters_[talker_].name_;
 				}
-				lines.Add(message_);
+				lines.AddElement(message_);
 				break;
 			case TYPE_MENU:
 				title_ = null;
-				items_ = apdat_.Check(AppData.FLAG_MAP) ? MENU_ITEMS : new List<string>(MENU_ITEMS).GetRange(0, MENU_MAP).ToArray();
+				items_ = MENU_ITEMS;
+				if (!apdat_.Check(AppData.FLAG_MAP)) {
+					items_ = new string[MENU_MAP];
+					JSystem.Arraycopy(MENU_ITEMS, 0, items_, 0, MENU_MAP);
+				}
 				if (page_ == 1) {
 					// 建設の一覧: 型の名前・値段と、個数制限のある型は残り、ほかは建てた数
 					title_ = MENU_ITEMS[MENU_BUILD];
@@ -178,7 +184,7 @@ namespace form {
 				break;
 			case TYPE_END:
 				title_ = apdat_.save_.strs[0];
-				lines.Add(LT("資金 <0>", YEN(apdat_.save_.lngs[0])));
+				lines.AddElement(LT("資金 <0>", YEN(apdat_.save_.lngs[0])));
 				break;
 			case TYPE_SAVESLOT:
 				items_ = SAVESLOT_ITEMS;
@@ -189,52 +195,52 @@ namespace form {
 				title_ = b.name_;
 				bool shop = b.model_.type_ == 3 || b.model_.type_ == 5;
 				int[] made = b.model_.type_ == 5 ? b.model_.productItems_ : new int[] { b.GetProductItem() };
-				List<string> names = new List<string>();
+				string names = "";
 				foreach (int item in made) {
 					if (item != -1) {
-						names.Add(apdat_.itemData_[item].name_);
+						names += (StringEx.Length(names) > 0 ? "、" : "") + apdat_.itemData_[item].name_;
 					}
 				}
-				if (names.Count > 0) {
-					lines.Add(LT(shop ? "販売 <0>" : "生産 <0>", string.Join("、", names)));
+				if (StringEx.Length(names) > 0) {
+					lines.AddElement(LT(shop ? "販売 <0>" : "生産 <0>", names));
 				}
 				break;
 			case TYPE_TERRITORY:
 				title_ = territoryData_.name_;
-				lines.Add(LT("この土地を<0>で購入しますか？", YEN(territoryData_.price_)));
+				lines.AddElement(LT("この土地を<0>で購入しますか？", YEN(territoryData_.price_)));
 				items_ = new string[] { "購入する", "やめる" };
 				break;
 			case TYPE_VILLAGER:
 			case TYPE_TRAVELLER:
 				data.Character c = human_.GetCharacter();
 				title_ = c.name_;
-				lines.Add(data.Character.JOBNAME[c.job_] + " " + LT("レベル <0>", "" + c.level_));
+				lines.AddElement(data.Character.JOBNAME[c.job_] + " " + LT("レベル <0>", "" + c.level_));
 				string status = LT("体力 <0>/<1>", human_.power_ + "\t" + human_.GetPowerMax());
 				for (int i = 1; i < data.Character.MAIN_STATUS.Length; i++) {
 					status += " " + data.Character.STATUSNAME[i] + " " + c.GetStatus(data.Character.MAIN_STATUS[i]);
 				}
-				lines.Add(status);
+				lines.AddElement(status);
 				for (int i = 0; i < data.Character.EQUIP_END; i++) {
 					data.ItemData item = c.GetEquip(i);
-					lines.Add(data.Character.EQUIPNAME_LONG2[i] + " " + (item == null ? "なし" : item.name_));
+					lines.AddElement(data.Character.EQUIPNAME_LONG2[i] + " " + (item == null ? "なし" : item.name_));
 				}
 				if (type_ == TYPE_VILLAGER) {
-					lines.Add(LT("住まい <0>", human_.house_ == null ? "なし" : human_.house_.name_));
+					lines.AddElement(LT("住まい <0>", human_.house_ == null ? "なし" : human_.house_.name_));
 				}
 				game.Building at = type_ == TYPE_TRAVELLER ? human_.visit_ : human_.workshop_;
 				string doing = human_.state_ == 0 && at != null && type_ == TYPE_TRAVELLER ? "<0>へ向かっている" : DOINGS[human_.state_];
-				lines.Add(LT(doing, at == null ? "" : at.name_));
+				lines.AddElement(LT(doing, at == null ? "" : at.name_));
 				break;
 			case TYPE_NEW_VILLAGER:
 				title_ = chara_.name_;
-				lines.Add(LT("<0>が村人になりました", chara_.name_));
+				lines.AddElement(LT("<0>が村人になりました", chara_.name_));
 				break;
 			case TYPE_LORDS:
 				data.LordData lord = apdat_.lordData_[list1_[page_]];
 				title_ = lord.name_ + " " + (page_ + 1) + "/" + list1_.Length;
-				lines.Add(lord.fname_ + " " + (lord.id_ == 0 ? "協力" : lord.state_ == 2 ? "攻略" : "敵対"));
+				lines.AddElement(lord.fname_ + " " + (lord.id_ == 0 ? "協力" : lord.state_ == 2 ? "攻略" : "敵対"));
 				for (int i = 0; i < data.LordData.SOLDIERTYPENAMES.Length; i++) {
-					lines.Add(data.LordData.SOLDIERTYPENAMES[i] + " " + lord.GetSoldierPowerMax(i));
+					lines.AddElement(data.LordData.SOLDIERTYPENAMES[i] + " " + lord.GetSoldierPowerMax(i));
 				}
 				if (force_ != null) {
 					int cost = 0;
@@ -247,15 +253,15 @@ namespace form {
 						num += chosen_[i] ? 1 : 0;
 					}
 					items_[force_.Length] = "出陣する";
-					lines.Add(LT("出陣 <0>/<1>人 行軍費 <2>", num + "\t" + apdat_.GetBattleForceMax(lord) + "\t" + YEN(cost)));
+					lines.AddElement(LT("出陣 <0>/<1>人 行軍費 <2>", num + "\t" + apdat_.GetBattleForceMax(lord) + "\t" + YEN(cost)));
 				} else if (lord.state_ == 1 && lord != apdat_.lordGeneral_ && apdat_.warLord_ == -1) {
-					lines.Add(LT("行軍 <0>日", "" + lord.GetMarchTime() / 86400));
+					lines.AddElement(LT("行軍 <0>日", "" + lord.GetMarchTime() / 86400));
 					items_ = new string[] { "出陣" };
 				}
 				break;
 			case TYPE_ANIMAL:
 				title_ = apdat_.characters_[list1_[0]].name_;
-				lines.Add(LT("<0>が仲間になりました", title_));
+				lines.AddElement(LT("<0>が仲間になりました", title_));
 				break;
 			case TYPE_NEWGAME:
 				title_ = "新しいゲーム";
@@ -265,7 +271,7 @@ namespace form {
 				}
 				break;
 			}
-			lines_ = lines.ToArray();
+			lines_ = lines;
 		}
 
 		public override bool Update() {
@@ -303,7 +309,7 @@ namespace form {
 				if (cursor_ < 3) {
 					string label = NEWGAME_LABELS[cursor_];
 					string text = new panel.MainPanel(label, Plain(textAry_[cursor_]), NEWGAME_LENGTHS[cursor_]).Show(canvas_);
-					if (!string.IsNullOrEmpty(text)) {
+					if (text != null && StringEx.Length(text) > 0) {
 						textAry_[cursor_] = text;
 					}
 					MakeContents();
@@ -372,18 +378,18 @@ namespace form {
 		bool SelectForce(data.LordData lord) {
 			int max = apdat_.GetBattleForceMax(lord);
 			if (force_ == null) {
-				List<int> list = new List<int>();
+				Vector list = new Vector();
 				foreach (data.Character c in apdat_.characters_) {
 					if (c.state_ == data.Character.STATE_VILLAGE && (c.type_ == data.Character.TYPE_VILLAGER || c.type_ == data.Character.TYPE_ANIMAL)) {
-						list.Add(c.id_);
+						list.AddElement(new JInteger(c.id_));
 					}
 				}
-				if (list.Count == 0) {
+				if (list.Size() == 0) {
 					Close(-1);
 					apdat_.ExecEvent(AppData.EVENT_BATTLEFORCE_EMPTY);
 					return true;
 				}
-				force_ = list.ToArray();
+				force_ = apdat_.IntegerVectorToIntAry(list);
 				chosen_ = new bool[force_.Length];
 				int[] last = AppData.GetIntArray(apdat_.save_.strs[AppData.SAVES_BATTLEFORCE]);
 				for (int i = 0; i < force_.Length; i++) {
@@ -415,13 +421,13 @@ namespace form {
 		}
 
 		int[] Chosen() {
-			List<int> list = new List<int>();
+			Vector list = new Vector();
 			for (int i = 0; i < force_.Length; i++) {
 				if (chosen_[i]) {
-					list.Add(force_[i]);
+					list.AddElement(new JInteger(force_[i]));
 				}
 			}
-			return list.ToArray();
+			return apdat_.IntegerVectorToIntAry(list);
 		}
 
 		bool Close(int result) {
@@ -434,13 +440,13 @@ namespace form {
 
 		/// <summary>The ids of the models the player may build: found, in stock when limited (0x80), laid in lines (0x200) or not.</summary>
 		int[] BuildList(bool line) {
-			List<int> ids = new List<int>();
+			Vector ids = new Vector();
 			foreach (data.ChipModel cm in apdat_.chipModels_) {
 				if (cm != null && !cm.CheckNotFind() && cm.Check(0x200) == line && (!cm.Check(0x80) || cm.haveNum_ > 0)) {
-					ids.Add(cm.id_);
+					ids.AddElement(new JInteger(cm.id_));
 				}
 			}
-			return ids.ToArray();
+			return apdat_.IntegerVectorToIntAry(ids);
 		}
 
 		/// <summary>A name without the "\b" that marks a proposed name.</summary>
@@ -453,9 +459,11 @@ namespace form {
 			Font font = g.GetFont(null);
 			int lh = font.GetHeight() + 4;
 			int width = x_ >= 0 && type_ != TYPE_MENU ? view_.GetGameWidth() - x_ - 4 : view_.GetGameWidth() - 20;
-			List<string> lines = new List<string>();
-			foreach (string line in lines_) {
-				Wrap(font, line, width - 12, lines);
+			Vector lines = new Vector();
+			for (int i = 0; i < lines_.Size(); i++) {
+				foreach (string line in TextLayout.Wrap(font, (string)lines_.ElementAt(i), width - 12)) {
+					lines.AddElement(line);
+				}
 			}
 			int n = items_ == null ? 0 : items_.Length;
 			if (type_ == TYPE_MENU) {
@@ -464,7 +472,7 @@ namespace form {
 					width = System.Math.Max(width, font.StringWidth(s) + 24);
 				}
 			}
-			int height = (title_ != null ? lh : 0) + (lines.Count + n) * lh + 8;
+			int height = (title_ != null ? lh : 0) + (lines.Size() + n) * lh + 8;
 			int x = x_ >= 0 ? x_ : (view_.GetGameWidth() - width) / 2;
 			int y = y_ >= 0 ? y_ : (view_.GetGameHeight() - height) / 2;
 			g.SetColor(60, 40, 20);
@@ -481,8 +489,8 @@ namespace form {
 				ty += lh;
 			}
 			g.SetColor(30, 30, 30);
-			foreach (string line in lines) {
-				g.DrawString(line, x + 6, ty);
+			for (int i = 0; i < lines.Size(); i++) {
+				g.DrawString((string)lines.ElementAt(i), x + 6, ty);
 				ty += lh;
 			}
 			for (int i = 0; i < n; i++) {
@@ -510,21 +518,6 @@ namespace form {
 				if (n == 0) {
 					GameView.AddTouch(2);
 				}
-			}
-		}
-
-		/// <summary>Breaks text at its line breaks ("\n", "&lt;br&gt;") and where it gets wider than width.</summary>
-		internal static void Wrap(Font font, string text, int width, List<string> lines) {
-			foreach (string part in (text ?? "").Replace("<br>", "\n").Split('\n')) {
-				string line = "";
-				foreach (char c in part) {
-					if (line.Length > 0 && font.StringWidth(line + c) > width) {
-						lines.Add(line);
-						line = "";
-					}
-					line += c;
-				}
-				lines.Add(line);
 			}
 		}
 

@@ -353,7 +353,7 @@ namespace form
 					return false;
 				}
 				if (canvas_.CheckKeyPulse(1048576)) {
-					if (selectSaveType_ == 0 || apdat_.sysSave_.ints[(selectSaveType_ == 0 ? 8 : 6) + selectSave_] != -1) {
+					if (apdat_.sysSave_.ints[(selectSaveType_ == 0 ? 8 : 6) + selectSave_] != -1) {
 						if (selectSaveType_ == 0) {
 							ContinueGame();
 							return true;

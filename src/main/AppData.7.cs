@@ -194,11 +194,11 @@ namespace main
 			{
 				return new int[0];
 			}
-			string[] s = src.Split(',');
+			string[] s = StringUtil.Split(src, ",");
 			int[] res = new int[s.Length];
 			for (int i = 0; i < s.Length; i++)
 			{
-				res[i] = int.Parse(s[i].Trim());
+				res[i] = JInteger.ParseInt(s[i]);
 			}
 			return res;
 		}
@@ -211,7 +211,7 @@ namespace main
 			{
 				return new int[0][];
 			}
-			string[] rows = src.Split('/', '\n');
+			string[] rows = StringUtil.Split(StringUtil.Replace(src, "\n", "/"), "/");
 			int[][] res = new int[rows.Length][];
 			for (int i = 0; i < rows.Length; i++)
 			{

@@ -87,9 +87,9 @@ namespace main {
 				if (jingle_ != null) {
 					if ((jingle_.GetState() == 3) ||
 						(jingle_.GetState() == 0)) {
-						// With the default wait of 20, the jingle is cleared on the 20th update in
-						// state 0 or 3, which also restores music volume.
-						if (--jingleWait_ <= 0) {
+						// Post-decrement: with the default wait of 20, the jingle is cleared on
+						// the 21st update in state 0 or 3, which also restores music volume.
+						if (jingleWait_-- <= 0) {
 							SetJingle(null);
 						}
 					}

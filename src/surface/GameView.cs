@@ -13,15 +13,12 @@ namespace surface {
 	public class GameView {
 		public const int TOUCH_MENU = 196608;
 		const int KEY_SELECT = 1048576;
-		const int EFFECT_TIME = 10;
 		static GameView instance_;
 		public int lastTouchX;
 		public int lastTouchY;
 		FormBase drawing_;
 		int touchId_ = -1;
 		int firstTouchId_ = -1;
-		int x_, y_, scaleRatio_ = 100;
-		FastVector effects_ = new FastVector();
 
 		public static GameView GetInstance() {
 			if (instance_ == null) {
@@ -30,25 +27,18 @@ namespace surface {
 			return instance_;
 		}
 
-		/// <summary>The view's left edge on the screen.</summary>
+		/// <summary>The view's left edge on the screen (the console screen is the game area itself: 0, 0, 100 %).</summary>
 		public int GetX() {
-			return x_;
+			return 0;
 		}
 
 		public int GetY() {
-			return y_;
+			return 0;
 		}
 
 		/// <summary>Screen pixels per game pixel, in percent.</summary>
 		public int GetScaleRatio() {
-			return scaleRatio_;
-		}
-
-		/// <summary>Places the view on the device screen (the console screen is the game area itself: 0, 0, 100).</summary>
-		public void SetPlacement(int x, int y, int scaleRatio) {
-			x_ = x;
-			y_ = y;
-			scaleRatio_ = scaleRatio;
+			return 100;
 		}
 
 		public int GetGameWidth() {
@@ -79,25 +69,14 @@ namespace surface {
 			g.FillRect(x, y, w, h);
 		}
 
-		/// <summary>Marks what a touch picked for time frames (-1: the default).</summary>
+		/// <summary>Marks what a touch picked (nothing draws the marks here).</summary>
 		public TouchEffect AddEffect(int type, int x, int y, int time, object arg) {
-			TouchEffect effect = new TouchEffect(type, x, y, time == -1 ? EFFECT_TIME : time, arg);
-			effects_.AddElement(effect);
-			return effect;
+			return new TouchEffect(arg);
 		}
 
-		/// <summary>A form starts drawing: its regions are its own; the bottom form starts the frame.</summary>
+		/// <summary>A form starts drawing: its regions are its own.</summary>
 		public void BeginDraw(FormBase form) {
 			drawing_ = form;
-			FormManager fm = FormManager.GetInstance();
-			if (fm.GetFormsNum() == 0 || fm.GetForm(0) != form) {
-				return;
-			}
-			for (int i = effects_.Size() - 1; i >= 0; i--) {
-				if (--((TouchEffect)effects_.ElementAt(i)).time_ <= 0) {
-					effects_.RemoveElementAt(i);
-				}
-			}
 		}
 
 		public static void AddTouch(Graphics g, int kind, int x, int y, int w, int h, int value) {

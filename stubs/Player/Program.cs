@@ -91,10 +91,8 @@ namespace Player {
 			foreach (var t in Canvas.GetInstance().GetGraphics().Texts) {
 				sb.Append("  (").Append(t.x).Append(',').Append(t.y).Append(") ").Append(t.text.Replace("\n", "\\n")).Append('\n');
 			}
-			form.MyFormBase top = fm.GetTopForm() as form.MyFormBase;
-			if (top != null) {
-				sb.Append("soft: ").Append(string.Join(" | ", top.GetSoftLabels())).Append('\n');
-			}
+			Canvas canvas = Canvas.GetInstance();
+			sb.Append("soft: ").Append(canvas.GetSoftLabelL()).Append(" | ").Append(canvas.GetSoftLabelR()).Append('\n');
 			return sb.ToString();
 		}
 
