@@ -33,7 +33,7 @@ namespace Tests {
 
 		[Fact]
 		public void FirstRunCreatesTheSystemDataAndTheSecondReadsIt () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				using (Game game = new Game(dir)) {
 					game.ToTitle();
@@ -54,7 +54,7 @@ namespace Tests {
 
 		// Spends the registration countdown of a first run's system data.
 		static string SpentCountdown () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			using (Game game = new Game(dir)) {
 				game.ToTitle();
 				game.Data.sysSave_.ints[5] = 0;

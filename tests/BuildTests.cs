@@ -217,7 +217,7 @@ namespace Tests {
 
 		[Fact]
 		public void SavedTownStandsAgainAfterContinuing () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				using (Game g = new Game(dir)) {
 					g.NewGame();

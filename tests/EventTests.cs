@@ -160,7 +160,7 @@ namespace Tests {
 
 		[Fact]
 		public void GameEndIsBehindTheTrialCheckAndItsResultKeepsTheHighScore () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				using (Game g = new Game(dir)) {
 					g.NewGame();
@@ -228,7 +228,7 @@ namespace Tests {
 		// The delayed rest of event 167 is kept in the save and resumes after continuing, as said by its talker.
 		[Fact]
 		public void DelayedEventSurvivesSaveAndContinueAndResumesWithItsTalker () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				using (Game g = new Game(dir)) {
 					g.NewGame();

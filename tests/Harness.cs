@@ -13,12 +13,17 @@ namespace Tests {
 
 		public Game (string saveDir = null) {
 			own_ = saveDir == null;
-			SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			SaveDir = saveDir ?? NewSaveDir();
 			Directory.CreateDirectory(SaveDir);
 			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
 			ResetSingletons();
 			Runner = new Player.Runner();
 			Runner.Out = new StringWriter();
+		}
+
+		// A fresh temporary save folder, for a test that starts the game more than once on it (the test deletes it).
+		public static string NewSaveDir () {
+			return Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		}
 
 		// The game keeps singletons; a new start in the same process begins without them.

@@ -143,7 +143,7 @@ namespace Tests {
 
 		[Fact]
 		public void SaveAndContinueBringThePeopleBackWhereTheyWere () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				string before;
 				using (Game game = new Game(dir)) {

@@ -14,7 +14,7 @@ namespace Tests {
 		// its money in its second year's sixth month, fourth week, saved as each kind given (false the save, true the
 		// interrupted one).
 		static string Saved (params bool[] autos) {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			using (Game game = new Game(dir)) {
 				game.NewGame("桃源郷", "山田", "太郎");
 				game.Data.AddMoney(1234);
@@ -134,7 +134,7 @@ namespace Tests {
 
 		[Fact]
 		public void AGameLeftByTheAppsSuspendIsTheInterruptedSave () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				using (Game game = new Game(dir)) {
 					game.NewGame("桃源郷", "山田", "太郎");

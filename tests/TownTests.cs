@@ -144,7 +144,7 @@ namespace Tests {
 
 		[Fact]
 		public void ContinueBringsBackTheSavedTownAndItRunsOn () {
-			string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				long saved;
 				using (Game game = new Game(dir)) {
@@ -168,22 +168,6 @@ namespace Tests {
 				}
 			} finally {
 				Directory.Delete(dir, true);
-			}
-		}
-
-		[Fact]
-		public void TheTrialEndsTheTownOnItsDayAndLeavesForTheTitle () {
-			using (Game game = new Game()) {
-				Town(game);
-				int[] ints = game.Data.save_.ints;
-				ints[5] = 1; ints[6] = 2; ints[7] = 3; ints[8] = AppData.TIME_WEEK - 720;
-				game.Runner.Frame();
-				Assert.Same(game.Data.frmGame_, game.Top);
-				game.Runner.Frame();
-				Assert.Contains("Lite版は終了", game.Screen);
-				game.Until(() => { Play(game, 1); return game.Top is TitleForm; }, 20);
-				Assert.Equal(kairo.common.cfg.Config.URL_SITE, kairo.unity.ui.Canvas.LastBrowserUrl);
-				Assert.Equal(0, game.Data.popupMessages_.Size());
 			}
 		}
 

@@ -1147,25 +1147,31 @@ namespace form
 				
 				if(var_event)
 				{
-					SubForm subForm=new SubForm(24);
-					subForm.chara_=chara;
-					apdat_.Push(subForm);
-					
-					try
-					{
-						// save_.ints[13] holds the villager id before the employ script runs; a
-						// failing script is ignored so the villager is still added.
-						apdat_.save_.ints[13]=chara.id_;
-						apdat_.ExecuteScript(chara.employScript_,true,null,null,0);
-					}
-					catch(System.Exception)
-					{}
+					Employ(chara);
 				}
 			}
 			else
 			{
 				human.AddCommandAppear();
 			}/* end if */
+		}
+		
+		// The new villager's dialog and employ script (also at the end of a Human's appear command).
+		public void Employ(Character chara)
+		{
+			SubForm subForm=new SubForm(24);
+			subForm.chara_=chara;
+			apdat_.Push(subForm);
+			
+			try
+			{
+				// save_.ints[13] holds the villager id before the employ script runs; a
+				// failing script is ignored so the villager is still added.
+				apdat_.save_.ints[13]=chara.id_;
+				apdat_.ExecuteScript(chara.employScript_,true,null,null,0);
+			}
+			catch(System.Exception)
+			{}
 		}
 		
 

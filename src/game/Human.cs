@@ -554,14 +554,7 @@ namespace game {
 			}
 			Character chara = GetCharacter();
 			chara.ChangeState(Character.STATE_VILLAGE);
-			SubForm subForm = new SubForm(24);
-			subForm.chara_ = chara;
-			apdat.Push(subForm);
-			try {
-				apdat.save_.ints[AppData.SAVEI_TALK_CHARA] = chara.id_;
-				apdat.ExecuteScript(chara.employScript_, true, null, null, 0);
-			} catch (System.Exception) {
-			}
+			apdat.frmGame_.Employ(chara);
 			return true;
 		}
 
