@@ -1,6 +1,5 @@
 using kairo.unity.form;
 using kairo.unity.ui;
-using kairo.unity.util;
 
 namespace surface {
 	/// <summary>
