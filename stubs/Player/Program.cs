@@ -92,10 +92,8 @@ namespace Player {
 			foreach (var t in Canvas.GetInstance().GetGraphics().Texts) {
 				sb.Append("  (").Append(t.x).Append(',').Append(t.y).Append(") ").Append(t.text.Replace("\n", "\\n")).Append('\n');
 			}
-			form.MyFormBase top = fm.GetTopForm() as form.MyFormBase;
-			if (top != null) {
-				sb.Append("soft: ").Append(string.Join(" | ", top.GetSoftLabels())).Append('\n');
-			}
+			Canvas canvas = Canvas.GetInstance();
+			sb.Append("soft: ").Append(canvas.GetSoftLabelL()).Append(" | ").Append(canvas.GetSoftLabelR()).Append('\n');
 			kairo.unity.util.SoundPlayer sound = kairo.unity.util.SoundPlayer.GetInstance();
 			kairo.unity.sound.SoundBase music = sound.Music();
 			sb.Append("music: ").Append(music == null ? "-" : music.Index + " at " + (sound.Mute[0] ? 0 : sound.Volume[0])).Append('\n');
