@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using battle;
 using data;
@@ -207,7 +208,7 @@ namespace Tests {
 				d.ExecuteScript(new[] { 3, GameForm.STATE_CAPTURE, 1 }, true, null, null);
 				game.Until(() => gf.state_ == GameForm.STATE_MAIN);
 				Assert.True(d.territoryData_[1].capture_);
-				Assert.Contains("「東の原」を攻め落としました！", game.Screen);
+				Assert.Contains("「東の原」を攻め落とします！", game.Screen);
 				Close(game);
 				gf.AppearNewVillager(d.characters_[2]);
 				d.ExecuteScript(new[] { 3, GameForm.STATE_JOIN }, true, null, null);
@@ -292,6 +293,94 @@ namespace Tests {
 				Assert.Equal(1, f.hp_);
 				game.Until(() => game.Top is not ActionForm, 3000);
 				Assert.Equal(1, d.warResult_);
+			}
+		}
+
+		[Fact]
+		public void OnceTheMapOpensTheQueuedCourtAndBanditsAppearInTurnAndStayAfterContinue () {
+			using (Game game = new Game()) {
+				World(game);
+				AppData d = game.Data;
+				GameForm gf = d.frmGame_;
+				Assert.Equal(new[] { AppData.EVENT_IMPERIAL_APPEAR, 194 }, d.lordEvents_.elementData.Take(2).Select(e => ((java.lang.JInteger)e).IntValue()));
+				// other talks come meanwhile: they are closed as they show
+				Func<bool> appear = () => { Close(game); return gf.state_ == GameForm.STATE_WORLD_APPEAR; };
+				game.Until(appear, 2100);
+				Assert.Same(d.lordImperial_, gf.openLord_);
+				Assert.Equal(1, d.eventNum_[AppData.EVENT_IMPERIAL_APPEAR]);
+				game.Until(() => gf.state_ == GameForm.STATE_WORLD);
+				game.Runner.Frame();
+				Assert.Contains("『朝廷』が開放されました", game.Screen);
+				// the court has no flag 1, so the bandits (flag 1) come after the next wait
+				game.Until(appear, 2100);
+				LordData bandits = d.lordData_[4];
+				Assert.Same(bandits, gf.openLord_);
+				game.Until(() => gf.state_ == GameForm.STATE_WORLD);
+				game.Runner.Frame();
+				Assert.Contains("『山賊』が出現しました", game.Screen);
+				Assert.Equal(0, d.lordEvents_.elementCount);
+				d.SaveGame(0, false);
+				using (Game again = new Game(game.SaveDir)) {
+					again.Continue();
+					LordData[] lords = again.Data.lordData_;
+					Assert.Equal(LordData.ST_HIDDEN_CONNECT, lords[3].state_);
+					Assert.Equal(4, again.Data.worldMapLord_[lords[4].position_[1]][lords[4].position_[0]]);
+				}
+			}
+		}
+
+		[Fact]
+		public void LandForSaleIsTakenByMarkingItAndBeatingItsOwnLandlord () {
+			using (Game game = new Game()) {
+				game.NewGame();
+				AppData d = game.Data;
+				GameForm gf = d.frmGame_;
+				TerritoryData west = d.territoryData_[4];
+				west.ChangeState(1);
+				int[] c = d.GetCellCenter(west.center_[0], west.center_[1]);
+				gf.SetCursor(c[0], c[1]);
+				game.Runner.Key("select");
+				Assert.Contains("攻め落とす", game.Screen);
+				game.Runner.Key("down");
+				game.Runner.Key("select");
+				Assert.Contains("村の地主 1/1", game.Screen);
+				game.Runner.Key("select");
+				game.Runner.Key("select");
+				Assert.Equal(west.lord_, d.warLord_);
+				Assert.Equal(GameForm.STATE_CAPTURE, gf.state_);
+				Close(game);
+				game.Until(() => west.capture_);
+				// the battle waits for the capture's talk
+				game.Runner.Frames(2);
+				Assert.Contains("「西の山」を攻め落とします！", game.Screen);
+				Close(game);
+				game.Until(() => game.Top is ActionForm);
+				game.Until(() => game.Top is not ActionForm, 3000);
+				Assert.Equal(2, west.state_);
+				Assert.Equal(1, d.territoryData_[1].state_);
+			}
+		}
+
+		[Fact]
+		public void TakingLandWithNobodyFreeOrTooLittleMoneySaysSo () {
+			using (Game game = new Game()) {
+				game.NewGame();
+				AppData d = game.Data;
+				// the landlord's page as 攻め落とす pushes it
+				Func<SubForm> page = () => new SubForm(27) { list1_ = new[] { d.territoryData_[1].lord_ }, territoryData_ = d.territoryData_[1] };
+				d.save_.lngs[AppData.SAVEL_MONEY] = 0;
+				d.Push(page());
+				game.Runner.Key("select");
+				game.Runner.Key("select");
+				Assert.Contains("資金が足りません", game.Screen);
+				game.Runner.Key("select");
+				game.Runner.Key("soft2");
+				Leader(game, false).ChangeState(Character.STATE_WAR);
+				d.Push(page());
+				game.Runner.Key("select");
+				Assert.Contains("出陣できる者がいません。", game.Screen);
+				Assert.Equal(-1, d.warLord_);
+				Assert.False(d.territoryData_[1].capture_);
 			}
 		}
 	}

@@ -43,7 +43,7 @@ namespace form
 				}
 			}
 			// 行軍が着けば合戦へ（結果は戻ってきた Init が当てはめる）
-			if (apdat_.warLord_ != -1 && apdat_.warMarchTime_ >= apdat_.warMarchTimeMax_ && Active() && (state_ == STATE_MAIN || state_ == STATE_WORLD))
+			if (apdat_.warLord_ != -1 && apdat_.warMarchTime_ >= apdat_.warMarchTimeMax_ && Active() && state_ == state && (state_ == STATE_MAIN || state_ == STATE_WORLD))
 			{
 				if (apdat_.frmAction_ == null)
 				{

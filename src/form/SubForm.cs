@@ -202,7 +202,8 @@ namespace form {
 			case TYPE_TERRITORY:
 				title_ = territoryData_.name_;
 				lines.Add(LT("この土地を<0>で購入しますか？", YEN(territoryData_.price_)));
-				items_ = new string[] { "購入する", "やめる" };
+				// 攻め落とせる土地（フラグ8なし）は戦がなければ地主へ攻めることもできる
+				items_ = territoryData_.Check(8) || apdat_.warLord_ != -1 ? new string[] { "購入する", "やめる" } : new string[] { "購入する", "攻め落とす", "やめる" };
 				break;
 			case TYPE_VILLAGER:
 			case TYPE_TRAVELLER:
@@ -248,7 +249,7 @@ namespace form {
 					}
 					items_[force_.Length] = "出陣する";
 					lines.Add(LT("出陣 <0>/<1>人 行軍費 <2>", num + "\t" + apdat_.GetBattleForceMax(lord) + "\t" + YEN(cost)));
-				} else if (lord.state_ == 1 && lord != apdat_.lordGeneral_ && apdat_.warLord_ == -1) {
+				} else if ((lord.state_ == 1 || territoryData_ != null) && lord != apdat_.lordGeneral_ && apdat_.warLord_ == -1) {
 					lines.Add(LT("行軍 <0>日", "" + lord.GetMarchTime() / 86400));
 					items_ = new string[] { "出陣" };
 				}
@@ -343,6 +344,14 @@ namespace form {
 				}
 				return true;
 			case TYPE_TERRITORY:
+				if (cursor_ == 1 && items_.Length == 3) {
+					// 攻め落とす: 土地の地主（lord_）の頁から出陣を選ぶ
+					Close(1);
+					SubForm form = new SubForm(TYPE_LORDS);
+					form.list1_ = new int[] { territoryData_.lord_ };
+					form.territoryData_ = territoryData_;
+					return Push(form);
+				}
 				if (cursor_ != 0) {
 					return Close(1);
 				}
@@ -408,6 +417,9 @@ namespace form {
 				int[] force = Chosen();
 				Close(cursor_);
 				apdat_.frmGame_.Departure(lord, force);
+				if (territoryData_ != null) {
+					apdat_.frmGame_.StartCapture(territoryData_);
+				}
 				return true;
 			}
 			MakeContents();

@@ -830,7 +830,7 @@ namespace main
 		/// <summary>
 		/// 台本を line 行目から実行する。命令 {0} 何もしない、{1, 番号} 数値引数 argi[番号] のお金を入手、
 		/// {2, 時(-1 はいつでも), フレーム} 残りを遅らせる（イベントの台本のみ）、{3, 状態[, 対象]} 村の画面をその状態の場面にする（11 攻め落とす領地、9 現れる勢力）、
-		/// {4, 旗} 旗（FLAG_xxx）を立てる、{9, 品物} 品物を入手（popup なら知らせる）、{10, キャラ} キャラを発見、
+		/// {4, 旗} 旗（FLAG_xxx）を立てる、{5, イベント…} 勢力の出現イベントを順番待ち（lordEvents_）に入れる、{9, 品物} 品物を入手（popup なら知らせる）、{10, キャラ} キャラを発見、
 		/// {15, キャラ} キャラが村に加わる、{25[, 文字列表番号]} 会話（番号なしはキャラの特別会話、話し手は save_.ints[13]）.
 		/// </summary>
 		public void ExecuteScript(int[][] script, bool popup, string args, int[] argi, int line)
@@ -876,6 +876,12 @@ namespace main
 					break;
 				case 4:
 					On(cmd[1]);
+					break;
+				case 5:
+					for (int e = 1; e < cmd.Length; e++)
+					{
+						lordEvents_.AddElement(new JInteger(cmd[e]));
+					}
 					break;
 				case 9:
 					ItemData item = itemData_[cmd[1]];
