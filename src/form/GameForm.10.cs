@@ -112,6 +112,7 @@ namespace form
 		{
 			int[] ints = apdat_.save_.ints;
 			ints[AppData.SAVEI_TIMECOUNT] = AppData.ClampMax(ints[AppData.SAVEI_TIMECOUNT] + 1, int.MaxValue - 1);
+			UpdateTraining();
 			if (apdat_.warLord_ != -1 && apdat_.warMarchTimeMax_ != -1)
 			{
 				apdat_.warMarchTime_ = AppData.ClampMax(apdat_.warMarchTime_ + seconds, apdat_.warMarchTimeMax_);
@@ -173,6 +174,51 @@ namespace form
 			apdat_.StartWar(lord);
 			apdat_.save_.ints[AppData.SAVEI_TALK_CHARA] = apdat_.GetBattleForceTalker();
 			apdat_.ExecEvent(lord.type_ == 4 ? AppData.EVENT_EXTERMINATION_START : lord.type_ == 5 ? AppData.EVENT_DEPATURE_FINAL : AppData.EVENT_WAR_START);
+		}
+
+		//====================
+		// 修行（村人の状態5）
+		//====================
+		/// <summary>村人を家（なければその場）に入れ、状態5で修行させる.</summary>
+		public void StartTraining(Human h)
+		{
+			h.ClearScript();
+			if (h.house_ != null)
+			{
+				int[] c = h.house_.mapchip_.GetCenter();
+				h.SetPosition(c[0], c[1], 2);
+			}
+			h.ChangeState(5);
+		}
+
+		/// <summary>
+		/// 修行が1日（TIME_WEEK 秒、1フレーム FRAME_TIME 秒）続いた村人はレベルが1上がり、能力は初期値から最高レベルでの
+		/// 最大値（GetStatusMax）まで等分に伸びる。そのレベルで覚えられる技があれば、技の選択（イベント190）を出す.
+		/// </summary>
+		void UpdateTraining()
+		{
+			for (int i = 0; i < apdat_.humans_[0].elementCount; i++)
+			{
+				Human h = (Human)apdat_.humans_[0].elementData[i];
+				if (h.state_ != 5 || h.frame_ < AppData.TIME_WEEK / AppData.FRAME_TIME)
+				{
+					continue;
+				}
+				Character c = h.GetCharacter();
+				c.level_++;
+				for (int s = 0; s < c.status_.Length; s++)
+				{
+					c.status_[s] = c.statusDefinition_[s][0] + (c.GetStatusMax(s) - c.statusDefinition_[s][0]) * (c.level_ - c.firstLevel_) / (Character.MAX_LEVEL - c.firstLevel_);
+				}
+				h.ChangeState(h.house_ == null ? 0 : 3);
+				apdat_.AddPopupMessage(AppData.POPUP_ASSIST, LT("<0>のレベルが<1>に上がった！", c.name_ + "\t" + c.level_));
+				int skill = c.GetAcquireSkill(c.level_);
+				if (skill != -1)
+				{
+					apdat_.ExecEvent(AppData.EVENT_SKILL_SELECT);
+					apdat_.Push(SubForm.MakeSkillForm(h, skill));
+				}
+			}
 		}
 
 		//====================

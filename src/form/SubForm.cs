@@ -7,8 +7,9 @@ namespace form {
 	/// <summary>
 	/// Dialogs and menus pushed over another form. The type number picks the screen:
 	/// 0 a message (MakeDialog, MakeNoMymenu), 1 a message with choices, 2 the game's main menu (build with its list of models
-	/// on page_ 1, road, destruct, move, save, the world map), 4 a talk (MakeTalkForm),
-	/// 13 the end of the game, 16 a save slot's menu, 18 a chip, 20 buying a territory, 21 a villager, 24 a new villager,
+	/// on page_ 1, road, destruct, move, save, hire with its list of found villagers on page_ 2, the world map), 4 a talk (MakeTalkForm),
+	/// 13 the end of the game, 16 a save slot's menu, 18 a chip, 20 buying a territory,
+	/// 21 a villager (the equipment slots and training; page_ 1 the items for slot value1_, page_ 2 the skill value1_ to learn), 24 a new villager,
 	/// 27 the lord list, 35 the new game, 47 an animal joining, 48 a traveller.
 	/// On closing it sets result_ (the chosen index, -1 when cancelled) and pops itself.
 	/// </summary>
@@ -34,9 +35,10 @@ namespace form {
 		const int MENU_DESTRUCT = 2;
 		const int MENU_REPLACE = 3;
 		const int MENU_SAVE = 4;
-		const int MENU_MAP = 5;
+		const int MENU_HIRE = 5;
+		const int MENU_MAP = 6;
 		/// <summary>The main menu's items; the last (the world map) only when AppData.FLAG_MAP is set.</summary>
-		static readonly string[] MENU_ITEMS = { "建設", "道路", "撤去", "配置換え", "セーブ", "全国地図" };
+		static readonly string[] MENU_ITEMS = { "建設", "道路", "撤去", "配置換え", "セーブ", "雇用", "全国地図" };
 		static readonly string[] SAVESLOT_ITEMS = { "続きから", "始めから", "削除" };
 		static readonly string[] NEWGAME_LABELS = { "里の名前", "一族の名前", "頭領", "はじめる" };
 		static readonly int[] NEWGAME_LENGTHS = { 8, 6, 6 };
@@ -175,6 +177,14 @@ namespace form {
 						items_[i] = (cm.new_ ? "NEW " : "") + LT(cm.Check(0x80) ? "<0> <1> 残り<2>" : "<0> <1> 建設<2>", args);
 					}
 				}
+				if (page_ == 2) {
+					// 雇用の一覧: 見つかった村人と雇う値段
+					title_ = MENU_ITEMS[MENU_HIRE];
+					items_ = new string[list1_.Length];
+					for (int i = 0; i < items_.Length; i++) {
+						items_[i] = apdat_.characters_[list1_[i]].name_ + " " + YEN(apdat_.characters_[list1_[i]].GetCost());
+					}
+				}
 				break;
 			case TYPE_END:
 				title_ = apdat_.save_.strs[0];
@@ -208,15 +218,31 @@ namespace form {
 			case TYPE_TRAVELLER:
 				data.Character c = human_.GetCharacter();
 				title_ = c.name_;
+				if (page_ > 0) {
+					MakeVillagerPage(c, lines);
+					break;
+				}
 				lines.Add(data.Character.JOBNAME[c.job_] + " " + LT("レベル <0>", "" + c.level_));
 				string status = LT("体力 <0>/<1>", human_.power_ + "\t" + human_.GetPowerMax());
 				for (int i = 1; i < data.Character.MAIN_STATUS.Length; i++) {
 					status += " " + data.Character.STATUSNAME[i] + " " + c.GetStatus(data.Character.MAIN_STATUS[i]);
 				}
 				lines.Add(status);
+				lines.Add(data.Character.STATUSNAME[4] + " " + c.GetStatus(4) + " " + data.Character.STATUSNAME[5] + " " + c.GetStatus(5) + " " + LT("技 <0>", SkillText(c.skill_)));
+				// 村人は装備の欄を選んで替えられ、最高レベルでなく修行中でなければ修行（値段）も選べる
+				bool train = type_ == TYPE_VILLAGER && !c.CheckMaxLevel() && human_.state_ != 5;
+				string[] equips = new string[data.Character.EQUIP_END + (train ? 1 : 0)];
 				for (int i = 0; i < data.Character.EQUIP_END; i++) {
 					data.ItemData item = c.GetEquip(i);
-					lines.Add(data.Character.EQUIPNAME_LONG2[i] + " " + (item == null ? "なし" : item.name_));
+					equips[i] = data.Character.EQUIPNAME_LONG2[i] + " " + (item == null ? "なし" : item.name_);
+				}
+				if (train) {
+					equips[data.Character.EQUIP_END] = LT("修行 <0>", YEN(c.GetLevelUpCost()));
+				}
+				if (type_ == TYPE_TRAVELLER) {
+					lines.AddRange(equips);
+				} else {
+					items_ = equips;
 				}
 				if (type_ == TYPE_VILLAGER) {
 					lines.Add(LT("住まい <0>", human_.house_ == null ? "なし" : human_.house_.name_));
@@ -320,10 +346,13 @@ namespace form {
 					game.BuildMode(list1_[cursor_], true, null, 0);
 					return true;
 				}
-				if (cursor_ == MENU_BUILD) {
+				if (page_ == 2) {
+					return Hire(apdat_.characters_[list1_[cursor_]]);
+				}
+				if (cursor_ == MENU_BUILD || cursor_ == MENU_HIRE && HireList().Length > 0) {
 					value1_ = cursor_;
-					list1_ = BuildList(false);
-					page_ = 1;
+					list1_ = cursor_ == MENU_BUILD ? BuildList(false) : HireList();
+					page_ = cursor_ == MENU_BUILD ? 1 : 2;
 					cursor_ = 0;
 					MakeContents();
 					return true;
@@ -338,6 +367,8 @@ namespace form {
 				} else if (cursor_ == MENU_SAVE) {
 					apdat_.SaveGame(AppData.currentSaveSlot_, false);
 					return Push(MakeDialog("セーブしました"));
+				} else if (cursor_ == MENU_HIRE) {
+					return Push(MakeDialog("雇える人がいません"));
 				} else if (cursor_ == MENU_MAP) {
 					game.ChangeState(GameForm.STATE_WORLD);
 				}
@@ -361,8 +392,114 @@ namespace form {
 				return true;
 			case TYPE_LORDS:
 				return items_ == null || SelectForce(apdat_.lordData_[list1_[page_]]);
+			case TYPE_VILLAGER:
+				return SelectVillager(human_.GetCharacter());
 			}
 			return Close(items_ == null ? 0 : cursor_);
+		}
+
+		/// <summary>2 page_ 2: pays the villager's price (short of money: a message), counts the hire and lets them come in.</summary>
+		bool Hire(data.Character c) {
+			Close(cursor_);
+			if (!apdat_.CheckMoney(c.GetCost())) {
+				return Push(MakeDialog("資金が足りません"));
+			}
+			apdat_.SubMoney(c.GetCost(), AppData.REPORT_STAFF);
+			apdat_.save_.ints[AppData.SAVEI_EMPLOY_COUNT]++;
+			apdat_.frmGame_.AppearNewVillager(c);
+			apdat_.frmGame_.ChangeState(GameForm.STATE_JOIN);
+			return true;
+		}
+
+		/// <summary>The ids of the found villagers (type 0 in state 1) who can be hired.</summary>
+		int[] HireList() {
+			java.util.Vector ids = new java.util.Vector();
+			foreach (data.Character c in apdat_.characters_) {
+				if (c.type_ == data.Character.TYPE_VILLAGER && c.state_ == data.Character.STATE_FINDED) {
+					ids.AddElement(new java.lang.JInteger(c.id_));
+				}
+			}
+			return apdat_.IntegerVectorToIntAry(ids);
+		}
+
+		/// <summary>
+		/// 21: page_ 0 a slot opens its items (-1 = none, then the owned items of the slot), the last item pays the training;
+		/// page_ 1 puts the item on (one the character can't wear: a message); page_ 2 learns the skill or keeps the old one.
+		/// </summary>
+		bool SelectVillager(data.Character c) {
+			if (page_ == 0 && cursor_ < data.Character.EQUIP_END) {
+				java.util.Vector ids = new java.util.Vector();
+				ids.AddElement(new java.lang.JInteger(-1));
+				foreach (data.ItemData item in apdat_.itemData_) {
+					if (item.stock_ > 0 && item.CheckEquip() && item.GetEquipPosition() == cursor_) {
+						ids.AddElement(new java.lang.JInteger(item.id_));
+					}
+				}
+				list1_ = apdat_.IntegerVectorToIntAry(ids);
+				value1_ = cursor_;
+				page_ = 1;
+				cursor_ = 0;
+			} else if (page_ == 0) {
+				if (!apdat_.CheckMoney(c.GetLevelUpCost())) {
+					return Push(MakeDialog("資金が足りません"));
+				}
+				apdat_.SubMoney(c.GetLevelUpCost(), AppData.REPORT_DEVELOP);
+				apdat_.frmGame_.StartTraining(human_);
+				return Close(cursor_);
+			} else if (page_ == 1) {
+				if (list1_[cursor_] != -1 && !c.CheckEquip(apdat_.itemData_[list1_[cursor_]])) {
+					return Push(MakeDialog(LT("<0>は<1>を装備できません", c.name_ + "\t" + apdat_.itemData_[list1_[cursor_]].name_)));
+				}
+				c.SetEquip(value1_, list1_[cursor_]);
+				page_ = 0;
+				cursor_ = value1_;
+			} else {
+				if (cursor_ == 0) {
+					c.skill_ = value1_;
+				}
+				return Close(cursor_);
+			}
+			MakeContents();
+			return true;
+		}
+
+		/// <summary>21 page_ 1: the items for slot value1_ with the status change each makes; page_ 2: the skill to learn.</summary>
+		void MakeVillagerPage(data.Character c, List<string> lines) {
+			if (page_ == 2) {
+				lines.Add(LT("今の技 <0>", SkillText(c.skill_)));
+				items_ = new string[] { LT("<0>を覚える", SkillText(value1_)), "今の技のまま" };
+				return;
+			}
+			data.ItemData now = c.GetEquip(value1_);
+			lines.Add(data.Character.EQUIPNAME_LONG2[value1_] + " " + (now == null ? "なし" : now.name_));
+			items_ = new string[list1_.Length];
+			for (int i = 0; i < items_.Length; i++) {
+				int[] test = c.GetEquipTest(value1_, list1_[i]);
+				items_[i] = list1_[i] == -1 ? "なし" : apdat_.itemData_[list1_[i]].name_;
+				for (int s = 0; s < test.Length; s++) {
+					if (test[s] != c.GetStatus(s)) {
+						items_[i] += " " + data.Character.STATUSNAME[s] + " " + c.GetStatus(s) + "→" + test[s];
+					}
+				}
+			}
+		}
+
+		/// <summary>A skill as text: the status it raises and by how much (an offence skill in percent), or なし.</summary>
+		string SkillText(int skill) {
+			if (skill == -1) {
+				return "なし";
+			}
+			data.SkillData sd = apdat_.skillData_[skill];
+			return data.Character.STATUSNAME[data.Character.STATUS_OFFENSE + sd.type_] + " +" + sd.data_[0] + (sd.type_ == 0 ? "%" : "");
+		}
+
+		/// <summary>21 page_ 2 over the villager: the skill that the level just reached offers (GameForm's training).</summary>
+		public static SubForm MakeSkillForm(game.Human human, int skill) {
+			SubForm form = new SubForm(TYPE_VILLAGER);
+			form.human_ = human;
+			form.page_ = 2;
+			form.value1_ = skill;
+			return form;
 		}
 
 		/// <summary>
