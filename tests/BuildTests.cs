@@ -65,7 +65,7 @@ namespace Tests {
 				g.Runner.Key("soft2");
 				Assert.IsType<GameForm>(g.Top);
 				D(g).save_.ints[11] |= AppData.FLAG_MAP;
-				Menu(g, 5);
+				Menu(g, 6);
 				Assert.Equal(GameForm.STATE_WORLD, G(g).state_);
 			}
 		}
