@@ -219,7 +219,7 @@ namespace Tests {
 		// back (within a minute: a road trace from a lord off the map never ends) with the lords as they stood.
 		[Fact]
 		public void ContinuingAfterASideLordsWinBringsBackTheWorldAsItStood () {
-			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "gametest-" + System.Guid.NewGuid().ToString("N"));
+			string dir = Game.NewSaveDir();
 			try {
 				string lords;
 				using (Game game = new Game(dir)) {
@@ -229,8 +229,9 @@ namespace Tests {
 					Fight(game);
 					game.Until(() => game.Top is SubForm);
 					Close(game);
-					// the menu's セーブ, second from its end
+					// the menu's セーブ, third from its end
 					game.Runner.Key("soft2");
+					game.Runner.Key("up");
 					game.Runner.Key("up");
 					game.Runner.Key("up");
 					game.Runner.Key("select");
