@@ -54,6 +54,13 @@ namespace Tests {
 			throw new Exception("condition not reached; screen:\n" + Screen);
 		}
 
+		// Closes with select whatever dialogs are on top.
+		public void Close () {
+			while (Top is form.SubForm) {
+				Runner.Key("select");
+			}
+		}
+
 		public void ToTitle () {
 			Until(() => Top is form.TitleForm);
 			Runner.Frames(2);

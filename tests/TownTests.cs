@@ -22,9 +22,7 @@ namespace Tests {
 		static GameForm Town (Game game) {
 			game.NewGame();
 			Play(game, 30);
-			while (game.Top is SubForm) {
-				game.Runner.Key("select");
-			}
+			game.Close();
 			return game.Data.frmGame_;
 		}
 

@@ -10,12 +10,6 @@ namespace Tests {
 	public class VillagerTests {
 		const int LEADER = 1, YOSAKU = 2, OHANA = 6, PUPPY = 9, SWORD = 5, KASUMI = 2;
 
-		static void Close (Game game) {
-			while (game.Top is SubForm) {
-				game.Runner.Key("select");
-			}
-		}
-
 		static Human HumanOf (Game game, int chara) {
 			return game.Data.SearchHuman(chara);
 		}
@@ -52,7 +46,7 @@ namespace Tests {
 				Assert.Equal(GameForm.STATE_JOIN, d.frmGame_.state_);
 				game.Until(() => game.Top is SubForm);
 				Assert.Contains("与作が村人になりました", game.Screen);
-				Close(game);
+				game.Close();
 				game.Until(() => d.frmGame_.state_ == GameForm.STATE_MAIN);
 				Assert.True(d.characters_[YOSAKU].CheckVillage());
 				Assert.NotNull(HumanOf(game, YOSAKU));
@@ -155,7 +149,7 @@ namespace Tests {
 						HireList(game, id == YOSAKU);
 						game.Runner.Key("select");
 						game.Until(() => game.Top is SubForm);
-						Close(game);
+						game.Close();
 						game.Until(() => d.frmGame_.state_ == GameForm.STATE_MAIN);
 					}
 					d.ExecuteScript(new[] { 9, SWORD }, true, null, null);
@@ -179,7 +173,7 @@ namespace Tests {
 					d.frmGame_.StartTraining(HumanOf(game, LEADER));
 					game.Until(() => c.level_ == 3, 400);
 					d.frmGame_.Departure(d.lordData_[KASUMI], new[] { LEADER, YOSAKU, OHANA });
-					Close(game);
+					game.Close();
 					d.warMarchTime_ = d.warMarchTimeMax_;
 					game.Until(() => game.Top is ActionForm);
 					game.Until(() => game.Top is not ActionForm, 3000);

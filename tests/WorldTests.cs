@@ -12,12 +12,6 @@ namespace Tests {
 		const int KASUMI = 2;  // 霞ヶ城: a lord (type 1) of power 300, two days' march
 		const int NODERA = 5;  // 野寺: a side lord (type 2) whose win lets the puppy join
 
-		static void Close (Game game) {
-			while (game.Top is SubForm) {
-				game.Runner.Key("select");
-			}
-		}
-
 		// A new game with the map open (FLAG_MAP, as an event sets it), on the world map, its talks closed.
 		static GameForm World (Game game) {
 			game.NewGame();
@@ -25,7 +19,7 @@ namespace Tests {
 			game.Data.On(AppData.FLAG_MAP);
 			gf.SetStateSoftLabel();
 			game.Runner.Key("soft1");
-			Close(game);
+			game.Close();
 			return gf;
 		}
 
@@ -53,7 +47,7 @@ namespace Tests {
 			game.Runner.Key("select");
 			game.Runner.Key("select");
 			game.Runner.Key("select");
-			Close(game);
+			game.Close();
 		}
 
 		// Lets the march end and the battle run until the game screen is back.
@@ -74,7 +68,7 @@ namespace Tests {
 				game.Runner.Key("soft1");
 				Assert.Equal(GameForm.STATE_WORLD, game.Data.frmGame_.state_);
 				Assert.Contains("ここが全国の地図です。", game.Screen);
-				Close(game);
+				game.Close();
 				Focus(game, game.Data.lordData_[KASUMI]);
 				Assert.Contains("霞家", game.Screen);
 				Assert.Contains("敵対", game.Screen);
@@ -106,7 +100,7 @@ namespace Tests {
 				Assert.Equal(4995, d.save_.lngs[0]);
 				Assert.Equal(Character.STATE_WAR, Leader(game, false).state_);
 				Assert.DoesNotContain(d.allHumans_.elementData.Take(d.allHumans_.elementCount), h => ((Human)h).characterIndex_ == 1);
-				Close(game);
+				game.Close();
 				// 2 days: the battle starts on the frame the march time reaches its end, not before
 				d.warMarchTime_ = 172800 - 481;
 				game.Runner.Frames(2);
@@ -125,7 +119,7 @@ namespace Tests {
 				game.Data.On(AppData.FLAG_MAP);
 				game.Data.frmGame_.SetStateSoftLabel();
 				game.Runner.Key("soft1");
-				Close(game);
+				game.Close();
 				Assert.Contains("music: 2 at 153", game.Screen);
 				game.Runner.Key("soft1");
 				Assert.Contains("music: 1 at 153", game.Screen);
@@ -189,7 +183,7 @@ namespace Tests {
 				Assert.Contains("霞家を攻略しました！", game.Screen);
 				Assert.Contains("褒美として¥5,000を受け取りました", game.Screen);
 				Assert.True(d.save_.lngs[0] >= money + 3000 + 5000);
-				Close(game);
+				game.Close();
 				Focus(game, d.lordData_[KASUMI]);
 				Assert.Contains("攻略", game.Screen);
 			}
@@ -228,7 +222,7 @@ namespace Tests {
 					Depart(game, NODERA);
 					Fight(game);
 					game.Until(() => game.Top is SubForm);
-					Close(game);
+					game.Close();
 					// the menu's セーブ, third from its end
 					game.Runner.Key("soft2");
 					game.Runner.Key("up");
@@ -236,7 +230,7 @@ namespace Tests {
 					game.Runner.Key("up");
 					game.Runner.Key("select");
 					Assert.Contains("セーブしました", game.Screen);
-					Close(game);
+					game.Close();
 					lords = Lords(game.Data);
 				}
 				foreach (bool auto in new[] { false, true }) {
@@ -253,7 +247,7 @@ namespace Tests {
 						Assert.Equal(-1, d.worldMapLord_[d.lordData_[NODERA].position_[1]][d.lordData_[NODERA].position_[0]]);
 						game.Runner.Key("soft1");
 						Assert.Equal(GameForm.STATE_WORLD, d.frmGame_.state_);
-						Close(game);
+						game.Close();
 						game.Runner.Key("soft1");
 						Assert.Equal(GameForm.STATE_MAIN, d.frmGame_.state_);
 						int time = d.save_.ints[AppData.SAVEI_TIME];
@@ -298,13 +292,13 @@ namespace Tests {
 				game.Until(() => gf.state_ == GameForm.STATE_MAIN);
 				Assert.True(d.territoryData_[1].capture_);
 				Assert.Contains("「東の原」を攻め落とします！", game.Screen);
-				Close(game);
+				game.Close();
 				gf.AppearNewVillager(d.characters_[2]);
 				d.ExecuteScript(new[] { 3, GameForm.STATE_JOIN }, true, null, null);
 				Assert.Equal(GameForm.STATE_JOIN, gf.state_);
 				game.Until(() => game.Top is SubForm);
 				Assert.Contains("与作が村人になりました", game.Screen);
-				Close(game);
+				game.Close();
 				game.Until(() => gf.state_ == GameForm.STATE_MAIN);
 				Assert.True(d.characters_[2].CheckVillage());
 			}
@@ -318,7 +312,7 @@ namespace Tests {
 				GameForm gf = d.frmGame_;
 				// the landlord marches no distance: the battle comes at once
 				gf.Departure(d.lordVillage_, new[] { 1 });
-				Close(game);
+				game.Close();
 				game.Until(() => game.Top is ActionForm);
 				game.Until(() => game.Top is not ActionForm, 3000);
 				Assert.Equal(0, d.warResult_);
@@ -326,15 +320,15 @@ namespace Tests {
 				Assert.Equal(2, d.territoryData_[1].state_);
 				Assert.Equal(-1, d.warLord_);
 				game.Until(() => gf.state_ == GameForm.STATE_MAIN);
-				Close(game);
+				game.Close();
 				Leader(game, false).status_[Character.STATUS_HP] = 1;
 				for (int i = 0; i < 2; i++) {
 					gf.Departure(d.lordVillage_, new[] { 1 });
-					Close(game);
+					game.Close();
 					game.Until(() => game.Top is ActionForm);
 					game.Until(() => game.Top is not ActionForm, 3000);
 					Assert.Equal(1, d.warResult_);
-					Close(game);
+					game.Close();
 				}
 				Assert.Equal(1, d.eventNum_[AppData.EVENT_LEAD_TRAINING]);
 				Assert.Equal(2, d.territoryData_[1].state_);
@@ -375,7 +369,7 @@ namespace Tests {
 				c.status_[Character.STATUS_HP] = 2;
 				Assert.Equal(99, c.GetGuardRatio());
 				d.frmGame_.Departure(d.lordVillage_, new[] { 1 });
-				Close(game);
+				game.Close();
 				game.Until(() => game.Top is ActionForm);
 				Fighter f = (Fighter)d.frmAction_.allFighters_.ElementAt(0);
 				game.Until(() => f.hp_ < 2, 1000);
@@ -393,7 +387,7 @@ namespace Tests {
 				GameForm gf = d.frmGame_;
 				Assert.Equal(new[] { AppData.EVENT_IMPERIAL_APPEAR, 194 }, d.lordEvents_.elementData.Take(2).Select(e => ((java.lang.JInteger)e).IntValue()));
 				// other talks come meanwhile: they are closed as they show
-				Func<bool> appear = () => { Close(game); return gf.state_ == GameForm.STATE_WORLD_APPEAR; };
+				Func<bool> appear = () => { game.Close(); return gf.state_ == GameForm.STATE_WORLD_APPEAR; };
 				game.Until(appear, 2100);
 				Assert.Same(d.lordImperial_, gf.openLord_);
 				Assert.Equal(1, d.eventNum_[AppData.EVENT_IMPERIAL_APPEAR]);
@@ -437,12 +431,12 @@ namespace Tests {
 				game.Runner.Key("select");
 				Assert.Equal(west.lord_, d.warLord_);
 				Assert.Equal(GameForm.STATE_CAPTURE, gf.state_);
-				Close(game);
+				game.Close();
 				game.Until(() => west.capture_);
 				// the battle waits for the capture's talk
 				game.Runner.Frames(2);
 				Assert.Contains("「西の山」を攻め落とします！", game.Screen);
-				Close(game);
+				game.Close();
 				game.Until(() => game.Top is ActionForm);
 				game.Until(() => game.Top is not ActionForm, 3000);
 				Assert.Equal(2, west.state_);
