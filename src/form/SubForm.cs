@@ -430,10 +430,10 @@ namespace form {
 
 		/// <summary>The ids of the found villagers (type 0 in state 1) who can be hired.</summary>
 		int[] HireList() {
-			java.util.Vector ids = new java.util.Vector();
+			Vector ids = new Vector();
 			foreach (data.Character c in apdat_.characters_) {
 				if (c.type_ == data.Character.TYPE_VILLAGER && c.state_ == data.Character.STATE_FINDED) {
-					ids.AddElement(new java.lang.JInteger(c.id_));
+					ids.AddElement(new JInteger(c.id_));
 				}
 			}
 			return apdat_.IntegerVectorToIntAry(ids);
@@ -445,11 +445,11 @@ namespace form {
 		/// </summary>
 		bool SelectVillager(data.Character c) {
 			if (page_ == 0 && cursor_ < data.Character.EQUIP_END) {
-				java.util.Vector ids = new java.util.Vector();
-				ids.AddElement(new java.lang.JInteger(-1));
+				Vector ids = new Vector();
+				ids.AddElement(new JInteger(-1));
 				foreach (data.ItemData item in apdat_.itemData_) {
 					if (item.stock_ > 0 && item.CheckEquip() && item.GetEquipPosition() == cursor_) {
-						ids.AddElement(new java.lang.JInteger(item.id_));
+						ids.AddElement(new JInteger(item.id_));
 					}
 				}
 				list1_ = apdat_.IntegerVectorToIntAry(ids);
