@@ -210,7 +210,7 @@ namespace Tests {
 		}
 
 		// After the 野寺 win the game is saved from the menu and left (the interrupted save); each continue comes
-		// back (within a minute: a road trace from a lord off the map never ends) with the lords as they stood.
+		// back (within a minute, so that a hang in the road update fails) with the lords as they stood.
 		[Fact]
 		public void ContinuingAfterASideLordsWinBringsBackTheWorldAsItStood () {
 			string dir = Game.NewSaveDir();
@@ -253,6 +253,59 @@ namespace Tests {
 						int time = d.save_.ints[AppData.SAVEI_TIME];
 						game.Runner.Frames(30);
 						Assert.NotEqual(time, d.save_.ints[AppData.SAVEI_TIME]);
+					}
+				}
+			} finally {
+				System.IO.Directory.Delete(dir, true);
+			}
+		}
+
+		// 野寺 beaten and the game saved; then 霞ヶ城 beaten in that running game and again after a continue.
+		// The win's road update, with 野寺 off the map, must end within a minute.
+		[Fact]
+		public void BeatingALordAfterASideLordGoesOnToTheWorldWithItsRoadsAlsoAfterContinue () {
+			string dir = Game.NewSaveDir();
+			try {
+				for (int run = 0; run < 2; run++) {
+					using (Game game = new Game(dir)) {
+						if (run == 0) {
+							World(game);
+							Leader(game, true);
+							Depart(game, NODERA);
+							Fight(game);
+							game.Until(() => game.Top is SubForm);
+							game.Close();
+							game.Runner.Key("soft2");
+							game.Runner.Key("up");
+							game.Runner.Key("up");
+							game.Runner.Key("up");
+							game.Runner.Key("select");
+							game.Close();
+						} else {
+							game.Continue();
+							game.Close();
+							game.Runner.Key("soft1");
+							game.Close();
+						}
+						AppData d = game.Data;
+						GameForm gf = d.frmGame_;
+						Leader(game, true);
+						Depart(game, KASUMI);
+						Fight(game);
+						string talks = "";
+						Assert.True(System.Threading.Tasks.Task.Run(() => game.Until(() => {
+							talks += game.Screen;
+							if (gf.worldOpenMode_ == 3 || game.Top is SubForm) {
+								game.Runner.Key("select");
+							}
+							return gf.state_ == GameForm.STATE_WORLD && !(game.Top is SubForm);
+						}, 3000)).Wait(60000));
+						Assert.Contains("霞家を攻略しました！", talks);
+						Assert.Equal(LordData.ST_ALIVE, d.lordData_[KASUMI].state_);
+						Assert.Contains(d.worldMapRoad_, row => row.Any(c => c != -1));
+						game.Close();
+						game.Runner.Key("soft1");
+						Assert.Equal(GameForm.STATE_MAIN, gf.state_);
 					}
 				}
 			} finally {

@@ -20,9 +20,9 @@ namespace main {
 			ArrayInit(worldMapRoad_, -1);
 			for (int idx = 0; idx < lordData_.Length; idx++) {
 				data.LordData lord = lordData_[idx];
-				// Only alive lords with a position and autoConnect start a search. Other lords can
-				// still be reached as targets.
-				if ((lord.state_ == data.LordData.ST_ALIVE) && (lord.position_.Length != 0) && lord.autoConnect_) {
+				// Only alive lords that stand on the map with autoConnect start a search, so the
+				// trace-back always ends at a lord tile. Other lords can still be reached as targets.
+				if ((lord.state_ == data.LordData.ST_ALIVE) && (lord.position_.Length != 0) && (worldMapLord_[lord.position_[1]][lord.position_[0]] != -1) && lord.autoConnect_) {
 					WorldMapRoadUpdateBegin(lord.position_[0], lord.position_[1]);
 				}
 			}

@@ -503,25 +503,22 @@ namespace main
 			}
 			foreach (LordData lord in lordData_)
 			{
-				// 出現する敵（種類4・5）は現れている間だけ地図に載る。倒した豪族（種類2）は街道を作る間だけ載る
+				// 出現する敵（種類4・5）は現れている間だけ地図に載る
 				if (lord.position_.Length == 0 || ((lord.type_ == 4 || lord.type_ == 5) && lord.state_ != LordData.ST_HIDDEN_CONNECT))
 				{
 					continue;
 				}
-				worldMapLord_[lord.position_[1]][lord.position_[0]] = lord.id_;
+				// 倒した豪族（種類2）は勝ったとき（GameForm.7.cs の状態10）と同じく、絵だけ残して地主の升から外す
+				if (lord.type_ != 2 || lord.state_ != LordData.ST_ALIVE)
+				{
+					worldMapLord_[lord.position_[1]][lord.position_[0]] = lord.id_;
+				}
 				worldMap_[lord.position_[1]][lord.position_[0]][1] = lord.GetWorldChip();
 			}
 			WorldMapViewUpdate();
 			WorldMapExpand();
 			WorldMapSeaUpdate();
 			WorldMapRoadUpdate();
-			foreach (LordData lord in lordData_)
-			{
-				if (lord.type_ == 2 && lord.state_ == LordData.ST_ALIVE && lord.position_.Length != 0)
-				{
-					worldMapLord_[lord.position_[1]][lord.position_[0]] = -1;
-				}
-			}
 		}
 
 		void WriteGameBins()
