@@ -209,6 +209,23 @@ namespace Tests {
 			}
 		}
 
+		// A new game whose strong leader beats 野寺; then the menu's セーブ, third from its end.
+		static void WinNoderaAndSave (Game game) {
+			World(game);
+			Leader(game, true);
+			Depart(game, NODERA);
+			Fight(game);
+			game.Until(() => game.Top is SubForm);
+			game.Close();
+			game.Runner.Key("soft2");
+			game.Runner.Key("up");
+			game.Runner.Key("up");
+			game.Runner.Key("up");
+			game.Runner.Key("select");
+			Assert.Contains("セーブしました", game.Screen);
+			game.Close();
+		}
+
 		// After the 野寺 win the game is saved from the menu and left (the interrupted save); each continue comes
 		// back (within a minute, so that a hang in the road update fails) with the lords as they stood.
 		[Fact]
@@ -217,20 +234,7 @@ namespace Tests {
 			try {
 				string lords;
 				using (Game game = new Game(dir)) {
-					World(game);
-					Leader(game, true);
-					Depart(game, NODERA);
-					Fight(game);
-					game.Until(() => game.Top is SubForm);
-					game.Close();
-					// the menu's セーブ, third from its end
-					game.Runner.Key("soft2");
-					game.Runner.Key("up");
-					game.Runner.Key("up");
-					game.Runner.Key("up");
-					game.Runner.Key("select");
-					Assert.Contains("セーブしました", game.Screen);
-					game.Close();
+					WinNoderaAndSave(game);
 					lords = Lords(game.Data);
 				}
 				foreach (bool auto in new[] { false, true }) {
@@ -269,18 +273,7 @@ namespace Tests {
 				for (int run = 0; run < 2; run++) {
 					using (Game game = new Game(dir)) {
 						if (run == 0) {
-							World(game);
-							Leader(game, true);
-							Depart(game, NODERA);
-							Fight(game);
-							game.Until(() => game.Top is SubForm);
-							game.Close();
-							game.Runner.Key("soft2");
-							game.Runner.Key("up");
-							game.Runner.Key("up");
-							game.Runner.Key("up");
-							game.Runner.Key("select");
-							game.Close();
+							WinNoderaAndSave(game);
 						} else {
 							game.Continue();
 							game.Close();
