@@ -494,7 +494,7 @@ namespace main {
                 case 1: //人物
                     human = (Human) this.allHumans_.elementData[obj[1]];
                     if(human.hideCount_ > 0) {
-                        continue;
+                        break;
                     }
                     MapChip mapChip = human.GetMapChip();
                     if(save_.ints[2] == 1 && mapChip.GetModelType() == 4) {

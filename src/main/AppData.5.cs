@@ -427,7 +427,7 @@ public partial class AppData
         int ww = (largeChange * w) / (maximum + 1);
         if ((xx + ww) > (x + w))
         {
-            ww = w - xx;
+            ww = x + w - xx;
         }
         // When ww is zero or negative, the track is drawn without a thumb.
         if (ww <= 0)
@@ -450,13 +450,14 @@ public partial class AppData
 
     /// <summary>
     /// For positive n the result is in 0..n-1. Abs keeps a negative NextInt from giving a negative
-    /// remainder. Non-positive n adds an error log entry first.
+    /// remainder. Non-positive n adds an error log entry and gives 0.
     /// </summary>
     public static int Random(int n)
     {
         if (n <= 0)
         {
             apdat_.AddErrorLog("random(" + n + ")");
+            return 0;
         }
         return JMath.Abs(random.NextInt() % n);
     }
