@@ -299,7 +299,7 @@ namespace form
 										// The depth is one above the parent's, so the removal
 										// highlight covers the block it marks.
 										int depth = parent.GetDepth(240) + 1;
-										frame = (loopCounter_ / 4) % apdat_.resGame_.seb[STATE_CASKET].GetMaxFrame();
+										frame = (loopCounter_ / 4) % apdat_.resGame_.seb[model].GetMaxFrame();
 										apdat_.InsertGameObject(0, 3, cursorChip.yi_ * DLGID_TESTLIMIT + cursorChip.xi_, depth, model, frame, cursorChip.GetDrawX(), drawY);
 									}
 									else // 自動ブロック編集
@@ -653,7 +653,7 @@ namespace form
 							int zz = p3i_[1];
 							int zj = p3i_[1] * DLGID_TESTLIMIT;
 
-							if (!KairoMath.CheckHitRect(worldCamX_ - AppData.WORLDVIEW_X, worldCamY_ - AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W - worldCamX_, AppData.WORLDVIEW_H + worldCamY_, xx, zz - 20, 20, 30))
+							if (!KairoMath.CheckHitRect(worldCamX_ - AppData.WORLDVIEW_X, worldCamY_ - AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, AppData.WORLDVIEW_H, xx, zz - 20, 20, 30))
 							{
 								continue;
 							}

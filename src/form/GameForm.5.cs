@@ -491,6 +491,7 @@ namespace form
 							{
 								building_0.param_[2] += 1;
 							}
+							this.InsertStockObject(mc, ox_0, oy_0, stockNum, frontClips, alpha);
 						}
 					}
 					if (dataId == 127)
@@ -834,6 +835,7 @@ namespace form
 			bool floor = model.Check(2);
 			kairo.unity.ui.Seb seb = model.GetSeb();
 			int[] clip = this.apdat_.GetBRectSeb(seb, x, y, frame);
+			zlist = this.GetZListBitsFront(frontClips, clip);
 			for (int li = 0; li < model.depthLayers_[frame].Length; ++li)
 			{
 				int attr = model.depthLayers_[frame][li][1];

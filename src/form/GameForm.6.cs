@@ -278,12 +278,16 @@ namespace form
 								chara = data.Character.seriesTable_[lord.soldiersChara_[i]][0];
 								break;
 							}
-							int head = apdat_.GetEquipSeb(chara , 27);
-							int body = apdat_.GetBodyFrame(chara , 3 , loopCounter_ , true , 0 );
+							// A lord with no soldier series (every slot -1) shows no soldiers.
+							if(chara != null)
+							{
+								int head = apdat_.GetEquipSeb(chara , 27);
+								int body = apdat_.GetBodyFrame(chara , 3 , loopCounter_ , true , 0 );
 
-							apdat_.DrawHuman(g , view_.GetGameWidth() - 80 - 20 , LORD_MARK_OFS_Y + lordMarkBarH - 4 - 3 , head , body , chara.id_);
-							apdat_.DrawHuman(g , view_.GetGameWidth() - 80 , LORD_MARK_OFS_Y + lordMarkBarH - 4 , head , body , chara.id_);
-							apdat_.DrawHuman(g , view_.GetGameWidth() - 80 + 20 , LORD_MARK_OFS_Y + lordMarkBarH - 4 + 3 , head , body , chara.id_);
+								apdat_.DrawHuman(g , view_.GetGameWidth() - 80 - 20 , LORD_MARK_OFS_Y + lordMarkBarH - 4 - 3 , head , body , chara.id_);
+								apdat_.DrawHuman(g , view_.GetGameWidth() - 80 , LORD_MARK_OFS_Y + lordMarkBarH - 4 , head , body , chara.id_);
+								apdat_.DrawHuman(g , view_.GetGameWidth() - 80 + 20 , LORD_MARK_OFS_Y + lordMarkBarH - 4 + 3 , head , body , chara.id_);
+							}
 						}
 					}
 				}

@@ -661,9 +661,9 @@ namespace form
 
 			int gate=main.AppData.Random(gates.Length);
 
-			if(firstTraveler)
+			if(firstTraveler && gates.Length>1)
 			{
-				// The first traveller always uses gate 1, which requires at least two gates.
+				// The first traveller uses gate 1 when there are at least two gates.
 				gate=1;
 			}/* end if */
 
