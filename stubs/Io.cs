@@ -50,10 +50,10 @@ namespace kairo.unity.io {
 			CheckWritable(store_);
 			lock (lock_) {
 				int n = 0;
-				while (System.IO.File.Exists(RecordPath(store_, n))) {
+				while (File.Exists(RecordPath(store_, n))) {
 					n++;
 				}
-				System.IO.File.WriteAllBytes(RecordPath(store_, n), new byte[0]);
+				File.WriteAllBytes(RecordPath(store_, n), new byte[0]);
 				return n;
 			}
 		}
@@ -62,7 +62,7 @@ namespace kairo.unity.io {
 			CheckWritable(store_);
 			lock (lock_) {
 				foreach (string f in Directory.GetFiles(Folder(store_), "*.rec")) {
-					System.IO.File.Delete(f);
+					File.Delete(f);
 				}
 			}
 		}
@@ -72,7 +72,7 @@ namespace kairo.unity.io {
 
 		public static byte[] ReadRecord(int store, int n) {
 			lock (lock_) {
-				return System.IO.File.ReadAllBytes(RecordPath(store, n));
+				return File.ReadAllBytes(RecordPath(store, n));
 			}
 		}
 
@@ -80,11 +80,11 @@ namespace kairo.unity.io {
 			CheckWritable(store);
 			lock (lock_) {
 				string path = RecordPath(store, n);
-				if (!System.IO.File.Exists(path)) {
+				if (!File.Exists(path)) {
 					throw new IOException("no record " + n + " in store " + store);
 				}
-				System.IO.File.WriteAllBytes(path + ".tmp", data);
-				System.IO.File.Move(path + ".tmp", path, true);
+				File.WriteAllBytes(path + ".tmp", data);
+				File.Move(path + ".tmp", path, true);
 			}
 		}
 	}
@@ -97,7 +97,7 @@ namespace kairo.unity.io {
 			if (place != APP_DATA || external) {
 				throw new IOException("no storage place " + place + (external ? " (external)" : ""));
 			}
-			return System.IO.File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "records", name));
+			return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "records", name));
 		}
 	}
 

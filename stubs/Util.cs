@@ -53,7 +53,7 @@ namespace kairo.unity.util {
 
 	public class Log {
 		public static void Info(object o) {
-			System.Console.Error.WriteLine(o);
+			Console.Error.WriteLine(o);
 		}
 	}
 
