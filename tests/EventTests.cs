@@ -198,7 +198,7 @@ namespace Tests {
 					At(d, 15, 2, 3, AppData.TIME_WEEK - 240);
 					Assert.Equal("おつかれさまでした。ここでLite版は終了となります", Said(g));
 					Assert.False(d.CheckAlreadyEvent(AppData.EVENT_ED_START));
-					// The end's own code (G3:515-516) on this game, behind the trial's talks
+					// The end's own code (GameForm's update: event 101, then the result screen) on this game, behind the trial's talks
 					d.ExecEvent(AppData.EVENT_ED_START, d.save_.strs[0] + "\t" + 16, null);
 					d.Push(new SubForm(13));
 					g.Runner.Frame();

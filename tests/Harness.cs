@@ -28,8 +28,8 @@ namespace Tests {
 
 		// The game keeps singletons; a new start in the same process begins without them.
 		static void ResetSingletons () {
-			foreach (Type asm in new[] { typeof(AppData), typeof(FormManager) }) {
-				foreach (Type t in asm.Assembly.GetTypes()) {
+			foreach (Type inAssembly in new[] { typeof(AppData), typeof(FormManager) }) {
+				foreach (Type t in inAssembly.Assembly.GetTypes()) {
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
 						if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType == t || f.Name == "apdat_")) {
 							f.SetValue(null, null);

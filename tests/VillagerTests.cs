@@ -136,7 +136,7 @@ namespace Tests {
 			}
 		}
 
-		// The last check: hired, equipped and trained villagers beat the strong lord; a save and continue in between keeps
+		// Hired, equipped and trained villagers beat the strong lord; a save and continue in between keeps
 		// the hire count, the sword, the level, the skill and a training under way.
 		[Fact]
 		public void HiredEquippedAndTrainedVillagersBeatKasumiAfterASaveAndContinue () {
