@@ -85,9 +85,9 @@ namespace Tests {
 		public void NewGameWithTypedNamesReachesTheTown () {
 			using (Game game = new Game()) {
 				game.NewGame("桃源郷", "服部", "権兵衛");
-				Assert.Equal("桃源郷", game.Data.save_.strs[main.AppData.SAVES_NAME]);
-				Assert.Equal("服部", game.Data.save_.strs[main.AppData.SAVES_FAMILY_NAME]);
-				Assert.Equal("権兵衛", game.Data.save_.strs[main.AppData.SAVES_CHARA_NAME]);
+				Assert.Equal("桃源郷", game.Data.save_.strs[AppData.SAVES_NAME]);
+				Assert.Equal("服部", game.Data.save_.strs[AppData.SAVES_FAMILY_NAME]);
+				Assert.Equal("権兵衛", game.Data.save_.strs[AppData.SAVES_CHARA_NAME]);
 			}
 		}
 

@@ -312,7 +312,7 @@ namespace Tests {
 			foreach (LordData l in d.lordData_) {
 				int at = -1;
 				for (int y = 0; y < d.worldMapLord_.Length; y++) {
-					int x = System.Array.IndexOf(d.worldMapLord_[y], l.id_);
+					int x = Array.IndexOf(d.worldMapLord_[y], l.id_);
 					at = x == -1 ? at : y * 1000 + x;
 				}
 				s += l.name_ + ":" + l.state_ + "@" + at + " ";
