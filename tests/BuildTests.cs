@@ -15,7 +15,7 @@ namespace Tests {
 
 		static AppData D (Game g) { return g.Data; }
 		static GameForm G (Game g) { return g.Data.frmGame_; }
-		static long Money (Game g) { return g.Data.save_.lngs[0]; }
+		static long Money (Game g) { return g.Data.save_.lngs[AppData.SAVEL_MONEY]; }
 		static MapChip Chip (Game g, int x, int y) { return g.Data.map_.mapchips_[y][x]; }
 
 		// The cursor onto the cell's centre (as the arrow keys or a tap put it).
@@ -64,7 +64,7 @@ namespace Tests {
 				Assert.DoesNotContain("全国地図", s);
 				g.Runner.Key("soft2");
 				Assert.IsType<GameForm>(g.Top);
-				D(g).save_.ints[11] |= AppData.FLAG_MAP;
+				D(g).save_.ints[AppData.SAVEI_FLAG] |= AppData.FLAG_MAP;
 				Menu(g, 6);
 				Assert.Equal(GameForm.STATE_WORLD, G(g).state_);
 			}
@@ -88,7 +88,7 @@ namespace Tests {
 				g.Runner.Key("select");
 				Assert.Contains("施設と重なっています", g.Screen);
 				g.Runner.Key("select");
-				D(g).save_.lngs[0] = 50;
+				D(g).save_.lngs[AppData.SAVEL_MONEY] = 50;
 				At(g, 6, 5);
 				g.Runner.Key("select");
 				Assert.Contains("資金が足りません", g.Screen);

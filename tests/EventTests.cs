@@ -199,7 +199,7 @@ namespace Tests {
 					Assert.Equal("おつかれさまでした。ここでLite版は終了となります", Said(g));
 					Assert.False(d.CheckAlreadyEvent(AppData.EVENT_ED_START));
 					// The end's own code (GameForm's update: event 101, then the result screen) on this game, behind the trial's talks
-					d.ExecEvent(AppData.EVENT_ED_START, d.save_.strs[0] + "\t" + 16, null);
+					d.ExecEvent(AppData.EVENT_ED_START, d.save_.strs[AppData.SAVES_NAME] + "\t" + 16, null);
 					d.Push(new SubForm(13));
 					g.Runner.Frame();
 					Assert.Contains("資金 ¥12,345", g.Screen);

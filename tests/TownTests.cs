@@ -29,7 +29,7 @@ namespace Tests {
 		// The date as weeks since the start of year 0, and the seconds of the week.
 		static long Date (AppData d) {
 			int[] ints = d.save_.ints;
-			return (((long)ints[5] * 12 + ints[6]) * 4 + ints[7]) * AppData.TIME_WEEK + ints[8];
+			return (((long)ints[AppData.SAVEI_YEAR] * 12 + ints[AppData.SAVEI_MONTH]) * 4 + ints[AppData.SAVEI_WEEK]) * AppData.TIME_WEEK + ints[AppData.SAVEI_TIME];
 		}
 
 		static void Cursor (GameForm gf, MapChip mc) {
@@ -40,14 +40,14 @@ namespace Tests {
 		public void FramesMoveTheDateAndTheTopBarShowsTheMoney () {
 			using (Game game = new Game()) {
 				Town(game);
-				int week = game.Data.save_.ints[7];
+				int week = game.Data.save_.ints[AppData.SAVEI_WEEK];
 				long date = Date(game.Data);
 				Play(game, 400);
 				Assert.True(Date(game.Data) - date >= 300 * 240);
-				Assert.NotEqual(week, game.Data.save_.ints[7]);
+				Assert.NotEqual(week, game.Data.save_.ints[AppData.SAVEI_WEEK]);
 				Assert.Contains("(231,6) ¥5,000", game.Screen);
 				kairo.unity.ui.Graphics g = new kairo.unity.ui.Graphics();
-				game.Data.save_.lngs[0] = -100;
+				game.Data.save_.lngs[AppData.SAVEL_MONEY] = -100;
 				game.Data.frmGame_.DrawTopBar(g);
 				Assert.Contains(("-¥100", 231, 6), g.Texts);
 				Assert.Equal(kairo.unity.ui.Graphics.GetColorOfRGB(255, 0, 0), g.GetColor());
@@ -58,13 +58,13 @@ namespace Tests {
 		public void ArrowKeysMoveTheCursorAndTheBottomBarTellsTheLand () {
 			using (Game game = new Game()) {
 				Town(game);
-				int x = game.Data.save_.ints[9];
+				int x = game.Data.save_.ints[AppData.SAVEI_CURSOR_X];
 				Assert.DoesNotContain("東の原", game.Screen);
 				for (int i = 0; i < 20; i++) {
 					game.Runner.Frame(Player.Runner.KeyBits("right") | Player.Runner.KeyBits("down"));
 				}
 				game.Runner.Frame();
-				Assert.True(game.Data.save_.ints[9] > x + 150);
+				Assert.True(game.Data.save_.ints[AppData.SAVEI_CURSOR_X] > x + 150);
 				Assert.Contains(") 東の原", game.Screen);
 				Assert.Contains(") 領主", game.Screen);
 			}
@@ -204,24 +204,24 @@ namespace Tests {
 			using (Game game = new Game()) {
 				GameForm gf = Town(game);
 				int[] ints = game.Data.save_.ints;
-				ints[8] = 0;
+				ints[AppData.SAVEI_TIME] = 0;
 				gf.ProgressTime(240, 0);
-				Assert.Equal(240, ints[8]);
+				Assert.Equal(240, ints[AppData.SAVEI_TIME]);
 
-				ints[5] = 0; ints[6] = 1; ints[7] = 2; ints[8] = AppData.TIME_WEEK - 100;
+				ints[AppData.SAVEI_YEAR] = 0; ints[AppData.SAVEI_MONTH] = 1; ints[AppData.SAVEI_WEEK] = 2; ints[AppData.SAVEI_TIME] = AppData.TIME_WEEK - 100;
 				gf.ProgressTime(240, 0);
-				Assert.Equal(new[] { 0, 1, 3, 140 }, new[] { ints[5], ints[6], ints[7], ints[8] });
+				Assert.Equal(new[] { 0, 1, 3, 140 }, new[] { ints[AppData.SAVEI_YEAR], ints[AppData.SAVEI_MONTH], ints[AppData.SAVEI_WEEK], ints[AppData.SAVEI_TIME] });
 				Assert.Equal(int.MaxValue, gf.seasonFrame_);
 
-				ints[8] = AppData.TIME_WEEK - 100;
+				ints[AppData.SAVEI_TIME] = AppData.TIME_WEEK - 100;
 				gf.ProgressTime(240, 0);
-				Assert.Equal(new[] { 0, 2, 0, 140 }, new[] { ints[5], ints[6], ints[7], ints[8] });
+				Assert.Equal(new[] { 0, 2, 0, 140 }, new[] { ints[AppData.SAVEI_YEAR], ints[AppData.SAVEI_MONTH], ints[AppData.SAVEI_WEEK], ints[AppData.SAVEI_TIME] });
 				Assert.Equal(0, gf.seasonFrame_);
 
 				gf.seasonFrame_ = int.MaxValue;
-				ints[6] = 11; ints[7] = 3; ints[8] = AppData.TIME_WEEK - 100;
+				ints[AppData.SAVEI_MONTH] = 11; ints[AppData.SAVEI_WEEK] = 3; ints[AppData.SAVEI_TIME] = AppData.TIME_WEEK - 100;
 				gf.ProgressTime(240, 0);
-				Assert.Equal(new[] { 1, 0, 0, 140 }, new[] { ints[5], ints[6], ints[7], ints[8] });
+				Assert.Equal(new[] { 1, 0, 0, 140 }, new[] { ints[AppData.SAVEI_YEAR], ints[AppData.SAVEI_MONTH], ints[AppData.SAVEI_WEEK], ints[AppData.SAVEI_TIME] });
 				Assert.Equal(int.MaxValue, gf.seasonFrame_);
 			}
 		}
@@ -237,7 +237,7 @@ namespace Tests {
 				gf.SetCameraPosition(100000, 100000);
 				Assert.Equal(GameForm.VIEW_X - (map.viewX_ + map.viewW_ - gf.GetGameWidth()), gf.GetViewOffsetX());
 				Assert.Equal(GameForm.VIEW_Y - (map.viewY_ + map.viewH_ - gf.GetGameHeight()), gf.GetViewOffsetY());
-				Assert.Equal(-gf.GetViewOffsetX() + GameForm.VIEW_X + gf.GetGameWidth() / 2, game.Data.save_.ints[9]);
+				Assert.Equal(-gf.GetViewOffsetX() + GameForm.VIEW_X + gf.GetGameWidth() / 2, game.Data.save_.ints[AppData.SAVEI_CURSOR_X]);
 
 				game.Runner.Pinch(120, 150, 20);
 				Assert.Equal(100, gf.scale_);

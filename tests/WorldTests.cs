@@ -97,7 +97,7 @@ namespace Tests {
 				Assert.Equal(KASUMI, d.warLord_);
 				Assert.Equal(new[] { 1 }, d.warBattleForce_);
 				Assert.Equal("1", d.save_.strs[AppData.SAVES_BATTLEFORCE]);
-				Assert.Equal(4995, d.save_.lngs[0]);
+				Assert.Equal(4995, d.save_.lngs[AppData.SAVEL_MONEY]);
 				Assert.Equal(Character.STATE_WAR, Leader(game, false).state_);
 				Assert.DoesNotContain(d.allHumans_.elementData.Take(d.allHumans_.elementCount), h => ((Human)h).characterIndex_ == 1);
 				game.Close();
@@ -170,11 +170,11 @@ namespace Tests {
 				GameForm gf = d.frmGame_;
 				Assert.Equal(0, d.warResult_);
 				Assert.Equal(GameForm.STATE_WORLD_OPEN, gf.state_);
-				long money = d.save_.lngs[0];
+				long money = d.save_.lngs[AppData.SAVEL_MONEY];
 				// the caskets open one by one on select: ¥3,000, then the wooden sword
 				game.Until(() => gf.worldOpenMode_ == 3);
 				game.Runner.Key("select");
-				Assert.Equal(money + 3000, d.save_.lngs[0]);
+				Assert.Equal(money + 3000, d.save_.lngs[AppData.SAVEL_MONEY]);
 				game.Until(() => gf.worldOpenMode_ == 3 && gf.worldOpenCasketIndex_ == 1);
 				game.Runner.Key("select");
 				Assert.Equal(3, d.itemData_[5].state_);
@@ -182,7 +182,7 @@ namespace Tests {
 				Assert.Equal(LordData.ST_ALIVE, d.lordData_[KASUMI].state_);
 				Assert.Contains("霞家を攻略しました！", game.Screen);
 				Assert.Contains("褒美として¥5,000を受け取りました", game.Screen);
-				Assert.True(d.save_.lngs[0] >= money + 3000 + 5000);
+				Assert.True(d.save_.lngs[AppData.SAVEL_MONEY] >= money + 3000 + 5000);
 				game.Close();
 				Focus(game, d.lordData_[KASUMI]);
 				Assert.Contains("攻略", game.Screen);
@@ -391,14 +391,14 @@ namespace Tests {
 				game.Runner.Frame();
 				Assert.Contains("『朝廷』が開放されました", game.Screen);
 				Leader(game, true);
-				long money = d.save_.lngs[0];
+				long money = d.save_.lngs[AppData.SAVEL_MONEY];
 				Depart(game, 3);
 				Assert.Equal(259200, d.warMarchTimeMax_);
 				Fight(game);
 				Assert.Equal(0, d.warResult_);
 				Assert.Contains("朝廷との戦が終わりました。", game.Screen);
 				Assert.Contains("朝廷軍に勝ちました！¥80を受け取り", game.Screen);
-				Assert.Equal(money + 80, d.save_.lngs[0]);
+				Assert.Equal(money + 80, d.save_.lngs[AppData.SAVEL_MONEY]);
 				Assert.Equal(1, d.save_.ints[AppData.SAVEI_IMPERIAL_LEVEL]);
 				Assert.Equal(-1, d.warLord_);
 				Assert.Equal(GameForm.STATE_MAIN, d.frmGame_.state_);
