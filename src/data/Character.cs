@@ -396,26 +396,26 @@ status_ = new int[statusDefinition_.Length];
         StreamUtil.WriteByte(os, (sbyte)(formation_));
         StreamUtil.WriteBoolean(os, join_);
       }
-      public void Deserialize(InputStream var_is) {
+      public void Deserialize(InputStream input) {
         NewGame();
         if (type_ != Character.TYPE_SPECIAL) {
-          state_ = StreamUtil.ReadShort(var_is);
-          new_ = StreamUtil.ReadBoolean(var_is);
+          state_ = StreamUtil.ReadShort(input);
+          new_ = StreamUtil.ReadBoolean(input);
           status_ = new int[statusDefinition_.Length];
           for (int i = 0; i < status_.Length; i++) {
-            status_[i] = StreamUtil.ReadShort(var_is);
+            status_[i] = StreamUtil.ReadShort(input);
           }
           equip_ = new int[firstEquip_.Length];
           for (int i = 0; i < equip_.Length; i++) {
-            equip_[i] = StreamUtil.ReadByte(var_is);
+            equip_[i] = StreamUtil.ReadByte(input);
           }
-          skill_ = StreamUtil.ReadByte(var_is);
-          changeSkill_ = StreamUtil.ReadBoolean(var_is);
-          level_ = StreamUtil.ReadInt(var_is);
-          appearTime_ = StreamUtil.ReadInt(var_is);
-          comeScriptFlag_ = StreamUtil.ReadBoolean(var_is);
-          formation_ = (int)StreamUtil.ReadByte(var_is);
-          join_ = StreamUtil.ReadBoolean(var_is);
+          skill_ = StreamUtil.ReadByte(input);
+          changeSkill_ = StreamUtil.ReadBoolean(input);
+          level_ = StreamUtil.ReadInt(input);
+          appearTime_ = StreamUtil.ReadInt(input);
+          comeScriptFlag_ = StreamUtil.ReadBoolean(input);
+          formation_ = (int)StreamUtil.ReadByte(input);
+          join_ = StreamUtil.ReadBoolean(input);
         }
         UpdateRenderInfo();
       }

@@ -111,11 +111,11 @@ namespace data {
 			StreamUtil.WriteInt(os, haveNum_);
 			StreamUtil.WriteInt(os, buildCount_);
 		}
-		public void Deserialize(InputStream var_is) {
-			state_ = StreamUtil.ReadByte(var_is);
-			new_ = StreamUtil.ReadBoolean(var_is);
-			haveNum_ = StreamUtil.ReadInt(var_is);
-			buildCount_ = StreamUtil.ReadInt(var_is);
+		public void Deserialize(InputStream input) {
+			state_ = StreamUtil.ReadByte(input);
+			new_ = StreamUtil.ReadBoolean(input);
+			haveNum_ = StreamUtil.ReadInt(input);
+			buildCount_ = StreamUtil.ReadInt(input);
 		}
 		public void ChangeState(int state) {
 			state_ = state;

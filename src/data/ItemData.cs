@@ -68,9 +68,9 @@ namespace data {
 			StreamUtil.WriteByte(os, (sbyte)state_);
 			StreamUtil.WriteInt(os, stock_);
 		}
-		public void Deserialize(InputStream var_is) {
-			state_ = StreamUtil.ReadByte(var_is);
-			stock_ = StreamUtil.ReadInt(var_is);
+		public void Deserialize(InputStream input) {
+			state_ = StreamUtil.ReadByte(input);
+			stock_ = StreamUtil.ReadInt(input);
 		}
 		public override int GetTiming() {
 			return timing_;

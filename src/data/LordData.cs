@@ -80,10 +80,10 @@ namespace data {
 			StreamUtil.WriteByte(os, (sbyte)state_);
 			StreamUtil.WriteInt(os, power_);
 		}
-		public void Deserialize(InputStream var_is) {
+		public void Deserialize(InputStream input) {
 			NewGame();
-			state_ = StreamUtil.ReadByte(var_is);
-			power_ = StreamUtil.ReadInt(var_is);
+			state_ = StreamUtil.ReadByte(input);
+			power_ = StreamUtil.ReadInt(input);
 			UpdateSoldierRatio();
 		}
 		public void ChangeState(int state) {

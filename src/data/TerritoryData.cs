@@ -61,9 +61,9 @@ namespace data {
 			StreamUtil.WriteByte(os, (sbyte)state_);
 			StreamUtil.WriteBoolean(os, capture_);
 		}
-		public void Deserialize(InputStream var_is) {
-			state_ = StreamUtil.ReadByte(var_is);
-			capture_ = StreamUtil.ReadBoolean(var_is);
+		public void Deserialize(InputStream input) {
+			state_ = StreamUtil.ReadByte(input);
+			capture_ = StreamUtil.ReadBoolean(input);
 		}
 		public void ChangeState(int state) {
 			state_ = state;
