@@ -158,7 +158,7 @@ namespace battle {
 			AppData apdat = AppData.GetInstance();
 			data.Character chara = GetCharacter();
 			int[] pi = paintInfo_[0];
-			pi[0] = 11;
+			pi[0] = AppData.GOBJTYPE_FIGHTER;
 			pi[1] = -1;
 			pi[2] = (int)z_;
 			pi[3] = apdat.GetEquipSeb(chara, direct_ == 0 ? AppData.RESBODY_B_SWORD_R : AppData.RESBODY_B_SWORD_L);

@@ -215,8 +215,8 @@ namespace data {
       public  int  formation_    ;
       public  bool  join_    ;
           // 表示
-          public int[][] renderInfo_ = new int[8][];
-          public int[][] renderId_ = new int[8][];
+          public int[][] renderInfo_ = new int[RENDER_END][];
+          public int[][] renderId_ = new int[RENDER_END][];
           private static int[] getEquipTestResult_;
       public Character() {
       }
@@ -354,11 +354,11 @@ status_ = new int[statusDefinition_.Length];
           if (formation_ == -1) {
             formation_ = FORMATION_MIDDLE;
           }
-          if (type_ == TYPE_ANIMAL && Check(FLAG_RIDE) && !apdat_.CheckAlreadyEvent(188)) {
+          if (type_ == TYPE_ANIMAL && Check(FLAG_RIDE) && !apdat_.CheckAlreadyEvent(AppData.EVENT_GET_RIDE)) {
             try {
-              apdat_.ExecEvent(188, name_, null);
+              apdat_.ExecEvent(AppData.EVENT_GET_RIDE, name_, null);
             } catch (System.Exception) {}
-            apdat_.eventNum_[ 161 ] = 1;
+            apdat_.eventNum_[ AppData.EVENT_GET_SPECIAL_EQUIP ] = 1;
           }
         }
         state_ = state;
@@ -367,11 +367,11 @@ status_ = new int[statusDefinition_.Length];
         }
         if (type_ == Character.TYPE_VILLAGER) {
           if (CheckVillage()) {
-            BaseData.apdat_.sysSave_.bins[0][id_] = 1;
+            BaseData.apdat_.sysSave_.bins[AppData.SYSSAVEB_CHARAS][id_] = 1;
           }
         } else {
           if (state_ == STATE_FINDED) {
-            BaseData.apdat_.sysSave_.bins[0][id_] = 1;
+            BaseData.apdat_.sysSave_.bins[AppData.SYSSAVEB_CHARAS][id_] = 1;
           }
         }
       }
@@ -434,7 +434,7 @@ status_ = new int[statusDefinition_.Length];
       }
       public void Find() {
         ChangeState(Character.STATE_FINDED);
-        apdat_.save_.ints[13] = id_;
+        apdat_.save_.ints[AppData.SAVEI_TALK_CHARA] = id_;
         apdat_.ExecuteScript(execsScript_, true, name_, null, 0);
         if (type_ == Character.TYPE_VILLAGER) {
           apdat_.AddPopupMessage(0, MyFormBase.LT("仲間「%０%」が見つかった！",name_));
@@ -825,7 +825,7 @@ status_ = new int[statusDefinition_.Length];
           return cost_;
         }
         int dif = cost_ - 200;
-        int res = 200 + Graph.Easing(0, dif, 25, apdat_.save_.ints[39], 0);
+        int res = 200 + Graph.Easing(0, dif, 25, apdat_.save_.ints[AppData.SAVEI_EMPLOY_COUNT], 0);
         return (res / 10) * 10;
       }
         

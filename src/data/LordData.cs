@@ -110,7 +110,7 @@ namespace data {
 		}
 		public int GetSoldierPowerMax(int i) {
 			if (this == apdat_.lordGeneral_) {
-				return apdat_.save_.ints[28 + i];
+				return apdat_.save_.ints[AppData.SAVEI_CORPS_SWORD + i];
 			}
 			return soldierPower_[i];
 		}

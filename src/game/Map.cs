@@ -318,7 +318,7 @@ namespace game {
 
 		public int GetCursorY() {
 			AppData apdat = AppData.GetInstance();
-			return GetPointY(apdat.save_.ints[9], apdat.save_.ints[10]);
+			return GetPointY(apdat.save_.ints[AppData.SAVEI_CURSOR_X], apdat.save_.ints[AppData.SAVEI_CURSOR_Y]);
 		}
 
 		public TerritoryData GetTerritory(int xi, int yi) {

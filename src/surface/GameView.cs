@@ -107,12 +107,12 @@ namespace surface {
 		void OnTouch(FormBase owner, TouchEvent e) {
 			lastTouchX = e.x;
 			lastTouchY = e.y;
-			if (e.type == 0) {
+			if (e.type == TouchEvent.DOWN) {
 				firstTouchId_ = touchId_ = e.component.id;
-			} else if (e.type == 1 || e.type == 3) {
+			} else if (e.type == TouchEvent.UP || e.type == 3) {
 				firstTouchId_ = touchId_ = -1;
 			}
-			if (e.type != 5 || owner != FormManager.GetInstance().GetTopForm()) {
+			if (e.type != TouchEvent.CLICK || owner != FormManager.GetInstance().GetTopForm()) {
 				return;
 			}
 			Canvas canvas = Canvas.GetInstance();
