@@ -231,15 +231,15 @@ name_ = name;
         if (font.StringWidth(omit_) > 24) {
           omit_ = string.Empty;
           int width = 0;
-          int omit = 24;
-          if (!kairo.unity.util.Language.Japanese()) {
-            omit = font.StringWidth(kairo.unity.ui.TextFormat.Create("10"), "Maruko");
+          int maxWidth = 24;
+          if (!Language.Japanese()) {
+            maxWidth = font.StringWidth(TextFormat.Create("10"), "Maruko");
           }
           for (int j = 0; j < name.Length; j++) {
             string str = JString.ValueOf(StringEx.CharAt(name, j));
             
-            int w = font.StringWidth(kairo.unity.ui.TextFormat.Create("10"), str);
-            if (width + w > omit) {
+            int w = font.StringWidth(TextFormat.Create("10"), str);
+            if (width + w > maxWidth) {
               break;
             }
             omit_ += str;
@@ -275,7 +275,7 @@ status_ = new int[statusDefinition_.Length];
                             status_[i] = statusDefinition_[i][0];
                         }
                 level_ = firstLevel_;
-                equip_ = main.AppData.ArrayCopy(firstEquip_);
+                equip_ = AppData.ArrayCopy(firstEquip_);
                 appearTime_ = 0;
                 comeScriptFlag_ = false;
                 formation_ = firstFormation_;
@@ -303,19 +303,19 @@ status_ = new int[statusDefinition_.Length];
         defaultSoldierType_ = JInteger.ParseInt(param[cou++]);
         appearBase_ = JInteger.ParseInt(param[cou++]);
         appearRange_ = JInteger.ParseInt(param[cou++]);
-        affinities_ = main.AppData.GetInt2Array(param[cou++]);
-        drops_ = main.AppData.GetIntArray(param[cou++]);
+        affinities_ = AppData.GetInt2Array(param[cou++]);
+        drops_ = AppData.GetIntArray(param[cou++]);
         series_ = JInteger.ParseInt(param[cou++]);
         ratioValue_ = JInteger.ParseInt(param[cou++]);
         head_ = JInteger.ParseInt(param[cou++]);
-        body_ = main.AppData.GetIntArray(param[cou++]);
+        body_ = AppData.GetIntArray(param[cou++]);
         talk_ = JInteger.ParseInt(param[cou++]);
         cost_ = JInteger.ParseInt(param[cou++]);
         firstLevel_ = JInteger.ParseInt(param[cou++]);
-        statusDefinition_ = main.AppData.GetInt2Array(param[cou++]);
-        skills_ = main.AppData.GetIntArray(param[cou++]);
-        equipImages_ = main.AppData.GetIntArray(param[cou++]);
-        firstEquip_ = main.AppData.GetIntArray(param[cou++]);
+        statusDefinition_ = AppData.GetInt2Array(param[cou++]);
+        skills_ = AppData.GetIntArray(param[cou++]);
+        equipImages_ = AppData.GetIntArray(param[cou++]);
+        firstEquip_ = AppData.GetIntArray(param[cou++]);
         timing_ = JInteger.ParseInt(param[cou++]);
         termsScript_ = EventData.ReadScript(param[cou++]);
         execsScript_ = EventData.ReadScript(param[cou++]);
@@ -414,7 +414,7 @@ status_ = new int[statusDefinition_.Length];
           level_ = StreamUtil.ReadInt(input);
           appearTime_ = StreamUtil.ReadInt(input);
           comeScriptFlag_ = StreamUtil.ReadBoolean(input);
-          formation_ = (int)StreamUtil.ReadByte(input);
+          formation_ = StreamUtil.ReadByte(input);
           join_ = StreamUtil.ReadBoolean(input);
         }
         UpdateRenderInfo();
@@ -761,8 +761,8 @@ status_ = new int[statusDefinition_.Length];
         int hp = GetStatus(STATUS_HP);
         int res = hp * (100 + defense) / 100;
         int add = defense * 3;
-        if (add > Character.MAX_LEVEL) {
-          add = Character.MAX_LEVEL + (add - Character.MAX_LEVEL) / 2;
+        if (add > 30) {
+          add = 30 + (add - 30) / 2;
         }
         if (add > 50) {
           add = 50 + (add - 50) / 2;
@@ -808,7 +808,6 @@ status_ = new int[statusDefinition_.Length];
         if (changeSkill_) {
           return -1;
         }
-        int readyID = -1;
         int dif = level - firstLevel_;
         if (dif == 3) {
           return skills_[1];
