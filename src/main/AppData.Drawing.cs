@@ -413,7 +413,7 @@ public partial class AppData
         {
             maximum = largeChange - 1;
         }
-        g.SetColor(Graphics.GetColorOfRGB(RESCOM_SEB_WNDCORNER, WINDOW1_WIDTH, WINDOW2_WIDTH));
+        g.SetColor(Graphics.GetColorOfRGB(59, 194, 228));
         g.FillRect(x, y + 1, w - 2, 1);
         g.FillRect(x, y, 1, h);
         g.FillRect(x - 1 + w - 2, y, 1, h);
@@ -434,9 +434,9 @@ public partial class AppData
         {
             return;
         }
-        g.SetColor(Graphics.GetColorOfRGB(13, EVENT_GET_SPECIAL_EQUIP, 225));
+        g.SetColor(Graphics.GetColorOfRGB(13, 161, 225));
         g.FillRect(xx, y, ww, h);
-        g.SetColor(Graphics.GetColorOfRGB(RESCOM_SEB_WNDCORNER, WINDOW1_WIDTH, WINDOW2_WIDTH));
+        g.SetColor(Graphics.GetColorOfRGB(59, 194, 228));
         g.FillRect(xx, y, 1, 1);
         g.FillRect(xx, y + h - 1, 1, 1);
         g.FillRect(xx + ww - 1, y, 1, 1);

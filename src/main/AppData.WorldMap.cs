@@ -203,10 +203,9 @@ namespace main {
 					}
 				}
 			}
-			// Margins around the bounds: CHIP_ADORNMENT left, EVENT_EXPL_MAP right, 80 above, 60
-			// below.
-			xmin -= CHIP_ADORNMENT;
-			xmax += EVENT_EXPL_MAP;
+			// Margins around the bounds: 120 left, 140 right, 80 above, 60 below.
+			xmin -= 120;
+			xmax += 140;
 			ymin -= 80;
 			ymax += 60;
 
