@@ -365,9 +365,9 @@ public partial class AppData
         {
             maximum = largeChange - 1;
         }
-        resCom_.DrawSeb(g, x, y, 52, 0);
-        resCom_.DrawSeb(g, x, y + h - 2, 52, 1);
-        int[] es = resCom_.seb[52].GetSprite(2, 0);
+        resCom_.DrawSeb(g, x, y, RESCOM_SEB_SCROLL_UI, 0);
+        resCom_.DrawSeb(g, x, y + h - 2, RESCOM_SEB_SCROLL_UI, 1);
+        int[] es = resCom_.seb[RESCOM_SEB_SCROLL_UI].GetSprite(2, 0);
         int yy0 = y + 2;
         int hh = h - 4;
         // The middle sprite is tiled downward, with the last piece cut to the height that remains.
@@ -393,9 +393,9 @@ public partial class AppData
                 y += (value * h) / lim;
             }
         }
-        resCom_.DrawSeb(g, x, y - 2, 52, 3);
-        resCom_.DrawSeb(g, x, y + hr, 52, 4);
-        es = resCom_.seb[52].GetSprite(5, 0);
+        resCom_.DrawSeb(g, x, y - 2, RESCOM_SEB_SCROLL_UI, 3);
+        resCom_.DrawSeb(g, x, y + hr, RESCOM_SEB_SCROLL_UI, 4);
+        es = resCom_.seb[RESCOM_SEB_SCROLL_UI].GetSprite(5, 0);
         yy0 = y;
         hh = hr;
         while (hh > 0)
@@ -722,21 +722,21 @@ public partial class AppData
     }
 
     /// <summary>
-    /// These flags live as bits of save_.ints[11], so they persist with the save data.
+    /// These flags live as bits of save_.ints[SAVEI_FLAG], so they persist with the save data.
     /// </summary>
     public bool Check(int bit)
     {
-        return BitUtil.Check(save_.ints[11], bit);
+        return BitUtil.Check(save_.ints[SAVEI_FLAG], bit);
     }
 
     public void On(int bit)
     {
-        save_.ints[11] = BitUtil.On(save_.ints[11], bit);
+        save_.ints[SAVEI_FLAG] = BitUtil.On(save_.ints[SAVEI_FLAG], bit);
     }
 
     public void Off(int bit)
     {
-        save_.ints[11] = BitUtil.Off(save_.ints[11], bit);
+        save_.ints[SAVEI_FLAG] = BitUtil.Off(save_.ints[SAVEI_FLAG], bit);
     }
 
     public int[] GetDrawChipModelPosition(int x, int y, int w, int h, Building b)
@@ -782,7 +782,7 @@ public partial class AppData
 
     public int GetSeasonTime()
     {
-        return GetSeasonTime(save_.ints[6] + 1, GetTime());
+        return GetSeasonTime(save_.ints[SAVEI_MONTH] + 1, GetTime());
     }
 
     /// <summary>
@@ -812,7 +812,7 @@ public partial class AppData
 
     public int GetSeasonHour()
     {
-        return GetSeasonHour(save_.ints[6] + 1, GetTime());
+        return GetSeasonHour(save_.ints[SAVEI_MONTH] + 1, GetTime());
     }
 
     public int GetSeasonHour(int month, int time)
@@ -837,15 +837,15 @@ public partial class AppData
         {
             gw = (value * (w - 4)) / max;
         }
-        resCom_.DrawSeb(g, x, y, 49, 0);
-        resCom_.DrawSeb(g, x + w - 2, y, 49, 1);
+        resCom_.DrawSeb(g, x, y, RESCOM_SEB_RANKING_GAUGE, 0);
+        resCom_.DrawSeb(g, x + w - 2, y, RESCOM_SEB_RANKING_GAUGE, 1);
         if ((w - 4) > 0)
         {
-            DrawSeb(g, x + 2, y, resCom_.seb[49], resCom_.img, 2, 1000, 1000, w - 4, -1);
+            DrawSeb(g, x + 2, y, resCom_.seb[RESCOM_SEB_RANKING_GAUGE], resCom_.img, 2, 1000, 1000, w - 4, -1);
         }
         if (gw > 0)
         {
-            DrawSeb(g, x + 2, y + 1, resCom_.seb[49], resCom_.img, 3 + color, 1000, 1000, gw, -1);
+            DrawSeb(g, x + 2, y + 1, resCom_.seb[RESCOM_SEB_RANKING_GAUGE], resCom_.img, 3 + color, 1000, 1000, gw, -1);
         }
     }
 
@@ -863,11 +863,11 @@ public partial class AppData
         value = Clamp(value, 0, max);
         bool dir = w < 0;
         w = JMath.Abs(w);
-        resCom_.DrawSeb(g, x, y, 54, 0);
-        resCom_.DrawSeb(g, x + w - 2, y, 54, 1);
+        resCom_.DrawSeb(g, x, y, RESCOM_SEB_SOLDIER_BAR, 0);
+        resCom_.DrawSeb(g, x + w - 2, y, RESCOM_SEB_SOLDIER_BAR, 1);
         if ((w - 4) > 0)
         {
-            DrawSeb(g, x + 2, y, resCom_.seb[54], resCom_.img, 2, 1000, 1000, w - 4, -1);
+            DrawSeb(g, x + 2, y, resCom_.seb[RESCOM_SEB_SOLDIER_BAR], resCom_.img, 2, 1000, 1000, w - 4, -1);
         }
         int gw = 0;
         if (max > 0)
@@ -881,7 +881,7 @@ public partial class AppData
             {
                 xx = x + w - 2 - gw;
             }
-            DrawSeb(g, xx, y + 2, resCom_.seb[54], resCom_.img, 3, 1000, 1000, gw, -1);
+            DrawSeb(g, xx, y + 2, resCom_.seb[RESCOM_SEB_SOLDIER_BAR], resCom_.img, 3, 1000, 1000, gw, -1);
         }
     }
 
@@ -900,11 +900,11 @@ public partial class AppData
         w = JMath.Abs(w);
         if (bg)
         {
-            resCom_.DrawSeb(g, x, y, 54, 0);
-            resCom_.DrawSeb(g, x + w - 2, y, 54, 1);
+            resCom_.DrawSeb(g, x, y, RESCOM_SEB_SOLDIER_BAR, 0);
+            resCom_.DrawSeb(g, x + w - 2, y, RESCOM_SEB_SOLDIER_BAR, 1);
             if ((w - 4) > 0)
             {
-                DrawSeb(g, x + 2, y, resCom_.seb[54], resCom_.img, 2, 1000, 1000, w - 4, -1);
+                DrawSeb(g, x + 2, y, resCom_.seb[RESCOM_SEB_SOLDIER_BAR], resCom_.img, 2, 1000, 1000, w - 4, -1);
             }
         }
         if (!bg)
@@ -921,7 +921,7 @@ public partial class AppData
                 {
                     xx = x + w - 2 - gw;
                 }
-                DrawSeb(g, xx, y + 2, resCom_.seb[54], resCom_.img, 3, 1000, 1000, gw, -1);
+                DrawSeb(g, xx, y + 2, resCom_.seb[RESCOM_SEB_SOLDIER_BAR], resCom_.img, 3, 1000, 1000, gw, -1);
             }
         }
     }
@@ -1144,7 +1144,7 @@ public partial class AppData
 
     public void DrawIcon(Graphics g, int x, int y, int icon)
     {
-        resCom_.DrawSeb(g, x, y, 20, icon);
+        resCom_.DrawSeb(g, x, y, RESCOM_SEB_ICON, icon);
     }
 
     public int GetNegotiationMax()
@@ -1162,17 +1162,17 @@ public partial class AppData
         warLord_ = lord.id_;
         warResultLord_ = -1;
         warResult_ = -99;
-        // Only lord types 2 and 4 reset save_.ints[52]; GetBattleForceMax also groups these two
-        // types together.
+        // Only lord types 2 and 4 reset SAVEI_ALONE_INDEPENDENT; GetBattleForceMax also groups
+        // these two types together.
         if (lord.type_ == 2 || lord.type_ == 4)
         {
-            save_.ints[52] = 0;
+            save_.ints[SAVEI_ALONE_INDEPENDENT] = 0;
         }
     }
 
     /// <summary>
-    /// The base limit depends on the enemy type, plus the bonus in save_.ints[34]. Type 0 is fixed
-    /// at 6 with no bonus. For example, a bonus of 2 gives 12 against type 5 and 6 by default.
+    /// The base limit depends on the enemy type, plus the bonus in SAVEI_WARENTRANT_ADD. Type 0 is
+    /// fixed at 6 with no bonus. For example, a bonus of 2 gives 12 against type 5 and 6 by default.
     /// </summary>
     public int GetBattleForceMax(LordData enemy)
     {
@@ -1180,7 +1180,7 @@ public partial class AppData
         {
             if (enemy.type_ == 2 || enemy.type_ == 4)
             {
-                return 6 + save_.ints[34];
+                return 6 + save_.ints[SAVEI_WARENTRANT_ADD];
             }
             if (enemy.type_ == 0)
             {
@@ -1188,10 +1188,10 @@ public partial class AppData
             }
             if (enemy.type_ == 5)
             {
-                return 10 + save_.ints[34];
+                return 10 + save_.ints[SAVEI_WARENTRANT_ADD];
             }
         }
-        return 4 + save_.ints[34];
+        return 4 + save_.ints[SAVEI_WARENTRANT_ADD];
     }
 
     /// <summary>
@@ -1267,7 +1267,7 @@ public partial class AppData
                 worldMap_[wy][wx][1] = -1;
                 // The cell's isometric spot at 10x5 steps is tested against the view. Only new
                 // cells inside the view become chip 8; the rest stay -1 (empty).
-                int[] pos2 = GetIsometric(wx, wy, 10, 5);
+                int[] pos2 = GetIsometric(wx, wy, WORLDMAP_STEP_X, WORLDMAP_STEP_Y);
                 int xx = pos2[0];
                 int yy = pos2[1];
                 if (!KairoMath.CheckHitRect(worldMapView_[0], worldMapView_[1], worldMapView_[2], worldMapView_[3], xx, yy - 20, 20, 30))
@@ -1280,7 +1280,7 @@ public partial class AppData
     }
 
     /// <summary>
-    /// Shades sea by distance from land. The first pass turns every chip whose info has bit 2 set
+    /// Shades sea by distance from land. The first pass turns every chip flagged WORLDCHIPFLAG_SEA
     /// into 11. The later passes relabel 11 cells as 8, 9 or 10 by their neighbours.
     /// </summary>
     public void WorldMapSeaUpdate()
@@ -1292,7 +1292,7 @@ public partial class AppData
             for (wx = 0; wx < worldMap_[wy].Length; wx++)
             {
                 int chip = worldMap_[wy][wx][0];
-                if (chip == -1 || !BitUtil.Check(WORLDCHIPINFO[chip][1], 2))
+                if (chip == -1 || !BitUtil.Check(WORLDCHIPINFO[chip][1], WORLDCHIPFLAG_SEA))
                 {
                     continue;
                 }

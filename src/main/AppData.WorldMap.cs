@@ -183,11 +183,11 @@ namespace main {
 			for (int y = 0; y < worldMap_.Length; y++) {
 				for (int x = 0; x < worldMap_[y].Length; x++) {
 					// A cell is skipped only when it is not movable and has no chip, a -1 chip, or
-					// a chip whose info has bit 2 set.
-					if (!worldMapMove_[y][x] && (worldMap_[y][x] == null || worldMap_[y][x][0] == -1 || BitUtil.Check(WORLDCHIPINFO[worldMap_[y][x][0]][1], 2))) {
+					// a chip whose info has WORLDCHIPFLAG_SEA set.
+					if (!worldMapMove_[y][x] && (worldMap_[y][x] == null || worldMap_[y][x][0] == -1 || BitUtil.Check(WORLDCHIPINFO[worldMap_[y][x][0]][1], WORLDCHIPFLAG_SEA))) {
 						continue;
 					}
-					int[] tmp = GetIsometric(x, y, 10, 5);
+					int[] tmp = GetIsometric(x, y, WORLDMAP_STEP_X, WORLDMAP_STEP_Y);
 					if (tmp[0] < xmin) {
 						xmin = tmp[0];
 					}
@@ -366,8 +366,8 @@ namespace main {
 		}
 
 		public data.ImperialData SearchImperial () {
-			// save_.ints[40] is the level that GetImperialBonus also reads.
-			return SearchImperial(save_.ints[40]);
+			// save_.ints[SAVEI_IMPERIAL_LEVEL] is the level that GetImperialBonus also reads.
+			return SearchImperial(save_.ints[SAVEI_IMPERIAL_LEVEL]);
 		}
 		public data.ImperialData SearchImperial (int level) {
 			for (int i = 0; i < imperialData_.Length; i++) {
@@ -406,7 +406,7 @@ namespace main {
 		public int GetImperialBonus () {
 			const int ST = 20;
 
-			int il = save_.ints[40];
+			int il = save_.ints[SAVEI_IMPERIAL_LEVEL];
 			// Level 20 gives 100 + 19 * 20 = 480, then 780 with the steps below. Past 1000 the
 			// growth halves: level 60 gives 1280, which becomes 1140, then 2040.
 			int point = 100 + ((il - 1) * ST);
@@ -423,8 +423,8 @@ namespace main {
 			DrawForceNum(g, value, x, y, 17);
 		}
 		public void DrawForceNum (Graphics g, long value, int x, int y, int anchor) {
-			int sebNum = 47;
-			// Values of 1000 or more use RESCOM_SEB_NUM26 digits instead of 47.
+			int sebNum = RESCOM_SEB_NUM22;
+			// Values of 1000 or more use RESCOM_SEB_NUM26 digits instead of RESCOM_SEB_NUM22.
 			if (value >= 1000) {
 				sebNum = RESCOM_SEB_NUM26;
 			}

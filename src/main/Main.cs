@@ -135,9 +135,9 @@ namespace main {
 					}
 					// Appends the exception and form stack, keeping only the last 1024 characters.
 					// A failed save is ignored so the dialog still appears.
-					apdat.sysSave_.strs[11] += e + ":" + s;
-					if (apdat.sysSave_.strs[11].Length > 1024) {
-						apdat.sysSave_.strs[11] = apdat.sysSave_.strs[11].Substring(apdat.sysSave_.strs[11].Length - 1024);
+					apdat.sysSave_.strs[AppData.SYSSAVES_ERROR] += e + ":" + s;
+					if (apdat.sysSave_.strs[AppData.SYSSAVES_ERROR].Length > 1024) {
+						apdat.sysSave_.strs[AppData.SYSSAVES_ERROR] = apdat.sysSave_.strs[AppData.SYSSAVES_ERROR].Substring(apdat.sysSave_.strs[AppData.SYSSAVES_ERROR].Length - 1024);
 					}
 					try {
 						apdat.SaveSystem();
@@ -202,9 +202,9 @@ namespace main {
 			jingle_ = sound;
 			jingleWait_ = wait;
 			if (jingle_ == null) {
-				// A set jingle mutes channel 0. Clearing it restores sysSave_.ints[3] times 51,
+				// A set jingle mutes channel 0. Clearing it restores the BGM level times 51,
 				// e.g. 5 gives 255.
-				player.SetVolume(0, apdat.sysSave_.ints[3] * 51);
+				player.SetVolume(0, apdat.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL] * 51);
 			} else {
 				player.SetVolume(0, 0);
 			}
