@@ -130,19 +130,19 @@ public partial class AppData
             {
                 continue;
             }
-            int wsrc = width;
-            int hsrc = height;
+            int dw = width;
+            int dh = height;
             // -1 means use the sprite's own size, which draws it unscaled.
-            if (wsrc == -1)
+            if (dw == -1)
             {
-                wsrc = element[4];
+                dw = element[4];
             }
-            if (hsrc == -1)
+            if (dh == -1)
             {
-                hsrc = element[5];
+                dh = element[5];
             }
             Image img = res.img[element[1]];
-            g.DrawScaledImage(img, x + element[6], y + element[7], wsrc, hsrc, element[2], element[3], element[4], element[5]);
+            g.DrawScaledImage(img, x + element[6], y + element[7], dw, dh, element[2], element[3], element[4], element[5]);
         }
     }
 
@@ -158,14 +158,14 @@ public partial class AppData
             }
             // Each argument given as -1 falls back to the sprite's own value, so only the given
             // parts override it.
-            int wsrc = width == -1 ? element[4] : width;
-            int hsrc = height == -1 ? element[5] : height;
+            int dw = width == -1 ? element[4] : width;
+            int dh = height == -1 ? element[5] : height;
             int xsrc = sx == -1 ? element[2] : sx;
             int ysrc = sy == -1 ? element[3] : sy;
             int swsrc = swidth == -1 ? element[4] : swidth;
             int shsrc = sheight == -1 ? element[5] : sheight;
             Image img = res.img[element[1]];
-            g.DrawScaledImage(img, x + element[6], y + element[7], wsrc, hsrc, xsrc, ysrc, swsrc, shsrc);
+            g.DrawScaledImage(img, x + element[6], y + element[7], dw, dh, xsrc, ysrc, swsrc, shsrc);
         }
     }
 
@@ -687,7 +687,7 @@ public partial class AppData
     public static int[] ArrayCopy(int[] list)
     {
         int[] copy = new int[list.Length];
-        JSystem.Arraycopy((object)list, 0, (object)copy, 0, list.Length);
+        JSystem.Arraycopy(list, 0, copy, 0, list.Length);
         return copy;
     }
 
@@ -700,7 +700,7 @@ public partial class AppData
         for (int n = 0; n < list.Length; n++)
         {
             copy[n] = new int[list[n].Length];
-            JSystem.Arraycopy((object)list[n], 0, (object)copy[n], 0, list[n].Length);
+            JSystem.Arraycopy(list[n], 0, copy[n], 0, list[n].Length);
         }
         return copy;
     }
@@ -1228,15 +1228,15 @@ public partial class AppData
         {
             // Each old row is copied in at offset (xp0, yp0), so old cell (x, y) becomes (x + xp0,
             // y + yp0).
-            JSystem.Arraycopy((object)worldMap_[yy], 0, (object)map[yp0 + yy], xp0, worldMap_[yy].Length);
-            JSystem.Arraycopy((object)worldMapLord_[yy], 0, (object)mapLord[yp0 + yy], xp0, worldMapLord_[yy].Length);
-            JSystem.Arraycopy((object)worldMapMove_[yy], 0, (object)mapMove[yp0 + yy], xp0, worldMapMove_[yy].Length);
-            JSystem.Arraycopy((object)worldMapRoad_[yy], 0, (object)mapRoad[yp0 + yy], xp0, worldMapRoad_[yy].Length);
+            JSystem.Arraycopy(worldMap_[yy], 0, map[yp0 + yy], xp0, worldMap_[yy].Length);
+            JSystem.Arraycopy(worldMapLord_[yy], 0, mapLord[yp0 + yy], xp0, worldMapLord_[yy].Length);
+            JSystem.Arraycopy(worldMapMove_[yy], 0, mapMove[yp0 + yy], xp0, worldMapMove_[yy].Length);
+            JSystem.Arraycopy(worldMapRoad_[yy], 0, mapRoad[yp0 + yy], xp0, worldMapRoad_[yy].Length);
         }
-        this.worldMap_ = map;
-        this.worldMapLord_ = mapLord;
-        this.worldMapRoad_ = mapRoad;
-        this.worldMapMove_ = mapMove;
+        worldMap_ = map;
+        worldMapLord_ = mapLord;
+        worldMapRoad_ = mapRoad;
+        worldMapMove_ = mapMove;
         for (int n = 0; n < lordData_.Length; n++)
         {
             LordData lord = lordData_[n];

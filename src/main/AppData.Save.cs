@@ -508,7 +508,7 @@ namespace main
 				{
 					continue;
 				}
-				// 倒した豪族（種類2）は勝ったとき（GameForm.7.cs の状態10）と同じく、絵だけ残して地主の升から外す
+				// 倒した豪族（種類2）は勝ったとき（GameForm.State.cs の状態10）と同じく、絵だけ残して地主の升から外す
 				if (lord.type_ != 2 || lord.state_ != LordData.ST_ALIVE)
 				{
 					worldMapLord_[lord.position_[1]][lord.position_[0]] = lord.id_;
