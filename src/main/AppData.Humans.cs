@@ -696,9 +696,9 @@ namespace main
         public void AddErrorLog(string log)
         {
             sysSave_.strs[11] = sysSave_.strs[11] + "[" + APPLI_VERSION + "]" + log;
-            if (StringEx.Length(sysSave_.strs[11]) > FLAG_EXPL_BUILD_ROAD)
+            if (StringEx.Length(sysSave_.strs[11]) > 1024)
             {
-                sysSave_.strs[11] = StringEx.SubstringJ(sysSave_.strs[11], StringEx.Length(sysSave_.strs[11]) - FLAG_EXPL_BUILD_ROAD);
+                sysSave_.strs[11] = StringEx.SubstringJ(sysSave_.strs[11], StringEx.Length(sysSave_.strs[11]) - 1024);
             }
             try
             {

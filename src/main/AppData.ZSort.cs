@@ -309,14 +309,14 @@ namespace main {
                 Font font = g.GetFont(null);
                 int w = font.StringWidth(fukidashiText);
                 DrawFukidashiWindow(g, x, useY, w);
-                g.SetColor(EVENT_LOSE_LEVELUP, EVENT_LOSE_LEVELUP, EVENT_LOSE_LEVELUP);
+                g.SetColor(172, 172, 172);
                 // The text is drawn first 1 pixel lower as a shadow, then in its own colour on
                 // top.
                 g.DrawString(FUKIDASHITEXT[fukidashiId], x, useY + -15 + 1, 2);
                 if (FUKIDASHIPARAM[fukidashiId][1] == 1) {
                     g.SetColor(255, 56, 56);
                 } else {
-                    g.SetColor(12, RESCOM_SEB_FIREWORKS, 251);
+                    g.SetColor(12, 69, 251);
                 }
                 g.DrawString(FUKIDASHITEXT[fukidashiId], x, useY + -15, 2);
                 if (fukidashiId == 9 || fukidashiId == 11 || fukidashiId == 13) {
@@ -749,7 +749,7 @@ namespace main {
                     // and centred on x.
                     DrawGauge(g, obj[5] - 10, obj[6], 20, owner.power_ * 100 + owner.powerDecimal_, owner.GetPowerMax() * 100, resCom_.seb[RESCOM_SEB_LIFE_GAUGE]);
                     if(owner.power_ >= owner.GetPowerMax()) {
-                        resCom_.DrawSebAnchor(g, obj[5], obj[6] + 2, 25, RESCOM_SEB_EXP_GAUGE);
+                        resCom_.DrawSebAnchor(g, obj[5], obj[6] + 2, 25, 66);
                     }
                     break;
                 case 25: //キャラクター下のキラキラした光
