@@ -628,7 +628,7 @@ namespace main
             {
                 FormBase form = frmMan.GetForm(i);
                 
-                if ( form.GetId() != 5 )
+                if ( form.GetId() != FORMID_SUB )
                     continue;
                 
                 SubForm sForm = (SubForm)form;

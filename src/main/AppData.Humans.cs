@@ -447,8 +447,8 @@ namespace main
         public int GetBodyFrame(int seb, int frame)
         {
             int[] param = BODY_PARAMS[seb];
-            frame = ClampMin(frame / param[1], 0);
-            if (param[4] == 1)
+            frame = ClampMin(frame / param[BODYPARAM_SPEED], 0);
+            if (param[BODYPARAM_LOOP] == 1)
             {
                 frame %= resBody_.seb[seb].GetMaxFrame();
             }

@@ -100,8 +100,7 @@ namespace main {
         }
 
         public int GetMainBGM() {
-            int mainBGM = 1;
-            return mainBGM;
+            return RESSOUND_SND_MAIN1;
         }
 
         public void AddReport(int type, int index, long add) {
@@ -172,22 +171,22 @@ namespace main {
             // 17-19 are dusk.
             int h = time / TIME_HOUR;
             if (9 <= h && h <= 16) {
-                return 0; //昼
+                return TIMEZONE_MORNING; //昼
             } else if (20 <= h || h <= 4) {
-                return 2; //夜
+                return TIMEZONE_NIGHT; //夜
             } else {
-                return 1; //夕方
+                return TIMEZONE_EVENING; //夕方
             }
         }
 
         //夜なら true
         public bool CheckNight() {
-            return (GetTimezone(GetTime()) == 2);
+            return (GetTimezone(GetTime()) == TIMEZONE_NIGHT);
         }
 
         //ある時間なら true
         public bool CheckNight(int time) {
-            return (GetTimezone(time) == 2);
+            return (GetTimezone(time) == TIMEZONE_NIGHT);
         }
 
         public bool CheckLamp() {
@@ -248,9 +247,9 @@ namespace main {
             // Rounds the width up to even and adds 4. For example, 37 becomes 42 and 40 becomes
             // 44. The two caps and the tail then sit symmetrically around x.
             useWidth += useWidth % 2 + 4;
-            resCom_.DrawSeb(g, x - useWidth / 2, y, 13, 0);
-            resCom_.DrawSeb(g, x + useWidth / 2, y, 13, 1);
-            int[] sprite = resCom_.seb[13].GetSprite(2, 0);
+            resCom_.DrawSeb(g, x - useWidth / 2, y, RESCOM_SEB_FUKIDASHI_BASE, 0);
+            resCom_.DrawSeb(g, x + useWidth / 2, y, RESCOM_SEB_FUKIDASHI_BASE, 1);
+            int[] sprite = resCom_.seb[RESCOM_SEB_FUKIDASHI_BASE].GetSprite(2, 0);
             // Tiles the middle piece in steps of sprite[4]. The last piece is cut to the remaining
             // width so it ends exactly at the right cap.
             for (int i = 0; i < useWidth; ) {
@@ -263,7 +262,7 @@ namespace main {
                 i += useWidth2;
             }
             if (fukiTail) {
-                resCom_.DrawSeb(g, x, y, 13, 3);
+                resCom_.DrawSeb(g, x, y, RESCOM_SEB_FUKIDASHI_BASE, 3);
             }
         }
 
@@ -271,7 +270,7 @@ namespace main {
             if (fukidashiId >= FUKIDASHITEXT.Length) {
                 return y;
             }
-            int drawType = FUKIDASHIPARAM[fukidashiId][0];
+            int drawType = FUKIDASHIPARAM[fukidashiId][FUKIDASHIPARAM_TYPE];
             int useY = y;
             if (drawType == 1) //点滅
             {
@@ -299,12 +298,12 @@ namespace main {
             if (fukidashiId >= FUKIDASHITEXT.Length) {
                 return;
             }
-            int drawType = FUKIDASHIPARAM[fukidashiId][0];
+            int drawType = FUKIDASHIPARAM[fukidashiId][FUKIDASHIPARAM_TYPE];
             int useY = GetFukidashiY(y, fukidashiId, time);
             string fukidashiText = FUKIDASHITEXT[fukidashiId];
             // A null text draws icon frame fukidashiId from seb 14 instead of a sized window.
             if (fukidashiText == null) {
-                resCom_.DrawSeb(g, x, useY, 14, fukidashiId);
+                resCom_.DrawSeb(g, x, useY, RESCOM_SEB_FUKIDASHI, fukidashiId);
             } else {
                 Font font = g.GetFont(null);
                 int w = font.StringWidth(fukidashiText);
@@ -312,18 +311,18 @@ namespace main {
                 g.SetColor(172, 172, 172);
                 // The text is drawn first 1 pixel lower as a shadow, then in its own colour on
                 // top.
-                g.DrawString(FUKIDASHITEXT[fukidashiId], x, useY + -15 + 1, 2);
-                if (FUKIDASHIPARAM[fukidashiId][1] == 1) {
+                g.DrawString(FUKIDASHITEXT[fukidashiId], x, useY - 15 + 1, 2);
+                if (FUKIDASHIPARAM[fukidashiId][FUKIDASHIPARAM_WARN] == 1) {
                     g.SetColor(255, 56, 56);
                 } else {
                     g.SetColor(12, 69, 251);
                 }
-                g.DrawString(FUKIDASHITEXT[fukidashiId], x, useY + -15, 2);
-                if (fukidashiId == 9 || fukidashiId == 11 || fukidashiId == 13) {
-                    resCom_.DrawSeb(g, x + w / 2 - 10, useY + -15 - 1, 58, 0);
+                g.DrawString(FUKIDASHITEXT[fukidashiId], x, useY - 15, 2);
+                if (fukidashiId == FUKIDASHI_EFFHEAL_UP || fukidashiId == FUKIDASHI_EFFMAKE_UP || fukidashiId == FUKIDASHI_EFFSALE_UP) {
+                    resCom_.DrawSeb(g, x + w / 2 - 10, useY - 15 - 1, RESCOM_SEB_UP_DOWN, 0);
                 }
-                if (fukidashiId == 10 || fukidashiId == 12 || fukidashiId == 14) {
-                    resCom_.DrawSeb(g, x + w / 2 - 18, useY + -15 - 1, 58, 1);
+                if (fukidashiId == FUKIDASHI_EFFHEAL_DOWN || fukidashiId == FUKIDASHI_EFFMAKE_DOWN || fukidashiId == FUKIDASHI_EFFSALE_DOWN) {
+                    resCom_.DrawSeb(g, x + w / 2 - 18, useY - 15 - 1, RESCOM_SEB_UP_DOWN, 1);
                 }
             }
         }
@@ -393,7 +392,7 @@ namespace main {
 
         public void ClearZSortObjects() {
             // Only the counts are reset. Rows stay allocated and are overwritten by later inserts.
-            for(int i = 0; i < 4; ++i) {
+            for(int i = 0; i < ZLIST_END; ++i) {
                 this.gameObjectSize_[i] = 0;
             }
         }
@@ -426,7 +425,7 @@ namespace main {
                     tmp[i] = gameObjects[i];
                 }
                 for (int j = gameObjects.Length; j < tmp.Length; ++j) {
-                    tmp[j] = new int[10];
+                    tmp[j] = new int[GOBJP_END];
                 }
                 gameObjects = (this.gameObjects_[zlist] = tmp);
             }
@@ -447,7 +446,7 @@ namespace main {
         }
 
         public void DrawZSortObjects(Graphics g, int zlist) {
-            DrawZSortObjects(g, zlist, -1);
+            DrawZSortObjects(g, zlist, GOBJTYPEBITS_ALL);
         }
 
         public void DrawZSortObjects(Graphics g, int zlist, int typeBits) {
@@ -749,7 +748,7 @@ namespace main {
                     // and centred on x.
                     DrawGauge(g, obj[5] - 10, obj[6], 20, owner.power_ * 100 + owner.powerDecimal_, owner.GetPowerMax() * 100, resCom_.seb[RESCOM_SEB_LIFE_GAUGE]);
                     if(owner.power_ >= owner.GetPowerMax()) {
-                        resCom_.DrawSebAnchor(g, obj[5], obj[6] + 2, 25, 66);
+                        resCom_.DrawSebAnchor(g, obj[5], obj[6] + 2, RESCOM_SEB_MAX, 66);
                     }
                     break;
                 case 25: //キャラクター下のキラキラした光
