@@ -128,7 +128,7 @@ namespace main
                 resCom_.seb[seb].DrawFrame(g, x, y, resCom_.img, 11, -1);
                 x += 11;
             }
-            int xx = x;
+            int digitX = x;
             bool skip = false;
             for (int i=0; i<len; i++)
             {
@@ -154,9 +154,9 @@ namespace main
                 resCom_.seb[36].DrawFrame(g, x, y, resCom_.img, keta, -1);
             }
             
-            // xx is the X after the yen mark, where the first digit starts. DrawEffect places its
+            // digitX is the X after the yen mark, where the first digit starts. DrawEffect places its
             // icon relative to it.
-            return xx;
+            return digitX;
         }
         
         /** エフェクトを描画する */
@@ -175,9 +175,9 @@ namespace main
                     
                     // Anchor 2 centres the amount on x. The icon goes 8 px left of the returned
                     // digit start and steps its frame every 3 updates through 4 frames.
-                    int w = DrawMoney(g, data[3] - camX, y, data[6], 2);
+                    int digitX = DrawMoney(g, data[3] - camX, y, data[6], 2);
                     // パラメータアイコン
-                    resCom_.DrawSeb(g, w-8, y-1, RESCOM_SEB_NUM5_MONEY, (data[5]/3)%4);
+                    resCom_.DrawSeb(g, digitX-8, y-1, RESCOM_SEB_NUM5_MONEY, (data[5]/3)%4);
                 }
             }
         }

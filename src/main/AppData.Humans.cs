@@ -293,14 +293,14 @@ namespace main
 
         public int RotaryMotion(int angle, int scale)
         {
-            float method = FastMath.Sin(angle) * scale;
-            if (method == 0f)
+            float scaled = FastMath.Sin(angle) * scale;
+            if (scaled == 0f)
             {
                 return 0;
             }
-            float temp = FastMath.Abs(method);
-            int sign = (method >= 0) ? 1 : -1;
-            return (int)(temp + 0.5f) * sign;
+            float magnitude = FastMath.Abs(scaled);
+            int sign = (scaled >= 0) ? 1 : -1;
+            return (int)(magnitude + 0.5f) * sign;
         }
 
         public static int RoundFloat(float value)
@@ -336,11 +336,11 @@ namespace main
                 return -1;
             }
             int rdm = Random(ratioTotal);
-            int lo = 0;
+            int bound = 0;
             for (int i = 0; i < ratio.Length; i++)
             {
-                lo += ratio[i];
-                if (rdm < lo)
+                bound += ratio[i];
+                if (rdm < bound)
                 {
                     return i;
                 }
@@ -816,12 +816,12 @@ namespace main
                         continue;
                     }
                     const int size = 1;
-                    Building temp = null;
+                    Building queued = null;
                     if (chips[human.queueYi_][human.queueXi_] != null)
                     {
-                        temp = chips[human.queueYi_][human.queueXi_].GetBuilding();
+                        queued = chips[human.queueYi_][human.queueXi_].GetBuilding();
                     }
-                    if (building != null && building == temp || xi == human.queueXi_ && yi == human.queueYi_)
+                    if (building != null && building == queued || xi == human.queueXi_ && yi == human.queueYi_)
                     {
                         count += size;
                     }
@@ -852,8 +852,8 @@ namespace main
                 {
                     continue;
                 }
-                Building temp = chips[human.queueYi_][human.queueXi_].GetBuilding();
-                if (building != null && building == temp || xi == human.queueXi_ && yi == human.queueYi_)
+                Building queued = chips[human.queueYi_][human.queueXi_].GetBuilding();
+                if (building != null && building == queued || xi == human.queueXi_ && yi == human.queueYi_)
                 {
                     if (index < human.queueIndex_)
                     {
@@ -910,8 +910,8 @@ namespace main
                 {
                     continue;
                 }
-                Building temp = chips[human.queueYi_][human.queueXi_].GetBuilding();
-                if (building != null && building == temp || xi == human.queueXi_ && yi == human.queueYi_)
+                Building queued = chips[human.queueYi_][human.queueXi_].GetBuilding();
+                if (building != null && building == queued || xi == human.queueXi_ && yi == human.queueYi_)
                 {
                     if (human.queueIndex_ == index && human.queueType_ == queueType)
                     {

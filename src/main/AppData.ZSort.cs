@@ -582,13 +582,13 @@ namespace main {
                     break;
                 case 7: //GAME.SEB
                     int[][] sp = resGame_.seb[31].GetSprites(obj[4]);
-                    foreach (int[] i2 in sp) {
-                        if(i2[1] >= 0)
+                    foreach (int[] sprite in sp) {
+                        if(sprite[1] >= 0)
                         {
-                            // Switches between image i2[1] and i2[1] + 1 every 12 counts of
+                            // Switches between image sprite[1] and sprite[1] + 1 every 12 counts of
                             // save_.ints[23]. Sprites with a negative image index are not drawn.
-                            int i3 = i2[1] + (save_.ints[23] / 12) % 2;
-                            g.DrawImage(resGame_.img[i3], obj[5] + i2[6], obj[6] + i2[7], i2[2], i2[3], i2[4], i2[5]);
+                            int image = sprite[1] + (save_.ints[23] / 12) % 2;
+                            g.DrawImage(resGame_.img[image], obj[5] + sprite[6], obj[6] + sprite[7], sprite[2], sprite[3], sprite[4], sprite[5]);
                         }
                     }
                     break;
@@ -740,9 +740,9 @@ namespace main {
                     DrawNumImage(g, obj[3], obj[4], obj[5], obj[6], 0, 2);
                     break;
                 case 24: //Gauge
-                    int obj_x = (obj[1] % 10000) % 100;
-                    int obj_y = (obj[1] % 10000) / 100;
-                    Building building = map_.mapchips_[obj_y][obj_x].GetBuilding();
+                    int chipXi = (obj[1] % 10000) % 100;
+                    int chipYi = (obj[1] % 10000) / 100;
+                    Building building = map_.mapchips_[chipYi][chipXi].GetBuilding();
                     Human owner = building.human_;
                     // Power is multiplied by 100 so its decimal part counts. The gauge is 20 wide
                     // and centred on x.
@@ -828,9 +828,9 @@ namespace main {
                 QuickSort(gameObjects_[zlist], 0, gameObjectSize_[zlist] - 1);
             } else {
                 int[][] gos = gameObjects_[zlist];
-                int obj_cnt = gameObjectSize_[zlist];
-                for (int i = 0; i < (obj_cnt) - 1; i++) {
-                    for (int j = (obj_cnt) - 1; j > i; j--) {
+                int count = gameObjectSize_[zlist];
+                for (int i = 0; i < count - 1; i++) {
+                    for (int j = count - 1; j > i; j--) {
                         if (gos[j][2] < gos[j - 1][2]) {
                             int[] tmp = gos[j];
                             gos[j] = gos[j - 1];
