@@ -20,7 +20,7 @@ namespace main
         {
             // Layout is {type, xi, yi, x, y, age, value}, with age starting at 0. DrawEffect reads
             // only x, y, age and value.
-            effect_.AddElement(new int[] {0, xi, yi, x, y, 0, value});
+            effect_.AddElement(new int[] {EFF_SURPLUS, xi, yi, x, y, 0, value});
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace main
                 int[] data = (int[])effect_.elementData[i];
                 
                 // 残金
-                if (data[0] == 0)
+                if (data[0] == EFF_SURPLUS)
                 {
                     // Rises from data[4] as age grows. The camera offset is taken off after the
                     // easing.
@@ -190,12 +190,12 @@ namespace main
             for (int i=effect_.elementCount-1; i>=0; i--)
             {
                 int[] data = (int[])effect_.elementData[i];
-                int        type = data[0];
+                int type = data[0];
                 
                 data[5]++;
                 
                 // 残金
-                if ( type == 0        && data[5] > 20 )
+                if ( type == EFF_SURPLUS && data[5] > 20 )
                 {
                     effect_.RemoveElementAt(i);
                 }

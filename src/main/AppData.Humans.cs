@@ -519,98 +519,98 @@ namespace main
 
         public void AddEffectSteam(int x, int y, int h)
         {
-            objects_.AddElement(new int[] { 0, x, y, h, 0 });
+            objects_.AddElement(new int[] { EFF3D_STEAM, x, y, h, 0 });
         }
 
         public void AddEffectDestructRun(int x, int y, int h)
         {
-            objects_.AddElement(new int[] { 1, x, y, h, 0, 0, 0, 0 });
+            objects_.AddElement(new int[] { EFF3D_DESTRUCT_RUN, x, y, h, 0, 0, 0, 0 });
         }
 
         public void AddEffectMine(int x, int y, int h, int seb, int speed)
         {
-            objects_.AddElement(new int[] { 3, x, y, h, 0, seb, speed });
+            objects_.AddElement(new int[] { EFF3D_MINE, x, y, h, 0, seb, speed });
         }
 
         public void AddEffectWorldSmoke(int x, int y, int h)
         {
-            objects_.AddElement(new int[] { 4, x, y, h, 0 });
+            objects_.AddElement(new int[] { EFF3D_WORLD_SMOKE, x, y, h, 0 });
         }
 
         public void AddEffectWorldExplosion(int x, int y, int h)
         {
-            objects_.AddElement(new int[] { 5, x, y, h, 0 });
+            objects_.AddElement(new int[] { EFF3D_WORLD_EXPLOSION, x, y, h, 0 });
         }
 
         public void AddEffectTerritory(int x, int y, int h)
         {
-            objects_.AddElement(new int[] { 6, x, y, h, 0 });
+            objects_.AddElement(new int[] { EFF3D_TERRITORY, x, y, h, 0 });
         }
 
         public void AddEffectConstructSmoke(int x, int y, int h)
         {
-            objects_.AddElement(new int[] { 7, x, y, h, 0, 0, 0, 0 });
+            objects_.AddElement(new int[] { EFF3D_CONSTRUCT_SMOKE, x, y, h, 0, 0, 0, 0 });
         }
 
         public void UpdateEffect3D()
         {
             for (int i = objects_.elementCount - 1; i >= 0; i--)
             {
-                int[] temp = (int[])objects_.elementData[i];
-                if (temp[0] == 0)
+                int[] effect = (int[])objects_.elementData[i];
+                if (effect[0] == EFF3D_STEAM)
                 {
-                    temp[4] += 1;
-                    temp[3] += 1;
-                    if (temp[4] >= 24)
+                    effect[4] += 1;
+                    effect[3] += 1;
+                    if (effect[4] >= 24)
                     {
                         objects_.RemoveElementAt(i);
                     }
                 }
-                else if (temp[0] == 1)
+                else if (effect[0] == EFF3D_DESTRUCT_RUN)
                 {
-                    temp[4]++;
-                    if (temp[4] >= resGame_.seb[7].GetMaxFrame())
+                    effect[4]++;
+                    if (effect[4] >= resGame_.seb[7].GetMaxFrame())
                     {
                         objects_.RemoveElementAt(i);
                     }
                 }
-                else if (temp[0] == 3)
+                else if (effect[0] == EFF3D_MINE)
                 {
-                    temp[4] += temp[6];
-                    if (temp[4] >= resGame_.seb[20].GetMaxFrame())
+                    effect[4] += effect[6];
+                    if (effect[4] >= resGame_.seb[20].GetMaxFrame())
                     {
                         objects_.RemoveElementAt(i);
                     }
                 }
-                else if (temp[0] == 4)
+                else if (effect[0] == EFF3D_WORLD_SMOKE)
                 {
-                    temp[4] += 1;
-                    temp[3] += 1;
-                    if (temp[4] >= 24)
+                    effect[4] += 1;
+                    effect[3] += 1;
+                    if (effect[4] >= 24)
                     {
                         objects_.RemoveElementAt(i);
                     }
                 }
-                else if (temp[0] == 5)
+                else if (effect[0] == EFF3D_WORLD_EXPLOSION)
                 {
-                    temp[4]++;
-                    if (temp[4] / 2 >= resCom_.seb[60].GetMaxFrame())
+                    effect[4]++;
+                    if (effect[4] / 2 >= resCom_.seb[60].GetMaxFrame())
                     {
                         objects_.RemoveElementAt(i);
                     }
                 }
-                else if (temp[0] == 6)
+                else if (effect[0] == EFF3D_TERRITORY)
                 {
-                    temp[4]++;
-                    if (temp[4] >= resGame_.seb[36].GetMaxFrame())
+                    effect[4]++;
+                    if (effect[4] >= resGame_.seb[36].GetMaxFrame())
                     {
                         objects_.RemoveElementAt(i);
                     }
                 }
-                else if (temp[0] == 7)
+                else if (effect[0] == EFF3D_CONSTRUCT_SMOKE)
                 {
-                    temp[4]++;
-                    if (temp[4] / 2 >= resCom_.seb[5].GetMaxFrame())
+                    effect[4]++;
+                    if (effect[4] / 2 >= resCom_.seb[5].GetMaxFrame())
                     {
                         objects_.RemoveElementAt(i);
                     }
@@ -627,66 +627,66 @@ namespace main
         {
             for (int i = 0; i < objects_.elementCount; i++)
             {
-                int[] temp = (int[])objects_.elementData[i];
-                if (temp[4] < 0)
+                int[] effect = (int[])objects_.elementData[i];
+                if (effect[4] < 0)
                 {
                     continue;
                 }
                 if (worldMode)
                 {
-                    if (temp[0] == 4)
+                    if (effect[0] == EFF3D_WORLD_SMOKE)
                     {
-                        int frame = ClampMax(temp[4] / 6, 3);
-                        InsertGameObject(0, 3, 0, temp[2] * 100 + 10, 29, frame, temp[1] + ofsX, temp[2] - temp[3] + ofsY);
+                        int frame = ClampMax(effect[4] / 6, 3);
+                        InsertGameObject(0, 3, 0, effect[2] * 100 + 10, 29, frame, effect[1] + ofsX, effect[2] - effect[3] + ofsY);
                     }
-                    else if (temp[0] == 5)
+                    else if (effect[0] == EFF3D_WORLD_EXPLOSION)
                     {
-                        int frame = temp[4] / 2;
-                        InsertGameObject(0, 4, 0, temp[2] * 100 + 10, 60, frame, temp[1] + ofsX, temp[2] - temp[3] + ofsY);
+                        int frame = effect[4] / 2;
+                        InsertGameObject(0, 4, 0, effect[2] * 100 + 10, 60, frame, effect[1] + ofsX, effect[2] - effect[3] + ofsY);
                     }
                 }
                 else
                 {
-                    if (temp[0] == 0)
+                    if (effect[0] == EFF3D_STEAM)
                     {
-                        int frame = ClampMax(temp[4] / 6, 3);
-                        int[] rc = GetBRectSeb(resGame_.seb[51], temp[1] + ofsX, temp[2] - temp[3] + ofsY, frame);
+                        int frame = ClampMax(effect[4] / 6, 3);
+                        int[] rc = GetBRectSeb(resGame_.seb[51], effect[1] + ofsX, effect[2] - effect[3] + ofsY, frame);
                         if (KairoMath.CheckHitRect(clip[0], clip[1], clip[2], clip[3], rc[0], rc[1], rc[2], rc[3]))
                         {
-                            InsertGameObject(0, 3, 0, (temp[2] + 30) * 100, 51, frame, temp[1] + ofsX, temp[2] - temp[3] + ofsY);
+                            InsertGameObject(0, 3, 0, (effect[2] + 30) * 100, 51, frame, effect[1] + ofsX, effect[2] - effect[3] + ofsY);
                         }
                     }
-                    else if (temp[0] == 1)
+                    else if (effect[0] == EFF3D_DESTRUCT_RUN)
                     {
-                        int[] rc = GetBRectSeb(resGame_.seb[7], temp[1] + ofsX, temp[2] - temp[3] + ofsY, temp[4]);
+                        int[] rc = GetBRectSeb(resGame_.seb[7], effect[1] + ofsX, effect[2] - effect[3] + ofsY, effect[4]);
                         if (KairoMath.CheckHitRect(clip[0], clip[1], clip[2], clip[3], rc[0], rc[1], rc[2], rc[3]))
                         {
-                            InsertGameObject(0, 3, 0, (temp[2] + 30) * 100, 7, temp[4], temp[1] + ofsX, temp[2] - temp[3] + ofsY);
+                            InsertGameObject(0, 3, 0, (effect[2] + 30) * 100, 7, effect[4], effect[1] + ofsX, effect[2] - effect[3] + ofsY);
                         }
                     }
-                    else if (temp[0] == 3)
+                    else if (effect[0] == EFF3D_MINE)
                     {
-                        int[] rc = GetBRectSeb(resGame_.seb[20], temp[1] + ofsX, temp[2] - temp[3] + ofsY, temp[4]);
+                        int[] rc = GetBRectSeb(resGame_.seb[20], effect[1] + ofsX, effect[2] - effect[3] + ofsY, effect[4]);
                         if (KairoMath.CheckHitRect(clip[0], clip[1], clip[2], clip[3], rc[0], rc[1], rc[2], rc[3]))
                         {
-                            InsertGameObject(0, 3, 0, (temp[2] + 28) * 100, temp[5], temp[4], temp[1] + ofsX, temp[2] - temp[3] + ofsY);
+                            InsertGameObject(0, 3, 0, (effect[2] + 28) * 100, effect[5], effect[4], effect[1] + ofsX, effect[2] - effect[3] + ofsY);
                         }
                     }
-                    else if (temp[0] == 6)
+                    else if (effect[0] == EFF3D_TERRITORY)
                     {
-                        int[] rc = GetBRectSeb(resGame_.seb[36], temp[1] + 30 + ofsX, temp[2] + 15 - temp[3] + ofsY, temp[4]);
+                        int[] rc = GetBRectSeb(resGame_.seb[36], effect[1] + 30 + ofsX, effect[2] + 15 - effect[3] + ofsY, effect[4]);
                         if (KairoMath.CheckHitRect(clip[0], clip[1], clip[2], clip[3], rc[0], rc[1], rc[2], rc[3]))
                         {
-                            InsertGameObject(0, 3, 0, (temp[2] + 15 + 5) * 100, 36, temp[4], temp[1] + 30 + ofsX, temp[2] + 15 - temp[3] + ofsY);
+                            InsertGameObject(0, 3, 0, (effect[2] + 15 + 5) * 100, 36, effect[4], effect[1] + 30 + ofsX, effect[2] + 15 - effect[3] + ofsY);
                         }
                     }
-                    else if (temp[0] == 7)
+                    else if (effect[0] == EFF3D_CONSTRUCT_SMOKE)
                     {
-                        int h = temp[2] - temp[3] + ofsY + 10;
-                        int[] rc = GetBRectSeb(resCom_.seb[5], temp[1] + ofsX, h, temp[4] / 2);
+                        int h = effect[2] - effect[3] + ofsY + 10;
+                        int[] rc = GetBRectSeb(resCom_.seb[5], effect[1] + ofsX, h, effect[4] / 2);
                         if (KairoMath.CheckHitRect(clip[0], clip[1], clip[2], clip[3], rc[0], rc[1], rc[2], rc[3]))
                         {
-                            InsertGameObject(0, 4, 0, (temp[2] + 15 + 2) * 100, 5, temp[4] / 2, temp[1] + ofsX, h);
+                            InsertGameObject(0, 4, 0, (effect[2] + 15 + 2) * 100, 5, effect[4] / 2, effect[1] + ofsX, h);
                         }
                     }
                 }
