@@ -780,12 +780,12 @@ namespace main
 
         public int GetQueueNum(int xi, int yi, int type)
         {
-            return GetQueueNum(xi, yi, type, (Human)null, 0);
+            return GetQueueNum(xi, yi, type, null, 0);
         }
 
         public int GetQueueNum(int xi, int yi, int type, int queueType)
         {
-            return GetQueueNum(xi, yi, type, (Human)null, queueType);
+            return GetQueueNum(xi, yi, type, null, queueType);
         }
 
         public int GetQueueNum(int xi, int yi, int type, Human exclude, int queueType)
@@ -832,7 +832,7 @@ namespace main
 
         public int GetLastQueueIndex(int xi, int yi, int type, int queueType)
         {
-            return GetLastQueueIndex(xi, yi, type, (Human)null, queueType);
+            return GetLastQueueIndex(xi, yi, type, null, queueType);
         }
 
         public int GetLastQueueIndex(int xi, int yi, int type, Human exclude, int queueType)
@@ -871,7 +871,7 @@ namespace main
 
         public int GetLastQueueIndexNode(Building building, int node, Human exclude, int queueType)
         {
-            FastVector humans = this.allHumans_;
+            FastVector humans = allHumans_;
             int index = -1;
             for (int i = 0; i < humans.elementCount; i++)
             {

@@ -22,7 +22,7 @@ namespace main {
             // The box is sized from the string width, and the anchor is applied to that size.
             int[] pos = Graphics.GetAnchorPosition(x, y, w, h, anchor);
             int color = g.GetColor();
-            if(active && IsTopForm(form) == true) {
+            if(active && IsTopForm(form)) {
                 g.SetColor(COLOR_SELECT_BG);
                 g.FillRect(pos[0] - margin, pos[1] - 1, w + margin * 2, h + 2);
                 // Grey text stays grey when selected, so disabled choices still look disabled.
