@@ -893,15 +893,15 @@ namespace main
             // id selects the element type, so the result can be cast back to ChipModel[] and so
             // on. For an id outside 0-4, newList stays null: a non-empty list then throws and an
             // empty one returns null.
-            if (id == 0)
+            if (id == DATA_CHIP)
                 newList = new ChipModel[max];
-            if (id == 1)
+            if (id == DATA_EVENT)
                 newList = new EventData[max];
-            if (id == 2)
+            if (id == DATA_TERRITORY)
                 newList = new TerritoryData[max];
-            if (id == 3)
+            if (id == DATA_MOTIONSET)
                 newList = new MotionSetData[max];
-            if (id == 4)
+            if (id == DATA_STGOBJ)
                 newList = new StageObjectData[max];
             
             // idを添え字に指定して代入する

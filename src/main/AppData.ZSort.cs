@@ -619,30 +619,30 @@ namespace main {
                     int y1 = obj[6];
                     int cwidth = 30;
                     int cheight = 15;
-                    int depth = obj[4];
+                    int edges = obj[4];
                     g.SetColor(obj[7]);
                     if(obj[9] != 0xff) {
                         g.PushRenderMode(1, obj[9], 0xff - obj[9]);
                     }
-                    // Each depth bit draws one edge of a 60 x 30 diamond, with every corner raised
+                    // Each bit of edges draws one edge of a 60 x 30 diamond, with every corner raised
                     // by its altitude times 15. Bit 1 is top to right, 2 is right to bottom, 4 is
                     // bottom to left, and 8 is left to top.
-                    if((depth & 0x01) != 0)
+                    if((edges & 0x01) != 0)
                     {
                         g.DrawLine(x1 + cwidth, y1 - altitude[0] * cheightSize,
                             x1 + cwidth * 2, y1 + cheight - altitude[1] * cheightSize, 1);
                     }
-                    if((depth & 0x02) != 0)
+                    if((edges & 0x02) != 0)
                     {
                         g.DrawLine(x1 + cwidth * 2, y1 + cheight - altitude[1] * cheightSize,
                             x1 + cwidth, y1 + cheight * 2 - altitude[2] * cheightSize, 1);
                     }
-                    if((depth & 0x04) != 0)
+                    if((edges & 0x04) != 0)
                     {
                         g.DrawLine(x1 + cwidth, y1 + cheight * 2 - altitude[2] * cheightSize,
                             x1, y1 + cheight - altitude[3] * cheightSize, 1);
                     }
-                    if((depth & 0x08) != 0)
+                    if((edges & 0x08) != 0)
                     {
                         g.DrawLine(x1, y1 + cheight - altitude[3] * cheightSize,
                             x1 + cwidth, y1 - altitude[0] * cheightSize, 1);
