@@ -161,7 +161,7 @@ namespace game {
 		/// This cell's place inside its building's footprint, counted from the footprint's first
 		/// cell.
 		/// </summary>
-		public int[] GeteRelationalOffset() {
+		public int[] GetRelationalOffset() {
 			if (building_ == null) {
 				return new int[] { 0, 0 };
 			}

@@ -426,20 +426,20 @@ namespace main
             // Maps both points to top view, takes the opposite corner of their axis-aligned
             // rectangle there, and maps it back. side true uses (x2t, y1t), false uses (x1t, y2t).
             // The returned array is shared and overwritten by the next call.
-            int x1t = TransormTopViewX(x1, y1);
-            int y1t = TransormTopViewY(x1, y1);
-            int x2t = TransormTopViewX(x2, y2);
-            int y2t = TransormTopViewY(x2, y2);
+            int x1t = TransformTopViewX(x1, y1);
+            int y1t = TransformTopViewY(x1, y1);
+            int x2t = TransformTopViewX(x2, y2);
+            int y2t = TransformTopViewY(x2, y2);
             
             if ( side )
             {
-                crossPointTmp_[0] = TransormIsometricViewX(x2t, y1t);
-                crossPointTmp_[1] = TransormIsometricViewY(x2t, y1t);
+                crossPointTmp_[0] = TransformIsometricViewX(x2t, y1t);
+                crossPointTmp_[1] = TransformIsometricViewY(x2t, y1t);
             }
             else
             {
-                crossPointTmp_[0] = TransormIsometricViewX(x1t, y2t);
-                crossPointTmp_[1] = TransormIsometricViewY(x1t, y2t);
+                crossPointTmp_[0] = TransformIsometricViewX(x1t, y2t);
+                crossPointTmp_[1] = TransformIsometricViewY(x1t, y2t);
             }
             return crossPointTmp_;
         }
@@ -449,15 +449,15 @@ namespace main
         {
             // Returns both remaining corners in a shared array: [0] is the side=true corner and
             // [1] the side=false one.
-            int x1t = TransormTopViewX(x1, y1);
-            int y1t = TransormTopViewY(x1, y1);
-            int x2t = TransormTopViewX(x2, y2);
-            int y2t = TransormTopViewY(x2, y2);
+            int x1t = TransformTopViewX(x1, y1);
+            int y1t = TransformTopViewY(x1, y1);
+            int x2t = TransformTopViewX(x2, y2);
+            int y2t = TransformTopViewY(x2, y2);
             
-            crossPoint2Tmp_[0][0] = TransormIsometricViewX(x2t, y1t);
-            crossPoint2Tmp_[0][1] = TransormIsometricViewY(x2t, y1t);
-            crossPoint2Tmp_[1][0] = TransormIsometricViewX(x1t, y2t);
-            crossPoint2Tmp_[1][1] = TransormIsometricViewY(x1t, y2t);
+            crossPoint2Tmp_[0][0] = TransformIsometricViewX(x2t, y1t);
+            crossPoint2Tmp_[0][1] = TransformIsometricViewY(x2t, y1t);
+            crossPoint2Tmp_[1][0] = TransformIsometricViewX(x1t, y2t);
+            crossPoint2Tmp_[1][1] = TransformIsometricViewY(x1t, y2t);
             return crossPoint2Tmp_;
         }
 

@@ -524,42 +524,42 @@ public partial class AppData
     /// Top-down x = isoX + 2*isoY and y = isoY - isoX/2. For example, iso (60,30) becomes top
     /// (120,0).
     /// </summary>
-    public int TransormTopViewX(int isoX, int isoY)
+    public int TransformTopViewX(int isoX, int isoY)
     {
         return isoX + (isoY * 2);
     }
 
-    public int TransormTopViewY(int isoX, int isoY)
+    public int TransformTopViewY(int isoX, int isoY)
     {
         return isoY - (isoX / 2);
     }
 
-    public int[] TransormTopView(int isoX, int isoY)
+    public int[] TransformTopView(int isoX, int isoY)
     {
-        transormTopView_tmp[0] = TransormTopViewX(isoX, isoY);
-        transormTopView_tmp[1] = TransormTopViewY(isoX, isoY);
-        return transormTopView_tmp;
+        transformTopView_tmp[0] = TransformTopViewX(isoX, isoY);
+        transformTopView_tmp[1] = TransformTopViewY(isoX, isoY);
+        return transformTopView_tmp;
     }
 
     /// <summary>
-    /// Inverse of TransormTopView: top (120,0) gives iso (60,30) again. Integer division drops odd
+    /// Inverse of TransformTopView: top (120,0) gives iso (60,30) again. Integer division drops odd
     /// remainders, so odd inputs may not round-trip exactly.
     /// </summary>
-    public int TransormIsometricViewX(int topX, int topY)
+    public int TransformIsometricViewX(int topX, int topY)
     {
         return (topX / 2) - topY;
     }
 
-    public int TransormIsometricViewY(int topX, int topY)
+    public int TransformIsometricViewY(int topX, int topY)
     {
         return (topY + (topX / 2)) / 2;
     }
 
-    public int[] TransormIsometricView(int topX, int topY)
+    public int[] TransformIsometricView(int topX, int topY)
     {
-        transormIsometricView_tmp[0] = TransormIsometricViewX(topX, topY);
-        transormIsometricView_tmp[1] = TransormIsometricViewY(topX, topY);
-        return transormIsometricView_tmp;
+        transformIsometricView_tmp[0] = TransformIsometricViewX(topX, topY);
+        transformIsometricView_tmp[1] = TransformIsometricViewY(topX, topY);
+        return transformIsometricView_tmp;
     }
 
     public long IntsToLong(int hi, int lo)

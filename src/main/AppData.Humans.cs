@@ -981,7 +981,7 @@ namespace main
             int[][] evadeMap = next.GetEvadeMap();
             if (evadeMap != null)
             {
-                int[] offset2 = next.GeteRelationalOffset();
+                int[] offset2 = next.GetRelationalOffset();
                 int x = offset2[0] * 3;
                 int y = offset2[1] * 3;
                 int dx = center[0] - next.drawX_;

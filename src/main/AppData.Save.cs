@@ -122,8 +122,8 @@ namespace main
 		int[] compositeRect_ = new int[4];
 		short[] compositeRectShort_ = new short[4];
 		int[] getDrawChipModelPosition_tmp = new int[2];
-		int[] transormTopView_tmp = new int[2];
-		int[] transormIsometricView_tmp = new int[2];
+		int[] transformTopView_tmp = new int[2];
+		int[] transformIsometricView_tmp = new int[2];
 		int[] getWorldMapLocation_tmp = new int[2];
 		int[] getCellCenter_tmp = new int[2];
 		int[] drawMoney_tmp1 = new int[16];
