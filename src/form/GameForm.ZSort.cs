@@ -73,20 +73,20 @@ namespace form
 			}
 			// The marks are cleared straight after collection. The flag lives on the chip, so
 			// leaving it set would drop the chip from every later frame.
-			for (int i_0 = 0; i_0 < this.drawMapChipCount_; ++i_0)
+			for (int i = 0; i < this.drawMapChipCount_; ++i)
 			{
-				this.drawMapChips_[i_0].inserted_ = false;
+				this.drawMapChips_[i].inserted_ = false;
 			}
 			game.MapChip[] mcs = this.drawMapChips_;
 			int mcsLen = this.drawMapChipCount_;
-			for (int i_1 = 0; i_1 < mcsLen; ++i_1)
+			for (int i = 0; i < mcsLen; ++i)
 			{
-				game.MapChip mc = mcs[i_1];
+				game.MapChip mc = mcs[i];
 				data.ChipModel model = mc.GetModel();
 				int modelId = model.id_;
 				int type = model.type_;
-				int x_0 = mc.GetDrawX();
-				int y_0 = mc.GetDrawY();
+				int drawX = mc.GetDrawX();
+				int drawY = mc.GetDrawY();
 				int depth = mc.GetDepth(0);
 				int flag = 0;
 				int alpha = 255;
@@ -102,11 +102,11 @@ namespace form
 						no = 1 + angle;
 					}
 					kairo.unity.ui.Seb seb = this.apdat_.resGame_.seb[45];
-					int[] clip = this.apdat_.GetBRectSeb(seb, x_0, y_0, no);
+					int[] clip = this.apdat_.GetBRectSeb(seb, drawX, drawY, no);
 					int zlist = this.GetZListBitsFront(frontClips, clip);
 					if (zlist != 0)
 					{
-						this.InsertGameObject(zlist, 3, -1, depth, 45, no, x_0, y_0);
+						this.InsertGameObject(zlist, 3, -1, depth, 45, no, drawX, drawY);
 					}
 				}
 				else
@@ -121,11 +121,11 @@ namespace form
 							no = 1 + angle;
 						}
 						kairo.unity.ui.Seb seb = this.apdat_.resGame_.seb[46];
-						int[] clip = this.apdat_.GetBRectSeb(seb, x_0, y_0, no);
+						int[] clip = this.apdat_.GetBRectSeb(seb, drawX, drawY, no);
 						int zlist = this.GetZListBitsFront(frontClips, clip);
 						if (zlist != 0)
 						{
-							this.InsertGameObject(zlist, 3, -1, mc.GetDepth() + 200 + 70, 46, no, x_0, y_0);
+							this.InsertGameObject(zlist, 3, -1, mc.GetDepth() + 200 + 70, 46, no, drawX, drawY);
 						}
 					}
 					if (territoryData.state_ == 1 && this.apdat_.save_.ints[2] == 1)
@@ -137,7 +137,7 @@ namespace form
 					// The ground under the chip goes one depth unit behind it.
 					if (mc.CheckSpace())
 					{
-						this.InsertGameObjectMapChip(x_0, y_0, depth - 1, flag, mc, mc.groundModel_, mc.groundFrame_, frontClips, alpha, true);
+						this.InsertGameObjectMapChip(drawX, drawY, depth - 1, flag, mc, mc.groundModel_, mc.groundFrame_, frontClips, alpha, true);
 					}
 					// Only the parent chip draws the building and its effects. Child cells stop
 					// after their ground layer, which keeps a multi-cell building from being drawn
@@ -162,17 +162,17 @@ namespace form
 								// and columns run back from its xi_ and yi_. Example: a 2x2
 								// building at (10,8) covers x 9..10 and y 7..8.
 								game.MapChip tmpmc = map.mapchips_[mc.yi_ - (hNum - 1) + hli][mc.xi_ - (wNum - 1) + wli];
-								x_0 = tmpmc.GetDrawX();
-								y_0 = tmpmc.GetDrawY();
+								drawX = tmpmc.GetDrawX();
+								drawY = tmpmc.GetDrawY();
 								// The scaffold frame grows with elapsed time and is capped at 2.
 								// Example: with buildMaxWait_ 60, elapsed 30 gives 90/60 = 1, and
 								// elapsed 60 gives 3, clamped to 2.
 								int frame = main.AppData.ClampMax(wait * 3 / building.buildMaxWait_, 2);
-								int[] clip = this.apdat_.GetBRectSeb(this.apdat_.resChip_[0].seb[buildseb], x_0, y_0, frame);
+								int[] clip = this.apdat_.GetBRectSeb(this.apdat_.resChip_[0].seb[buildseb], drawX, drawY, frame);
 								int zlist = this.GetZListBitsFront(frontClips, clip);
 								if (zlist != 0)
 								{
-									this.DrawLayout(tmpmc, this.apdat_.resChip_[0], zlist, x_0, y_0, buildseb, frame, flag, 0, alpha);
+									this.DrawLayout(tmpmc, this.apdat_.resChip_[0], zlist, drawX, drawY, buildseb, frame, flag, 0, alpha);
 								}
 								frame = building.buildMaxWait_ - building.buildWait_;
 								int ox = 42;
@@ -198,11 +198,11 @@ namespace form
 										frame = 7;
 									}
 								}
-								clip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[50], x_0 + ox, y_0 + oy, frame);
+								clip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[50], drawX + ox, drawY + oy, frame);
 								zlist = this.GetZListBitsFront(frontClips, clip);
 								if (zlist != 0)
 								{
-									this.InsertGameObject(zlist, 3, -1, depth2, 50, frame, x_0 + ox, y_0 + oy, 0, alpha);
+									this.InsertGameObject(zlist, 3, -1, depth2, 50, frame, drawX + ox, drawY + oy, 0, alpha);
 								}
 							}
 						}
@@ -212,18 +212,18 @@ namespace form
 					{
 						continue;
 					}
-					int frame_1 = mc.GetFrame();
+					int drawFrame = mc.GetFrame();
 					// Type 8 chips shift 4 pixels left on even rows and 4 pixels right on odd
 					// rows.
 					if (model.type_ == 8)
 					{
 						if (mc.yi_ % 2 == 0)
 						{
-							x_0 -= 4;
+							drawX -= 4;
 						}
 						else
 						{
-							x_0 += 4;
+							drawX += 4;
 						}
 					}
 					if (this.state_ == form.GameForm.STATE_CASKET && casket_ == mc)
@@ -236,12 +236,12 @@ namespace form
 							itemData = this.apdat_.itemData_[casketModel.execItem_];
 							iconNo = itemData.icon_;
 						}
-						int cx = x_0 + 30 - 1;
-						int cy = y_0 + 15;
+						int cx = drawX + 30 - 1;
+						int cy = drawY + 15;
 						int eno = 0;
 						if (this.casketMode_ == 0)
 						{
-							frame_1 = 1;
+							drawFrame = 1;
 							if (this.frame_ >= 1)
 							{
 								int tox = cx - 6;
@@ -258,7 +258,7 @@ namespace form
 						{
 							if (this.casketMode_ == 1)
 							{
-								frame_1 = 1;
+								drawFrame = 1;
 								int tox = cx - 6;
 								int toy = cy - 6 - 30;
 								int[] clip = this.apdat_.GetBRectSeb(this.apdat_.resCom_.seb[20], tox, toy, iconNo);
@@ -292,7 +292,7 @@ namespace form
 									// In casket mode 2 the chip uses frame 0. Once frame_ reaches
 									// STATE_WORLD_ANIMAL the chip is not drawn at all, and the
 									// rest of this iteration is skipped as well.
-									frame_1 = 0;
+									drawFrame = 0;
 									if (this.frame_ >= form.GameForm.STATE_WORLD_ANIMAL)
 									{
 										continue;
@@ -301,20 +301,20 @@ namespace form
 							}
 						}
 					}
-					this.InsertGameObjectMapChip(x_0, y_0, depth, flag, mc, dataId, frame_1, frontClips, alpha);
+					this.InsertGameObjectMapChip(drawX, drawY, depth, flag, mc, dataId, drawFrame, frontClips, alpha);
 					// When save_.ints[2] is 1, a visible sloped chip gets a corner overlay only if
 					// both neighbours on that side are invisible territories. A null neighbour
 					// blocks the overlay.
 					if (this.apdat_.save_.ints[2] == 1 && angle != -1 && territoryData.CheckVisible())
 					{
-						frame_1 = -1;
+						drawFrame = -1;
 						if (angle == 5 || angle == form.GameForm.STATE_CAPTURE)
 						{
 							data.TerritoryData td1 = map.GetTerritory(mc.xi_, mc.yi_ - 1);
 							data.TerritoryData td2 = map.GetTerritory(mc.xi_ - 1, mc.yi_);
 							if (td1 != null && !td1.CheckVisible() && td2 != null && !td2.CheckVisible())
 							{
-								frame_1 = 0;
+								drawFrame = 0;
 							}
 						}
 						else
@@ -325,7 +325,7 @@ namespace form
 								data.TerritoryData td2 = map.GetTerritory(mc.xi_ + 1, mc.yi_);
 								if (td1 != null && !td1.CheckVisible() && td2 != null && !td2.CheckVisible())
 								{
-									frame_1 = 1;
+									drawFrame = 1;
 								}
 							}
 							else
@@ -336,7 +336,7 @@ namespace form
 									data.TerritoryData td2 = map.GetTerritory(mc.xi_, mc.yi_ + 1);
 									if (td1 != null && !td1.CheckVisible() && td2 != null && !td2.CheckVisible())
 									{
-										frame_1 = 2;
+										drawFrame = 2;
 									}
 								}
 								else
@@ -347,15 +347,15 @@ namespace form
 										data.TerritoryData td2 = map.GetTerritory(mc.xi_, mc.yi_ + 1);
 										if (td1 != null && !td1.CheckVisible() && td2 != null && !td2.CheckVisible())
 										{
-											frame_1 = 3;
+											drawFrame = 3;
 										}
 									}
 								}
 							}
 						}
-						if (frame_1 != -1)
+						if (drawFrame != -1)
 						{
-							int cy = y_0;
+							int cy = drawY;
 							// These slope values lift the overlay 15 pixels.
 							if (angle == 5 || angle == 7 || angle == form.GameForm.STATE_WORLD_ANIMAL || angle == 6)
 							{
@@ -363,215 +363,215 @@ namespace form
 							}
 							kairo.unity.ui.Seb seb = model.GetSeb();
 							// Corner overlays are the last four frames of the model's sprite set,
-							// so frame_1 values 0..3 pick one of them.
-							frame_1 = seb.GetMaxFrame() - 4 + frame_1;
-							int[] clip = this.apdat_.GetBRectSeb(seb, x_0, cy, frame_1);
+							// so drawFrame values 0..3 pick one of them.
+							drawFrame = seb.GetMaxFrame() - 4 + drawFrame;
+							int[] clip = this.apdat_.GetBRectSeb(seb, drawX, cy, drawFrame);
 							int zlist = this.GetZListBitsFront(frontClips, clip);
 							if (zlist != 0)
 							{
 								// The id packs model, row and column together. It stays distinct
 								// per chip only while xi_ is below DLGID_TESTLIMIT and the
 								// position part stays below 10000.
-								this.InsertGameObject(zlist, 5, dataId * 10000 + mc.yi_ * DLGID_TESTLIMIT + mc.xi_, mc.GetDepth() + 1, model.seb_, frame_1, x_0, cy, 0, 96);
+								this.InsertGameObject(zlist, 5, dataId * 10000 + mc.yi_ * DLGID_TESTLIMIT + mc.xi_, mc.GetDepth() + 1, model.seb_, drawFrame, drawX, cy, 0, 96);
 							}
 						}
 					}
-					game.Building building_0 = mc.GetBuilding();
-					int zlist_0 = 0;
-					int[] clip_0 = null;
-					int ox_0 = x_0;
-					int oy_0 = y_0;
-					frame_1 = 0;
-					if (building_0 != null)
+					game.Building chipBuilding = mc.GetBuilding();
+					int effectZlist = 0;
+					int[] effectClip = null;
+					int effectX = drawX;
+					int effectY = drawY;
+					drawFrame = 0;
+					if (chipBuilding != null)
 					{
-						this.InsertStockObject(mc, x_0, y_0, building_0.GetStockTotal(), frontClips, alpha);
+						this.InsertStockObject(mc, drawX, drawY, chipBuilding.GetStockTotal(), frontClips, alpha);
 					}
-					if (!mc.Check(131072) && building_0 != null && building_0.GetProductItem() != -1 && building_0.productTime_ > 0 && building_0.human_ != null && building_0.human_.state_ == 2)
+					if (!mc.Check(131072) && chipBuilding != null && chipBuilding.GetProductItem() != -1 && chipBuilding.productTime_ > 0 && chipBuilding.human_ != null && chipBuilding.human_.state_ == 2)
 					{
 						int[] rect = this.apdat_.resGame_.seb[32].GetSprite(0, 0);
-						ox_0 = x_0 + 30 - rect[4] / 2;
-						oy_0 = y_0 - form.GameForm.STATE_WORLD_ANIMAL;
+						effectX = drawX + 30 - rect[4] / 2;
+						effectY = drawY - form.GameForm.STATE_WORLD_ANIMAL;
 						// Progress runs on a scale of 0 to DLGID_TESTLIMIT. It serves as the bar
 						// frame and also as the easing step for the item icon below.
-						int ratio = building_0.productTime_ * DLGID_TESTLIMIT / building_0.GetProductTimeMax();
-						clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[32], ox_0, oy_0, 0);
-						zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-						if (zlist_0 != 0)
+						int ratio = chipBuilding.productTime_ * DLGID_TESTLIMIT / chipBuilding.GetProductTimeMax();
+						effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[32], effectX, effectY, 0);
+						effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+						if (effectZlist != 0)
 						{
-							this.InsertGameObject(zlist_0, 6, -1, depth + 10000, 32, ratio, ox_0, oy_0);
+							this.InsertGameObject(effectZlist, 6, -1, depth + 10000, 32, ratio, effectX, effectY);
 						}
-						if (building_0.model_.type_ == 6)
+						if (chipBuilding.model_.type_ == 6)
 						{
 							// The product icon slides from 3 pixels inside the bar's left edge to
 							// 3 pixels inside its right edge as ratio rises. rect[4] serves as the
 							// bar width here, as it also does for centring the bar.
-							ox_0 = kairo.unity.graph.Graph.Easing(ox_0 + 3, ox_0 + rect[4] - 3, DLGID_TESTLIMIT, ratio, 0) - 7;
-							oy_0 = oy_0 + 5 - 8;
-							data.ItemData itemData = this.apdat_.itemData_[building_0.GetProductItem()];
-							clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resCom_.seb[20], ox_0, oy_0, itemData.icon_);
-							zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-							if (zlist_0 != 0)
+							effectX = kairo.unity.graph.Graph.Easing(effectX + 3, effectX + rect[4] - 3, DLGID_TESTLIMIT, ratio, 0) - 7;
+							effectY = effectY + 5 - 8;
+							data.ItemData itemData = this.apdat_.itemData_[chipBuilding.GetProductItem()];
+							effectClip = this.apdat_.GetBRectSeb(this.apdat_.resCom_.seb[20], effectX, effectY, itemData.icon_);
+							effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+							if (effectZlist != 0)
 							{
-								this.InsertGameObjectLayer(zlist_0, 4, -1, depth + 10100, 20, itemData.icon_, ox_0, oy_0, 1);
+								this.InsertGameObjectLayer(effectZlist, 4, -1, depth + 10100, 20, itemData.icon_, effectX, effectY, 1);
 							}
 						}
 					}
 					if (dataId == 111)
 					{
-						if (building_0.human_ == null || !building_0.human_.Check(16))
+						if (chipBuilding.human_ == null || !chipBuilding.human_.Check(16))
 						{
-							frame_1 = mc.GetFrame();
-							if (frame_1 == 0)
+							drawFrame = mc.GetFrame();
+							if (drawFrame == 0)
 							{
-								ox_0 += 80;
-								oy_0 = oy_0;
+								effectX += 80;
+								effectY = effectY;
 							}
 							else
 							{
-								ox_0 += -20;
-								oy_0 = oy_0;
+								effectX += -20;
+								effectY = effectY;
 							}
-							clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[5], ox_0, oy_0, frame_1);
-							zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-							if (zlist_0 != 0)
+							effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[5], effectX, effectY, drawFrame);
+							effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+							if (effectZlist != 0)
 							{
-								this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(y_0 - oy_0), 5, frame_1, ox_0, oy_0);
+								this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(drawY - effectY), 5, drawFrame, effectX, effectY);
 							}
 						}
 					}
 					if (dataId == 112)
 					{
-						if (building_0.human_ == null || !building_0.human_.Check(32))
+						if (chipBuilding.human_ == null || !chipBuilding.human_.Check(32))
 						{
-							frame_1 = mc.GetFrame();
-							if (frame_1 == 0)
+							drawFrame = mc.GetFrame();
+							if (drawFrame == 0)
 							{
-								ox_0 += 80;
-								oy_0 = oy_0;
+								effectX += 80;
+								effectY = effectY;
 							}
 							else
 							{
-								ox_0 += -20;
-								oy_0 = oy_0;
+								effectX += -20;
+								effectY = effectY;
 							}
-							clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[6], ox_0, oy_0, frame_1);
-							zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-							if (zlist_0 != 0)
+							effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[6], effectX, effectY, drawFrame);
+							effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+							if (effectZlist != 0)
 							{
-								this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(y_0 - oy_0), 6, frame_1, ox_0, oy_0);
+								this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(drawY - effectY), 6, drawFrame, effectX, effectY);
 							}
 						}
 					}
 					if (type == 8)
 					{
-						int stockNum = building_0.param_[1];
+						int stockNum = chipBuilding.param_[1];
 						if (stockNum > 0)
 						{
 							// param_[2] is an animation counter that this draw pass advances by
 							// one until it reaches STATE_JOIN. Building state changes here, so
 							// each extra call per frame speeds the animation up.
-							oy_0 = main.AppData.Easing2(y_0, y_0 - form.GameForm.STATE_WORLD_ANIMAL, form.GameForm.STATE_JOIN, building_0.param_[2] + 3, 80);
-							if (building_0.param_[2] < form.GameForm.STATE_JOIN)
+							effectY = main.AppData.Easing2(drawY, drawY - form.GameForm.STATE_WORLD_ANIMAL, form.GameForm.STATE_JOIN, chipBuilding.param_[2] + 3, 80);
+							if (chipBuilding.param_[2] < form.GameForm.STATE_JOIN)
 							{
-								building_0.param_[2] += 1;
+								chipBuilding.param_[2] += 1;
 							}
-							this.InsertStockObject(mc, x_0, oy_0, stockNum, frontClips, alpha);
+							this.InsertStockObject(mc, drawX, effectY, stockNum, frontClips, alpha);
 						}
 					}
 					if (type == 9)
 					{
-						int stockNum = building_0.param_[1];
+						int stockNum = chipBuilding.param_[1];
 						if (stockNum > 0)
 						{
-							oy_0 = main.AppData.Easing2(y_0, y_0 - 3, 6, building_0.param_[2] + 2, 80);
-							ox_0 = x_0;
-							ox_0 = kairo.unity.graph.Graph.Easing(ox_0, ox_0 - form.GameForm.STATE_WORLD_ANIMAL, 6, building_0.param_[2], 80);
-							oy_0 = kairo.unity.graph.Graph.Easing(oy_0, oy_0 + 5, 6, building_0.param_[2], 80);
-							if (building_0.param_[2] < 6)
+							effectY = main.AppData.Easing2(drawY, drawY - 3, 6, chipBuilding.param_[2] + 2, 80);
+							effectX = drawX;
+							effectX = kairo.unity.graph.Graph.Easing(effectX, effectX - form.GameForm.STATE_WORLD_ANIMAL, 6, chipBuilding.param_[2], 80);
+							effectY = kairo.unity.graph.Graph.Easing(effectY, effectY + 5, 6, chipBuilding.param_[2], 80);
+							if (chipBuilding.param_[2] < 6)
 							{
-								building_0.param_[2] += 1;
+								chipBuilding.param_[2] += 1;
 							}
-							this.InsertStockObject(mc, ox_0, oy_0, stockNum, frontClips, alpha);
+							this.InsertStockObject(mc, effectX, effectY, stockNum, frontClips, alpha);
 						}
 					}
 					if (dataId == 127)
 					{
 						int no = 15;
-						ox_0 += 40;
-						oy_0 += 18;
+						effectX += 40;
+						effectY += 18;
 						// The cycle repeats every 98 ticks of param_[0]. Ticks 0..2 show frame 2,
 						// ticks 3..6 show frame 3, and ticks up to STATE_WORLD_ANIMAL show frame
 						// 4. After that, frames 0 and 1 alternate every four ticks.
-						int t = building_0.param_[0] % 98;
+						int t = chipBuilding.param_[0] % 98;
 						if (t <= 2)
 						{
-							frame_1 = 2;
+							drawFrame = 2;
 						}
 						else
 						{
 							if (t <= 6)
 							{
-								frame_1 = 3;
+								drawFrame = 3;
 							}
 							else
 							{
 								if (t <= form.GameForm.STATE_WORLD_ANIMAL)
 								{
-									frame_1 = 4;
+									drawFrame = 4;
 								}
 								else
 								{
 									t -= form.GameForm.STATE_WORLD_ANIMAL;
-									frame_1 = t / 4 % 2;
+									drawFrame = t / 4 % 2;
 								}
 							}
 						}
-						clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[38], ox_0, oy_0 - no, frame_1);
-						zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-						if (zlist_0 != 0)
+						effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[38], effectX, effectY - no, drawFrame);
+						effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+						if (effectZlist != 0)
 						{
-							this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(oy_0 - y_0), 38, frame_1, ox_0, oy_0 - no);
+							this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY), 38, drawFrame, effectX, effectY - no);
 						}
 					}
 					if (dataId == 128)
 					{
-						ox_0 += 50;
-						oy_0 += 15;
-						if (building_0.param_[2] == 0)
+						effectX += 50;
+						effectY += 15;
+						if (chipBuilding.param_[2] == 0)
 						{
-							frame_1 = 0;
+							drawFrame = 0;
 						}
 						else
 						{
-							if (building_0.param_[2] == 1)
+							if (chipBuilding.param_[2] == 1)
 							{
 								// param_[0] is a timeline. Ticks 0..19 show seb 41 in place, and
 								// the next 15 arc it across toward the chip centre. The next 4
 								// hold frame 2. After that, seb 40 plays at half speed, and frame
 								// 3 starts 25 ticks in.
-								int c = building_0.param_[0];
+								int c = chipBuilding.param_[0];
 								if (0 <= c && c < 20)
 								{
-									int x2 = ox_0 - 4;
-									int y2 = oy_0;
+									int x2 = effectX - 4;
+									int y2 = effectY;
 									int offy = 8;
-									clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[41], x2, y2 - offy, building_0.param_[1]);
-									zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-									if (zlist_0 != 0)
+									effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[41], x2, y2 - offy, chipBuilding.param_[1]);
+									effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+									if (effectZlist != 0)
 									{
-										this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(oy_0 - y_0) + 1, 41, building_0.param_[1], x2, y2 - offy);
+										this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY) + 1, 41, chipBuilding.param_[1], x2, y2 - offy);
 									}
 								}
 								c -= 20;
 								if (0 <= c && c < 15)
 								{
-									frame_1 = 1;
+									drawFrame = 1;
 									if (c >= form.GameForm.STATE_WORLD_ANIMAL)
 									{
-										frame_1 = 2;
+										drawFrame = 2;
 									}
-									int x2 = ox_0 - 5;
-									int y2 = oy_0;
+									int x2 = effectX - 5;
+									int y2 = effectY;
 									int offy = 24;
 									if (c < 6)
 									{
@@ -581,97 +581,97 @@ namespace form
 									{
 										offy = kairo.unity.graph.Graph.Easing(offy + form.GameForm.STATE_JOIN, offy - form.GameForm.STATE_JOIN, 9, c - 6, -80);
 									}
-									x2 = kairo.unity.graph.Graph.Easing(x2, x_0 + 30 + 1, form.GameForm.STATE_JOIN, c, 0);
-									clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[41], x2, y2 - offy, building_0.param_[1]);
-									zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-									if (zlist_0 != 0)
+									x2 = kairo.unity.graph.Graph.Easing(x2, drawX + 30 + 1, form.GameForm.STATE_JOIN, c, 0);
+									effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[41], x2, y2 - offy, chipBuilding.param_[1]);
+									effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+									if (effectZlist != 0)
 									{
-										this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(oy_0 - y_0) + 1, 41, building_0.param_[1], x2, y2 - offy);
+										this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY) + 1, 41, chipBuilding.param_[1], x2, y2 - offy);
 									}
 								}
 								c -= 15;
 								if (0 <= c && c < 4)
 								{
-									frame_1 = 2;
+									drawFrame = 2;
 								}
 								c -= 4;
 								if (0 <= c)
 								{
-									frame_1 = 2;
+									drawFrame = 2;
 									if (c / 2 < this.apdat_.resGame_.seb[40].GetMaxFrame())
 									{
-										int x2 = x_0 + 30;
-										int y2 = y_0 + 15;
+										int x2 = drawX + 30;
+										int y2 = drawY + 15;
 										int offy = 20;
-										clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[40], x2, y2 - offy, c / 2);
-										zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-										if (zlist_0 != 0)
+										effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[40], x2, y2 - offy, c / 2);
+										effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+										if (effectZlist != 0)
 										{
-											this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(oy_0 - y_0 + 2), 40, c / 2, x2, y2 - offy);
+											this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY + 2), 40, c / 2, x2, y2 - offy);
 										}
 									}
 									if (25 <= c)
 									{
-										frame_1 = 3;
+										drawFrame = 3;
 									}
 									// Seb 39 shows for ticks 25..35 of that last phase, and only
 									// when param_[1] is 1.
 									if (25 <= c && c <= 35)
 									{
-										if (building_0.param_[1] == 1)
+										if (chipBuilding.param_[1] == 1)
 										{
 											c -= 25;
-											int y2 = oy_0 - kairo.unity.graph.Graph.Easing(20, 24, 3, c, 80);
-											clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[39], ox_0, y2, 0);
-											zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-											if (zlist_0 != 0)
+											int y2 = effectY - kairo.unity.graph.Graph.Easing(20, 24, 3, c, 80);
+											effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[39], effectX, y2, 0);
+											effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+											if (effectZlist != 0)
 											{
-												this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(oy_0 - y_0) + 1, 39, 0, ox_0, y2);
+												this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY) + 1, 39, 0, effectX, y2);
 											}
 										}
 									}
 								}
 							}
 						}
-						clip_0 = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[42], ox_0, oy_0, frame_1);
-						zlist_0 = this.GetZListBitsFront(frontClips, clip_0);
-						if (zlist_0 != 0)
+						effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[42], effectX, effectY, drawFrame);
+						effectZlist = this.GetZListBitsFront(frontClips, effectClip);
+						if (effectZlist != 0)
 						{
-							this.InsertGameObject(zlist_0, 3, -1, mc.GetDepth(oy_0 - y_0), 42, frame_1, ox_0, oy_0);
+							this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY), 42, drawFrame, effectX, effectY);
 						}
 					}
 				}
 			}
-			game.MapChip[][] mcs2 = map.mapchips_;
-			for (int y_2 = map.mcViewTop_; y_2 <= map.mcViewBottom_; ++y_2)
+			game.MapChip[][] mapchips = map.mapchips_;
+			for (int y = map.mcViewTop_; y <= map.mcViewBottom_; ++y)
 			{
-				for (int x_2 = map.mcViewLeft_; x_2 <= map.mcViewRight_; ++x_2)
+				for (int x = map.mcViewLeft_; x <= map.mcViewRight_; ++x)
 				{
-					game.MapChip mc = mcs2[y_2][x_2];
+					game.MapChip mc = mapchips[y][x];
 					if (mc.IsEmptyChip())
 					{
 						continue;
 					}
-					int rx = x_2 + 1;
-					int by = y_2 + 1;
-					int angle = mcs2[y_2][x_2].GetSlopeIndex();
+					int rx = x + 1;
+					int by = y + 1;
+					int angle = mapchips[y][x].GetSlopeIndex();
 					// Rows and columns past the view count as clear. The first test
 					// short-circuits, so those cells are never read. A cliff side is drawn
 					// wherever the neighbour below or to the right is empty.
-					bool leftClear = by == map.mcViewBottom_ + 1 || mcs2[by][x_2].IsEmptyChip();
-					bool rightClear = rx == map.mcViewRight_ + 1 || mcs2[y_2][rx].IsEmptyChip();
+					bool leftClear = by == map.mcViewBottom_ + 1 || mapchips[by][x].IsEmptyChip();
+					bool rightClear = rx == map.mcViewRight_ + 1 || mapchips[y][rx].IsEmptyChip();
 					if (rightClear || leftClear)
 					{
-						int x_3 = mc.drawX_;
-						int y_3 = mc.drawY_ + 15;
+						int sideX = mc.drawX_;
+						int sideY = mc.drawY_ + 15;
 						kairo.unity.ui.Seb sidesSeb = this.apdat_.resGame_.seb[3];
 						// One side piece is drawn per altitude level, from the top down to level
 						// 0. Each piece sits 15 pixels lower and one depth unit behind the level
 						// above it.
 						for (int alti = mc.altitude_; alti >= 0; --alti)
 						{
-							int x_4 = x_3;
-							int y_4 = y_3 - alti * 15;
+							int pieceX = sideX;
+							int pieceY = sideY - alti * 15;
 							// procNo 0 means only the lower neighbour is clear, 1 means only the
 							// right one, and 2 means both.
 							int procNo = 1;
@@ -690,11 +690,11 @@ namespace form
 										procNo = 0;
 									}
 								}
-								clip = this.apdat_.GetBRectSeb(sidesSeb, x_4, y_4, procNo);
+								clip = this.apdat_.GetBRectSeb(sidesSeb, pieceX, pieceY, procNo);
 								zlist = this.GetZListBitsFront(frontClips, clip);
 								if (zlist != 0)
 								{
-									this.InsertGameObject(zlist, 3, -1, mc.GetDepth(0) + alti, 3, procNo, x_4, y_4);
+									this.InsertGameObject(zlist, 3, -1, mc.GetDepth(0) + alti, 3, procNo, pieceX, pieceY);
 								}
 							}
 							// The slope cap goes only on the top level, 15 pixels above it. When
@@ -733,17 +733,17 @@ namespace form
 									}
 									if (draw)
 									{
-										clip = this.apdat_.GetBRectSeb(sidesSeb, x_4, y_4 - 15, procNo);
+										clip = this.apdat_.GetBRectSeb(sidesSeb, pieceX, pieceY - 15, procNo);
 										zlist = this.GetZListBitsFront(frontClips, clip);
 										if (zlist != 0)
 										{
 											if (layer == -1)
 											{
-												this.InsertGameObject(zlist, 3, -1, mc.GetDepth(0) + alti + form.GameForm.STATE_WORLD_ANIMAL, 3, procNo, x_4, y_4 - 15);
+												this.InsertGameObject(zlist, 3, -1, mc.GetDepth(0) + alti + form.GameForm.STATE_WORLD_ANIMAL, 3, procNo, pieceX, pieceY - 15);
 											}
 											else
 											{
-												this.InsertGameObjectLayer(zlist, 3, -1, mc.GetDepth(0) + alti + form.GameForm.STATE_WORLD_ANIMAL, 3, procNo, x_4, y_4 - 15, layer);
+												this.InsertGameObjectLayer(zlist, 3, -1, mc.GetDepth(0) + alti + form.GameForm.STATE_WORLD_ANIMAL, 3, procNo, pieceX, pieceY - 15, layer);
 											}
 										}
 									}
@@ -758,9 +758,9 @@ namespace form
 			{
 				return;
 			}
-			for (int i_2 = 0; i_2 < map.buildings_.Size(); ++i_2)
+			for (int i = 0; i < map.buildings_.Size(); ++i)
 			{
-				game.Building tmpbuilding = (game.Building)map.buildings_.ElementAt(i_2);
+				game.Building tmpbuilding = (game.Building)map.buildings_.ElementAt(i);
 				game.MapChip mc = tmpbuilding.mapchip_;
 				if (tmpbuilding.drawFukidashiNo_ == -1 && tmpbuilding.fukidashiNo_ == -1)
 				{
@@ -771,9 +771,9 @@ namespace form
 				int h = model.GetHeightNum(tmpbuilding.frame_);
 				// This centres the bubble over the footprint. Example: w 2 and h 1 give drawX + 15
 				// and drawY + 8 after integer division.
-				int x_5 = mc.GetDrawX() + 30 - (w - 1) * 30 / 2 + (h - 1) * 30 / 2;
-				int y_5 = mc.GetDrawY() + 15 - (w - 1) * 15 / 2 - (h - 1) * 15 / 2;
-				int depth = y_5 * DLGID_TESTLIMIT + 20000;
+				int bubbleX = mc.GetDrawX() + 30 - (w - 1) * 30 / 2 + (h - 1) * 30 / 2;
+				int bubbleY = mc.GetDrawY() + 15 - (w - 1) * 15 / 2 - (h - 1) * 15 / 2;
+				int depth = bubbleY * DLGID_TESTLIMIT + 20000;
 				// Bubbles sit 30 pixels plus the building height above the footprint. Floor models
 				// and type STATE_WORLD_ANIMAL use a fixed 15 instead.
 				int offz = -30 - tmpbuilding.GetHeight();
@@ -781,14 +781,14 @@ namespace form
 				{
 					offz = -15;
 				}
-				x_5 = x_5;
-				y_5 += offz;
+				bubbleX = bubbleX;
+				bubbleY += offz;
 				// drawFukidashiNo_ is a timed bubble that takes priority over fukidashiNo_. It
 				// clears itself once drawFukidashiTime_ reaches drawFukidashiTimeMax_. The
 				// standing bubble shows only while state_ is 0.
 				if (tmpbuilding.drawFukidashiNo_ != -1)
 				{
-					this.apdat_.InsertGameObject(0, 0, -1, depth, form.GameForm.STATE_TERRITORY_ENABLE, tmpbuilding.drawFukidashiNo_, x_5, y_5, 0, tmpbuilding.drawFukidashiTime_);
+					this.apdat_.InsertGameObject(0, 0, -1, depth, form.GameForm.STATE_TERRITORY_ENABLE, tmpbuilding.drawFukidashiNo_, bubbleX, bubbleY, 0, tmpbuilding.drawFukidashiTime_);
 					if ((tmpbuilding.drawFukidashiTime_ += 1) >= tmpbuilding.drawFukidashiTimeMax_)
 					{
 						tmpbuilding.drawFukidashiNo_ = -1;
@@ -798,7 +798,7 @@ namespace form
 				{
 					if (tmpbuilding.fukidashiNo_ != -1 && this.state_ == 0)
 					{
-						this.apdat_.InsertGameObject(0, 0, -1, depth, form.GameForm.STATE_TERRITORY_ENABLE, tmpbuilding.fukidashiNo_, x_5, y_5, 0, tmpbuilding.fukidashiTime_);
+						this.apdat_.InsertGameObject(0, 0, -1, depth, form.GameForm.STATE_TERRITORY_ENABLE, tmpbuilding.fukidashiNo_, bubbleX, bubbleY, 0, tmpbuilding.fukidashiTime_);
 					}
 				}
 			}
