@@ -14,7 +14,7 @@ namespace form
 	public partial class GameForm : MyFormBase
 	{
 		public void _draw2 (Graphics g) {
-			bool flag = !sceneMode_;
+			bool showPopups = !sceneMode_;
 			g.SetClip(VIEW_X, VIEW_Y, VIEW_W, VIEW_H);
 			if ((state_ == 1) || ((state_ == 4) || ((state_ == 2) || (state_ == 3)))) {
 				if (view_.CheckFirstTouch(18) && (!isBuildTrack_ && touchBuildDrag_)) {
@@ -26,19 +26,19 @@ namespace form
 					if (colorA > 0) {
 						g.SetRenderMode(1, colorA);
 						int[] cellLocation = GetCurCellLocation();
-						int num = cellLocation[0];
-						int num2 = cellLocation[1];
-						int[] isometric = apdat_.GetIsometric(num, num2);
-						if (apdat_.map_.CheckDataRange(num, num2)) {
-							isometric[0] = apdat_.map_.mapchips_[num2][num].GetDrawX();
-							isometric[1] = apdat_.map_.mapchips_[num2][num].GetDrawY();
+						int cellX = cellLocation[0];
+						int cellY = cellLocation[1];
+						int[] isometric = apdat_.GetIsometric(cellX, cellY);
+						if (apdat_.map_.CheckDataRange(cellX, cellY)) {
+							isometric[0] = apdat_.map_.mapchips_[cellY][cellX].GetDrawX();
+							isometric[1] = apdat_.map_.mapchips_[cellY][cellX].GetDrawY();
 						}
-						int num3 = VIEW_X + (((isometric[0] + 30) - camX_) * scale_) / 100;
-						int num4 = VIEW_Y + (((isometric[1] + 15) - camY_) * scale_) / 100;
-						apdat_.resGame_.DrawSeb(g, (float)(num3 + 60), (float)(num4 - 30), 54, 0);
-						apdat_.resGame_.DrawSeb(g, (float)(num3 + 60), (float)(num4 + 30), 54, 1);
-						apdat_.resGame_.DrawSeb(g, (float)(num3 - 60), (float)(num4 + 30), 54, 2);
-						apdat_.resGame_.DrawSeb(g, (float)((num3 - 60) - 2), (float)((num4 - 30) - 7), 54, 3);
+						int centerX = VIEW_X + (((isometric[0] + 30) - camX_) * scale_) / 100;
+						int centerY = VIEW_Y + (((isometric[1] + 15) - camY_) * scale_) / 100;
+						apdat_.resGame_.DrawSeb(g, (float)(centerX + 60), (float)(centerY - 30), 54, 0);
+						apdat_.resGame_.DrawSeb(g, (float)(centerX + 60), (float)(centerY + 30), 54, 1);
+						apdat_.resGame_.DrawSeb(g, (float)(centerX - 60), (float)(centerY + 30), 54, 2);
+						apdat_.resGame_.DrawSeb(g, (float)((centerX - 60) - 2), (float)((centerY - 30) - 7), 54, 3);
 						g.SetRenderMode();
 					}
 					int lastTouchX = view_.lastTouchX;
@@ -64,320 +64,318 @@ namespace form
 				}
 			}
 			g.ClearClip();
-			int num5 = AppData.ClampMin(view_.GetGameWidth(), 240 + (view_.GetSideSoftWidth() * 2));
-			int num6 = view_.GetSideSoftWidth();
-			int num7 = num5 - (num6 * 2);
-			int x = num6;
+			int gameWidth = AppData.ClampMin(view_.GetGameWidth(), 240 + (view_.GetSideSoftWidth() * 2));
+			int sideWidth = view_.GetSideSoftWidth();
+			int barWidth = gameWidth - (sideWidth * 2);
+			int x = sideWidth;
 			int y = (VIEW_Y + VIEW_H) + 0;
-			float num10 = ((float)AppData.ClampMin(num7, 240)) / 240f;
-			bool flag2 = false;
-			if (num7 < 240) {
-				g.PushMatrix(Matrix.ScaleTemporary(((float)num7) / 240f, ((float)num7) / 240f, 0f, 0f));
+			float barScale = ((float)AppData.ClampMin(barWidth, 240)) / 240f;
+			bool scaled = false;
+			if (barWidth < 240) {
+				g.PushMatrix(Matrix.ScaleTemporary(((float)barWidth) / 240f, ((float)barWidth) / 240f, 0f, 0f));
 				g.BeginLocalCoordination(ref x, ref y);
-				num7 = 240;
-				flag2 = true;
+				barWidth = 240;
+				scaled = true;
 			}
-			int height_ = view_.GetGameHeight();
+			int barBottom = view_.GetGameHeight();
 			if (state_ == 1) {
 				ChipModel chipModel = apdat_.chipModels_[buildNo_];
 				string name = chipModel.name_;
-				int num13 = chipModel.price_;
-				apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
+				int price = chipModel.price_;
+				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
 				if (buildEffectWait_ > 0) {
-					string str11;
+					string label;
 					if (chipModel.buildWait_ == 0) {
-						str11 = MyFormBase.LT("", name);
+						label = MyFormBase.LT("", name);
 					} else {
-						str11 = MyFormBase.LT("", name);
+						label = MyFormBase.LT("", name);
 					}
 					g.SetColor(255, 255, 255);
-					g.DrawString(str11, (float)(x + 8), (float)((height_ - 17) + 1));
+					g.DrawString(label, (float)(x + 8), (float)((barBottom - 17) + 1));
 				} else {
-					int num14 = -1;
-					int num15 = -1;
+					int buildInfo = -1;
+					int shownPrice = -1;
 					MapChip cursorChip = GetCursorChip();
 					if (cursorChip != null) {
 						if (buildPermissions_[cursorChip.yi_][cursorChip.xi_]) {
 							g.SetColor(255, 255, 255);
-							g.DrawString(MyFormBase.LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), (float)(x + 8), (float)((height_ - 17) + 1));
+							g.DrawString(MyFormBase.LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), (float)(x + 8), (float)((barBottom - 17) + 1));
 							if ((cursorChip != null) && (cursorChip.GetModelType() == 1)) {
-								DrawHouseResidentInfo(g, x + ((int)(92f * num10)), (height_ - 17) + 1, cursorChip);
+								DrawHouseResidentInfo(g, x + ((int)(92f * barScale)), (barBottom - 17) + 1, cursorChip);
 							}
-							num15 = num13;
+							shownPrice = price;
 						} else {
-							num14 = buildPerInfo_[cursorChip.yi_][cursorChip.xi_];
+							buildInfo = buildPerInfo_[cursorChip.yi_][cursorChip.xi_];
 						}
 					} else {
-						num14 = 1;
+						buildInfo = 1;
 					}
-					if (num15 != -1) {
-						string str12 = MyFormBase.YEN((long)num15);
-						if (num15 > apdat_.save_.lngs[0]) {
+					if (shownPrice != -1) {
+						string priceText = MyFormBase.YEN((long)shownPrice);
+						if (shownPrice > apdat_.save_.lngs[0]) {
 							g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 						} else {
 							g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 						}
-						g.DrawString(str12, (x + num7) - 8, (float)((height_ - 17) + 1), 4);
+						g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
 					}
-					if (num14 != -1) {
-						string str13 = GetBuildImpossibleExplain(num14);
+					if (buildInfo != -1) {
+						string explain = GetBuildImpossibleExplain(buildInfo);
 						g.SetColor(255, 255, 255);
-						g.DrawString(str13, (float)(x + 8), (float)((height_ - 17) + 1));
+						g.DrawString(explain, (float)(x + 8), (float)((barBottom - 17) + 1));
 					}
 				}
 			}
 			if (state_ == 3) {
-				int destructRoadModel = -1;
-				apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
-				MapChip chip4 = GetCursorChip();
+				int price = -1;
+				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+				MapChip cursorChip = GetCursorChip();
 				if (buildRoadStartX_ == -1) {
-					string str8 = null;
-					if (((chip4 != null) && (chip4.GetModel() != null)) && buildPermissions_[chip4.yi_][chip4.xi_]) {
-						ChipModel chipModel2 = chip4.GetModel();
-						str8 = chipModel2.name_;
-						destructRoadModel = chipModel2.removal_;
+					string name = null;
+					if (((cursorChip != null) && (cursorChip.GetModel() != null)) && buildPermissions_[cursorChip.yi_][cursorChip.xi_]) {
+						ChipModel chipModel = cursorChip.GetModel();
+						name = chipModel.name_;
+						price = chipModel.removal_;
 					}
-					if (str8 != null) {
+					if (name != null) {
 						g.SetColor(255, 255, 255);
-						g.DrawString(MyFormBase.LT("", str8), (float)(x + 8), (float)((height_ - 17) + 1));
+						g.DrawString(MyFormBase.LT("", name), (float)(x + 8), (float)((barBottom - 17) + 1));
 					}
 				} else {
 					g.SetColor(255, 255, 255);
-					g.DrawString("どこまで撤去しますか？", (float)(x + 8), (float)((height_ - 17) + 1));
-					destructRoadModel = GetDestructRoadPrice(destructRoadModel_);
+					g.DrawString("どこまで撤去しますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
+					price = GetDestructRoadPrice(destructRoadModel_);
 				}
-				if (destructRoadModel > 0) {
-					string str9 = MyFormBase.YEN((long)destructRoadModel);
-					if (destructRoadModel > apdat_.save_.lngs[0]) {
+				if (price > 0) {
+					string priceText = MyFormBase.YEN((long)price);
+					if (price > apdat_.save_.lngs[0]) {
 						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 					} else {
 						g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 					}
-					g.DrawString(str9, (x + num7) - 8, (float)((height_ - 17) + 1), 4);
+					g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
 				}
 			}
 			if (state_ == 2) {
 				string name = apdat_.chipModels_[buildNo_].name_;
-				apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
+				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
 				if (buildRoadStartX_ == -1) {
 					g.SetColor(255, 255, 255);
-					g.DrawString(MyFormBase.LT("", name), (float)(x + 8), (float)((height_ - 17) + 1));
+					g.DrawString(MyFormBase.LT("", name), (float)(x + 8), (float)((barBottom - 17) + 1));
 				} else {
 					g.SetColor(255, 255, 255);
-					g.DrawString("どこまで敷きますか？", (float)(x + 8), (float)((height_ - 17) + 1));
+					g.DrawString("どこまで敷きますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
 					int buildRoadPrice = GetBuildRoadPrice();
 					if (buildRoadPrice != -1) {
-						string str10 = MyFormBase.YEN((long)buildRoadPrice);
+						string priceText = MyFormBase.YEN((long)buildRoadPrice);
 						if (buildRoadPrice > apdat_.save_.lngs[0]) {
 							g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 						} else {
 							g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 						}
-						g.DrawString(str10, (x + num7) - 8, (float)((height_ - 17) + 1), 4);
+						g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
 					}
 				}
 			}
 			if (state_ == 4) {
-				int num16 = -1;
-				apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
-				MapChip chip5 = GetCursorChip();
+				int price = -1;
+				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+				MapChip cursorChip = GetCursorChip();
 				if (buildNo_ == -1) {
-					string str14 = null;
-					if (((chip5 != null) && (chip5.GetModel() != null)) && buildPermissions_[chip5.yi_][chip5.xi_]) {
-						ChipModel chipModel3 = chip5.GetModel();
-						str14 = chipModel3.name_;
+					string name = null;
+					if (((cursorChip != null) && (cursorChip.GetModel() != null)) && buildPermissions_[cursorChip.yi_][cursorChip.xi_]) {
+						ChipModel chipModel = cursorChip.GetModel();
+						name = chipModel.name_;
 					}
-					if (str14 != null) {
+					if (name != null) {
 						g.SetColor(255, 255, 255);
-						g.DrawString(MyFormBase.LT("", str14), (float)(x + 8), (float)((height_ - 17) + 1));
-						num16 = 20;
+						g.DrawString(MyFormBase.LT("", name), (float)(x + 8), (float)((barBottom - 17) + 1));
+						price = 20;
 					} else {
 						g.SetColor(255, 255, 255);
-						g.DrawString("どの施設を配置換えしますか？", (float)(x + 8), (float)((height_ - 17) + 1));
+						g.DrawString("どの施設を配置換えしますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
 					}
 				} else {
 					g.SetColor(255, 255, 255);
-					if (((chip5 != null) && (chip5.xi_ == replaceFromX_)) && (chip5.yi_ == replaceFromY_)) {
-						if (buildFrame_ == chip5.GetFrame()) {
-							g.DrawString("どこに移動しますか？", (float)(x + 8), (float)((height_ - 17) + 1));
+					if (((cursorChip != null) && (cursorChip.xi_ == replaceFromX_)) && (cursorChip.yi_ == replaceFromY_)) {
+						if (buildFrame_ == cursorChip.GetFrame()) {
+							g.DrawString("どこに移動しますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
 						} else {
-							g.DrawString("その場で回転します", (float)(x + 8), (float)((height_ - 17) + 1));
+							g.DrawString("その場で回転します", (float)(x + 8), (float)((barBottom - 17) + 1));
 						}
 					} else {
-						g.DrawString("どこに配置しますか？", (float)(x + 8), (float)((height_ - 17) + 1));
-						num16 = 20;
+						g.DrawString("どこに配置しますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
+						price = 20;
 					}
 				}
-				if (num16 > 0) {
-					string str15 = MyFormBase.YEN((long)num16);
-					if (num16 > apdat_.save_.lngs[0]) {
+				if (price > 0) {
+					string priceText = MyFormBase.YEN((long)price);
+					if (price > apdat_.save_.lngs[0]) {
 						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 					} else {
 						g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 					}
-					g.DrawString(str15, (x + num7) - 8, (float)((height_ - 17) + 1), 4);
+					g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
 				}
 			}
 			if ((state_ == 0) && Active()) {
-				int[] iArray4 = apdat_.map_.GetCellLocation(apdat_.save_.ints[9], apdat_.map_.GetCursorY());
+				int[] cell = apdat_.map_.GetCellLocation(apdat_.save_.ints[9], apdat_.map_.GetCursorY());
 				Building building = apdat_.map_.GetBuilding(apdat_.save_.ints[9], apdat_.map_.GetCursorY());
 				if (touchChip_ != null) {
 					building = touchChip_.GetBuilding();
 				}
-				TerritoryData territory = apdat_.map_.GetTerritory(iArray4[0], iArray4[1]);
-				int num17 = (territory == null) ? -1 : territory.state_;
-				if (num17 == 1) {
-					apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
-					int num18 = x + 8;
-					int num19 = (height_ - 17) + 1;
+				TerritoryData territory = apdat_.map_.GetTerritory(cell[0], cell[1]);
+				int territoryState = (territory == null) ? -1 : territory.state_;
+				if (territoryState == 1) {
+					apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+					int textX = x + 8;
+					int textY = (barBottom - 17) + 1;
 					g.SetColor(255, 255, 255);
-					g.DrawString(LF("10,,+1"), territory.name_, (float)num18, (float)num19);
+					g.DrawString(LF("10,,+1"), territory.name_, (float)textX, (float)textY);
 					g.SetColor(200, 0xff, 0xff);
-					g.DrawString(LF("10,,+1"), "領主", x + (110f * num10), (float)num19);
+					g.DrawString(LF("10,,+1"), "領主", x + (110f * barScale), (float)textY);
 					g.SetColor(255, 255, 255);
-					g.DrawString(LF("10,-10,+1"), apdat_.lordData_[territory.lord_].fname_, x + (190f * num10), (float)num19, 2);
+					g.DrawString(LF("10,-10,+1"), apdat_.lordData_[territory.lord_].fname_, x + (190f * barScale), (float)textY, 2);
 					if (territory.ruler_ == 3) {
-						apdat_.DrawResident(g, (x + num7) - 12, num19 + 14, 0, 0, apdat_.characters_[territory.ruler_].talk_);
+						apdat_.DrawResident(g, (x + barWidth) - 12, textY + 14, 0, 0, apdat_.characters_[territory.ruler_].talk_);
 					} else {
-						apdat_.DrawHuman(g, (x + num7) - 12, num19 + 14, 1, 0, territory.ruler_);
+						apdat_.DrawHuman(g, (x + barWidth) - 12, textY + 14, 1, 0, territory.ruler_);
 					}
-					height_ -= 0x12;
-				} else if (num17 == 0) {
-					if (((apdat_.map_.mcViewLeft_ <= iArray4[0]) && (iArray4[0] <= apdat_.map_.mcViewRight_)) && ((apdat_.map_.mcViewTop_ <= iArray4[1]) && (iArray4[1] <= apdat_.map_.mcViewBottom_))) {
-						apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
-						int num20 = x + 8;
-						int num21 = (height_ - 17) + 1;
+					barBottom -= 0x12;
+				} else if (territoryState == 0) {
+					if (((apdat_.map_.mcViewLeft_ <= cell[0]) && (cell[0] <= apdat_.map_.mcViewRight_)) && ((apdat_.map_.mcViewTop_ <= cell[1]) && (cell[1] <= apdat_.map_.mcViewBottom_))) {
+						apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+						int textX = x + 8;
+						int textY = (barBottom - 17) + 1;
 						g.SetColor(255, 255, 255);
-						g.DrawString(LF("10,,+1"), "この土地は見えていません", (float)num20, (float)num21);
-						height_ -= 0x12;
+						g.DrawString(LF("10,,+1"), "この土地は見えていません", (float)textX, (float)textY);
+						barBottom -= 0x12;
 					}
 				} else {
 					if ((focus_ == null) && (building != null)) {
 						if ((building.model_.type_ == 3) || (building.model_.type_ == 5)) {
-							apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
-							int num22 = x + 8;
-							int num23 = (height_ - 17) + 1;
+							apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+							int textX = x + 8;
+							int textY = (barBottom - 17) + 1;
 							g.SetColor(0x3c, DLGID_TESTLIMIT, 200);
 							if (building.model_.type_ == 3) {
 								if (building.saleItem_ == -1) {
 									g.SetColor(255, 255, 255);
-									g.DrawString(LF("10,,+1"), building.model_.name_, (float)num22, (float)num23);
+									g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
 									g.SetColor(200, 0, 0);
-									g.DrawString(LF("10,,+1"), "営業停止中", (float)((x + num7) - 10), (float)num23, 4);
+									g.DrawString(LF("10,,+1"), "営業停止中", (float)((x + barWidth) - 10), (float)textY, 4);
 								} else {
-									apdat_.resCom_.DrawSeb(g, (float)(x + 2), (float)(num23 - 1), 20, apdat_.itemData_[building.saleItem_].icon_);
+									apdat_.resCom_.DrawSeb(g, (float)(x + 2), (float)(textY - 1), 20, apdat_.itemData_[building.saleItem_].icon_);
 									g.SetColor(255, 255, 255);
-									g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, (float)(num22 + 15), (float)num23);
-									num22 += 80;
+									g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, (float)(textX + 15), (float)textY);
+									textX += 80;
 									if (!MyFormBase.Jp()) {
-										num22 += 10;
+										textX += 10;
 									}
-									int num24 = num22;
-									apdat_.DrawRankingGauge(g, num24, num23 + 1, (int)(100f * num10), building.GetStockTotal(), building.GetStockMax(), 0);
+									apdat_.DrawRankingGauge(g, textX, textY + 1, (int)(100f * barScale), building.GetStockTotal(), building.GetStockMax(), 0);
 									g.SetColor(255, 255, 255);
-									apdat_.DrawMoney(g, (x + num7) - 8, num23 + 2, apdat_.itemData_[building.saleItem_].price_, 4, 0x23);
+									apdat_.DrawMoney(g, (x + barWidth) - 8, textY + 2, apdat_.itemData_[building.saleItem_].price_, 4, 0x23);
 								}
 							} else if (building.model_.type_ == 5) {
 								g.SetColor(255, 255, 255);
-								g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, (float)(num22 + 0x24), (float)num23, 2);
-								num22 += 0x4d;
+								g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, (float)(textX + 0x24), (float)textY, 2);
+								textX += 0x4d;
 								if (!MyFormBase.Jp()) {
-									num22 += 10;
+									textX += 10;
 								}
-								int num25 = num22;
-								apdat_.DrawRankingGauge(g, num25, num23 + 1, (int)(100f * num10), building.GetStockTotal(), building.GetStockMax(), 0);
+								apdat_.DrawRankingGauge(g, textX, textY + 1, (int)(100f * barScale), building.GetStockTotal(), building.GetStockMax(), 0);
 								g.SetColor(255, 255, 255);
-								apdat_.DrawMoney(g, (x + num7) - 8, num23 + 2, apdat_.itemData_[building.GetProductItem()].price_, 4, 0x23);
+								apdat_.DrawMoney(g, (x + barWidth) - 8, textY + 2, apdat_.itemData_[building.GetProductItem()].price_, 4, 0x23);
 							}
-							height_ -= 0x12;
+							barBottom -= 0x12;
 						}
 					}
 					if ((building != null) && (building.model_.type_ == 1)) {
-						apdat_.DrawSebScale(g, x, height_ - 22, apdat_.resGame_.seb[0], 0, num7, -1);
-						int num26 = x + 8;
-						int num27 = (height_ - 17) + 1;
+						apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+						int textX = x + 8;
+						int textY = (barBottom - 17) + 1;
 						g.SetColor(255, 255, 255);
-						g.DrawString(LF("10,,+1"), building.model_.name_, (float)num26, (float)num27);
+						g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
 						g.SetColor(200, 0xff, 0xff);
-						g.DrawString(LF("10,,+1"), "住民", (float)((int)(100f * num10)), (float)num27);
+						g.DrawString(LF("10,,+1"), "住民", (float)((int)(100f * barScale)), (float)textY);
 						Human human = building.human_;
 						g.SetColor(255, 255, 255);
 						if (human == null) {
-							g.DrawString(LF("10,,+1"), "------", (float)((int)(185f * num10)), (float)num27, 2);
+							g.DrawString(LF("10,,+1"), "------", (float)((int)(185f * barScale)), (float)textY, 2);
 						} else {
-							g.DrawString(LF("10,,+1", g, human.GetCharacter().name_, 0x48), human.GetCharacter().name_, (float)((int)(185f * num10)), (float)num27, 2);
-							apdat_.DrawHuman(g, (x + num7) - 12, num27 + 14, 1, 0, human.characterIndex_);
+							g.DrawString(LF("10,,+1", g, human.GetCharacter().name_, 0x48), human.GetCharacter().name_, (float)((int)(185f * barScale)), (float)textY, 2);
+							apdat_.DrawHuman(g, (x + barWidth) - 12, textY + 14, 1, 0, human.characterIndex_);
 						}
-						height_ -= 0x12;
+						barBottom -= 0x12;
 					}
 				}
 			}
-			if (flag2) {
+			if (scaled) {
 				g.EndLocalCoordination();
 				g.PopMatrix();
 			}
 			if (((apdat_.warLord_ != -1) && (apdat_.warMarchTimeMax_ != -1)) && (apdat_.warMarchTime_ < apdat_.warMarchTimeMax_)) {
 				if ((state_ == 0) || (state_ == 7)) {
-					int num28 = 2;
-					int num29 = 2;
+					int markX = 2;
+					int markY = 2;
 					if (CheckWorldMode()) {
-						num29 += AppData.WORLDVIEW_Y;
+						markY += AppData.WORLDVIEW_Y;
 					} else {
-						num29 += VIEW_Y;
+						markY += VIEW_Y;
 					}
-					int num30 = 0x15180;
-					int num31 = ((((apdat_.warMarchTimeMax_ - apdat_.warMarchTime_) + num30) - 1) - 7200) / num30;
-					apdat_.resGame_.DrawSeb(g, (float)num28, (float)num29, 34);
-					apdat_.DrawNumImage(g, 0x41, num31, (num28 + 0x4d) + (MyFormBase.Jp() ? 0 : 10), num29 + 13, 0, 68);
+					int oneDay = 0x15180;
+					int daysLeft = ((((apdat_.warMarchTimeMax_ - apdat_.warMarchTime_) + oneDay) - 1) - 7200) / oneDay;
+					apdat_.resGame_.DrawSeb(g, (float)markX, (float)markY, 34);
+					apdat_.DrawNumImage(g, 0x41, daysLeft, (markX + 0x4d) + (MyFormBase.Jp() ? 0 : 10), markY + 13, 0, 68);
 				}
 			}
-			if (apdat_.IsTopForm(this) && flag) {
+			if (apdat_.IsTopForm(this) && showPopups) {
 				if (((state_ == 0) || (state_ == 7)) || ((state_ == 1) || ((state_ == 2) || (state_ == 3)))) {
-					int num32 = -1;
+					int category = -1;
 					if ((state_ != 0) && (state_ != 7)) {
-						num32 = 100;
+						category = 100;
 					}
 					if (state_ == 7) {
-						height_ = AppData.WORLDVIEW_Y + AppData.WORLDVIEW_H;
-						g.SetClip(AppData.WORLDVIEW_X, AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, height_ - AppData.WORLDVIEW_Y);
+						barBottom = AppData.WORLDVIEW_Y + AppData.WORLDVIEW_H;
+						g.SetClip(AppData.WORLDVIEW_X, AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, barBottom - AppData.WORLDVIEW_Y);
 					} else {
 						if ((state_ == 1) || ((state_ == 2) || (state_ == 3))) {
-							height_ -= 22;
+							barBottom -= 22;
 						}
-						g.SetClip(VIEW_X, VIEW_Y, VIEW_W, height_ - VIEW_Y);
+						g.SetClip(VIEW_X, VIEW_Y, VIEW_W, barBottom - VIEW_Y);
 					}
-					apdat_.DrawPopupMessage(g, height_, num32);
-					apdat_.DrawPopupMessage(g, height_, true, num32);
+					apdat_.DrawPopupMessage(g, barBottom, category);
+					apdat_.DrawPopupMessage(g, barBottom, true, category);
 					g.ClearClip();
 				}
 			}
 			if ((state_ == 13) && (casketMode_ == 1)) {
-				ChipModel model2 = casket_.GetModel();
+				ChipModel casketModel = casket_.GetModel();
 				ItemData itemData = null;
-				string str16 = null;
-				if (model2.execItem_ != -1) {
-					itemData = apdat_.itemData_[model2.execItem_];
-					str16 = itemData.name_;
+				string valueText = null;
+				if (casketModel.execItem_ != -1) {
+					itemData = apdat_.itemData_[casketModel.execItem_];
+					valueText = itemData.name_;
 				} else {
-					str16 = MyFormBase.YEN((long)model2.execItemNum_);
+					valueText = MyFormBase.YEN((long)casketModel.execItemNum_);
 				}
-				int y3 = VIEW_Y + (VIEW_H / 2);
-				y3 -= 6;
-				int num36 = Graph.Easing(0, 0xff, 2, frame_, 0);
+				int popupY = VIEW_Y + (VIEW_H / 2);
+				popupY -= 6;
+				int alpha = Graph.Easing(0, 0xff, 2, frame_, 0);
 				if (frame_ > 20) {
-					num36 = Graph.Easing(0xff, 0, 2, frame_ - 20, 0);
+					alpha = Graph.Easing(0xff, 0, 2, frame_ - 20, 0);
 				}
-				g.SetRenderMode(1, num36, 0xff - num36);
-				apdat_.resWorld_.DrawSeb(g, (float)(view_.GetGameWidth() / 2), (float)y3, 9, 1);
-				y3 -= 14;
+				g.SetRenderMode(1, alpha, 0xff - alpha);
+				apdat_.resWorld_.DrawSeb(g, (float)(view_.GetGameWidth() / 2), (float)popupY, 9, 1);
+				popupY -= 14;
 				if (frame_ >= 3) {
-					int num37 = frame_ - 3;
+					int localFrame = frame_ - 3;
 					g.SetColor(0xff, 0xff, 0xff);
-					g.DrawStringBold(MyFormBase.LT("", str16), (float)(view_.GetGameWidth() / 2), (float)((y3 + 8) + AppData.ClampMin(2 - num37, 0)), Graphics.GetColorOfRGB(0, 0, 0), 2);
+					g.DrawStringBold(MyFormBase.LT("", valueText), (float)(view_.GetGameWidth() / 2), (float)((popupY + 8) + AppData.ClampMin(2 - localFrame, 0)), Graphics.GetColorOfRGB(0, 0, 0), 2);
 				}
 				if (frame_ >= 5) {
 					apdat_.resCom_.seb[0x30].Frame();
-					apdat_.resCom_.DrawSeb(g, (float)((view_.GetGameWidth() / 2) + 0x55), (float)(y3 + 20), 0x30);
+					apdat_.resCom_.DrawSeb(g, (float)((view_.GetGameWidth() / 2) + 0x55), (float)(popupY + 20), 0x30);
 				}
 				g.SetRenderMode();
 			}
@@ -480,9 +478,9 @@ namespace form
 					apdat_.warLord_ = -1;
 					worldBeginCursor_[0] = worldCursorX_;
 					worldBeginCursor_[1] = worldCursorY_;
-					int[] numArray2 = apdat_.GetIsometric(lord.position_[0], lord.position_[1], 10, 5);
-					worldEndCursor_[0] = numArray2[0] + 10;
-					worldEndCursor_[1] = (numArray2[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[lord.position_[1]][lord.position_[0]][0]][0];
+					int[] isometric = apdat_.GetIsometric(lord.position_[0], lord.position_[1], 10, 5);
+					worldEndCursor_[0] = isometric[0] + 10;
+					worldEndCursor_[1] = (isometric[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[lord.position_[1]][lord.position_[0]][0]][0];
 					worldFocusId_ = -1;
 					worldOpenMode_ = 0;
 					Vector vector = new Vector();
@@ -498,35 +496,35 @@ namespace form
 					worldOpenCasketIndex_ = 0;
 				}
 				if (state_ == 9) {
-					LordData data4 = openLord_;
-					int[] numArray3 = data4.GetAppearPosition();
+					LordData lord = openLord_;
+					int[] appearPos = lord.GetAppearPosition();
 					worldBeginCursor_[0] = worldCursorX_;
 					worldBeginCursor_[1] = worldCursorY_;
-					int[] numArray4 = apdat_.GetIsometric(numArray3[0], numArray3[1], 10, 5);
-					worldEndCursor_[0] = numArray4[0] + 10;
-					worldEndCursor_[1] = (numArray4[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[numArray3[1]][numArray3[0]][0]][0];
+					int[] isometric = apdat_.GetIsometric(appearPos[0], appearPos[1], 10, 5);
+					worldEndCursor_[0] = isometric[0] + 10;
+					worldEndCursor_[1] = (isometric[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[appearPos[1]][appearPos[0]][0]][0];
 					worldFocusId_ = -1;
 				}
 				if (state_ == 10) {
-					LordData data5 = openLord_ = apdat_.lordData_[apdat_.warLord_];
+					LordData lord = openLord_ = apdat_.lordData_[apdat_.warLord_];
 					apdat_.warLord_ = -1;
 					worldBeginCursor_[0] = worldCursorX_;
 					worldBeginCursor_[1] = worldCursorY_;
-					int[] numArray5 = apdat_.GetIsometric(data5.position_[0], data5.position_[1], 10, 5);
-					worldEndCursor_[0] = numArray5[0] + 10;
-					worldEndCursor_[1] = (numArray5[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[data5.position_[1]][data5.position_[0]][0]][0];
-					int[][] winScript = data5.GetWinScript();
+					int[] isometric = apdat_.GetIsometric(lord.position_[0], lord.position_[1], 10, 5);
+					worldEndCursor_[0] = isometric[0] + 10;
+					worldEndCursor_[1] = (isometric[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[lord.position_[1]][lord.position_[0]][0]][0];
+					int[][] winScript = lord.GetWinScript();
 					worldFreeChara_ = -1;
 					for (int k = 0; k < winScript.Length; k++) {
-						int num7 = winScript[k][0];
-						if (num7 == 15) {
+						int command = winScript[k][0];
+						if (command == 15) {
 							worldFreeChara_ = winScript[k][1];
 							break;
 						}
-						if (num7 == 9) {
-							ItemData data6 = apdat_.itemData_[winScript[k][1]];
-							if ((data6.category_ == 4) && (data6.equipSpecial_[0] == 1)) {
-								worldFreeChara_ = data6.equipSpecial_[1];
+						if (command == 9) {
+							ItemData item = apdat_.itemData_[winScript[k][1]];
+							if ((item.category_ == 4) && (item.equipSpecial_[0] == 1)) {
+								worldFreeChara_ = item.equipSpecial_[1];
 								break;
 							}
 						}
@@ -562,16 +560,16 @@ namespace form
 		public void SetStateSoftLabel (int state) {
 			if (fadeType_ != -1) {
 			} else {
-				int[] numArray = softLabels_[state];
-				if (numArray != null) {
-					int left = numArray[0];
-					int right = numArray[1];
+				int[] labels = softLabels_[state];
+				if (labels != null) {
+					int left = labels[0];
+					int right = labels[1];
 					if (((state == 1) || ((state == 2) && (buildRoadStartX_ == -1))) || ((state == 4) && (buildNo_ != -1))) {
-						bool flag = apdat_.chipModels_[buildNo_].CheckRotate();
-						if ((flag && (buildNo_ == 0x1f)) && (GetRotateBuildBridge().Length != 2)) {
-							flag = false;
+						bool rotate = apdat_.chipModels_[buildNo_].CheckRotate();
+						if ((rotate && (buildNo_ == 0x1f)) && (GetRotateBuildBridge().Length != 2)) {
+							rotate = false;
 						}
-						if (flag) {
+						if (rotate) {
 							left = 10;
 						}
 					}
