@@ -300,8 +300,8 @@ namespace form
 					float scy = main.AppData.WORLDVIEW_Y - worldCamY_ * scale;
 
 					data.LordData lord = apdat_.lordData_[worldMarkLord_];
-					int i1 = (int)lord.position_[0];
-					int i2 = (int)lord.position_[1];
+					int i1 = lord.position_[0];
+					int i2 = lord.position_[1];
 					int[] pos = apdat_.GetIsometric(i1,i2,STATE_WORLD_ANIMAL,5);
 					float w = pos[0];
 					float h = pos[1] - 5;
@@ -420,7 +420,7 @@ namespace form
 					if(frame_ >= 5)
 					{
 						apdat_.resCom_.seb[48].Frame();
-						apdat_.resCom_.DrawSeb(g,(float)(w + 85),(float)(h2 + 20),48);
+						apdat_.resCom_.DrawSeb(g,w + 85,h2 + 20,48);
 					}
 
 					g.SetRenderMode();

@@ -35,10 +35,10 @@ namespace form
 						}
 						int centerX = VIEW_X + (((isometric[0] + 30) - camX_) * scale_) / 100;
 						int centerY = VIEW_Y + (((isometric[1] + 15) - camY_) * scale_) / 100;
-						apdat_.resGame_.DrawSeb(g, (float)(centerX + 60), (float)(centerY - 30), 54, 0);
-						apdat_.resGame_.DrawSeb(g, (float)(centerX + 60), (float)(centerY + 30), 54, 1);
-						apdat_.resGame_.DrawSeb(g, (float)(centerX - 60), (float)(centerY + 30), 54, 2);
-						apdat_.resGame_.DrawSeb(g, (float)((centerX - 60) - 2), (float)((centerY - 30) - 7), 54, 3);
+						apdat_.resGame_.DrawSeb(g, centerX + 60, centerY - 30, 54, 0);
+						apdat_.resGame_.DrawSeb(g, centerX + 60, centerY + 30, 54, 1);
+						apdat_.resGame_.DrawSeb(g, centerX - 60, centerY + 30, 54, 2);
+						apdat_.resGame_.DrawSeb(g, (centerX - 60) - 2, (centerY - 30) - 7, 54, 3);
 						g.SetRenderMode();
 					}
 					int lastTouchX = view_.lastTouchX;
@@ -47,19 +47,19 @@ namespace form
 					int height = VIEW_H - 22;
 					if (lastTouchY < (VIEW_Y + 24)) {
 						apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 0, width, -1);
-						apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + (width / 2)), (float)VIEW_Y, 53, 0);
+						apdat_.resGame_.DrawSeb(g, VIEW_X + (width / 2), VIEW_Y, 53, 0);
 					}
 					if (lastTouchX > ((VIEW_X + width) - 24)) {
 						apdat_.DrawSebScale(g, VIEW_X + width, VIEW_Y, apdat_.resGame_.seb[52], 1, -1, height);
-						apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + width), (float)(VIEW_Y + (height / 2)), 53, 1);
+						apdat_.resGame_.DrawSeb(g, VIEW_X + width, VIEW_Y + (height / 2), 53, 1);
 					}
 					if (lastTouchY > ((VIEW_Y + height) - 24)) {
 						apdat_.DrawSebScale(g, VIEW_X, VIEW_Y + height, apdat_.resGame_.seb[52], 2, width, -1);
-						apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + (width / 2)), (float)(VIEW_Y + height), 53, 2);
+						apdat_.resGame_.DrawSeb(g, VIEW_X + (width / 2), VIEW_Y + height, 53, 2);
 					}
 					if (lastTouchX < (VIEW_X + 24)) {
 						apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 3, -1, height);
-						apdat_.resGame_.DrawSeb(g, (float)VIEW_X, (float)(VIEW_Y + (height / 2)), 53, 3);
+						apdat_.resGame_.DrawSeb(g, VIEW_X, VIEW_Y + (height / 2), 53, 3);
 					}
 				}
 			}
@@ -69,10 +69,10 @@ namespace form
 			int barWidth = gameWidth - (sideWidth * 2);
 			int x = sideWidth;
 			int y = (VIEW_Y + VIEW_H) + 0;
-			float barScale = ((float)AppData.ClampMin(barWidth, 240)) / 240f;
+			float barScale = AppData.ClampMin(barWidth, 240) / 240f;
 			bool scaled = false;
 			if (barWidth < 240) {
-				g.PushMatrix(Matrix.ScaleTemporary(((float)barWidth) / 240f, ((float)barWidth) / 240f, 0f, 0f));
+				g.PushMatrix(Matrix.ScaleTemporary(barWidth / 240f, barWidth / 240f, 0f, 0f));
 				g.BeginLocalCoordination(ref x, ref y);
 				barWidth = 240;
 				scaled = true;
@@ -91,7 +91,7 @@ namespace form
 						label = MyFormBase.LT("", name);
 					}
 					g.SetColor(255, 255, 255);
-					g.DrawString(label, (float)(x + 8), (float)((barBottom - 17) + 1));
+					g.DrawString(label, x + 8, (barBottom - 17) + 1);
 				} else {
 					int buildInfo = -1;
 					int shownPrice = -1;
@@ -99,7 +99,7 @@ namespace form
 					if (cursorChip != null) {
 						if (buildPermissions_[cursorChip.yi_][cursorChip.xi_]) {
 							g.SetColor(255, 255, 255);
-							g.DrawString(MyFormBase.LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), (float)(x + 8), (float)((barBottom - 17) + 1));
+							g.DrawString(MyFormBase.LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), x + 8, (barBottom - 17) + 1);
 							if ((cursorChip != null) && (cursorChip.GetModelType() == 1)) {
 								DrawHouseResidentInfo(g, x + ((int)(92f * barScale)), (barBottom - 17) + 1, cursorChip);
 							}
@@ -111,18 +111,18 @@ namespace form
 						buildInfo = 1;
 					}
 					if (shownPrice != -1) {
-						string priceText = MyFormBase.YEN((long)shownPrice);
+						string priceText = MyFormBase.YEN(shownPrice);
 						if (shownPrice > apdat_.save_.lngs[0]) {
 							g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 						} else {
 							g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 						}
-						g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
+						g.DrawString(priceText, (x + barWidth) - 8, (barBottom - 17) + 1, 4);
 					}
 					if (buildInfo != -1) {
 						string explain = GetBuildImpossibleExplain(buildInfo);
 						g.SetColor(255, 255, 255);
-						g.DrawString(explain, (float)(x + 8), (float)((barBottom - 17) + 1));
+						g.DrawString(explain, x + 8, (barBottom - 17) + 1);
 					}
 				}
 			}
@@ -139,21 +139,21 @@ namespace form
 					}
 					if (name != null) {
 						g.SetColor(255, 255, 255);
-						g.DrawString(MyFormBase.LT("", name), (float)(x + 8), (float)((barBottom - 17) + 1));
+						g.DrawString(MyFormBase.LT("", name), x + 8, (barBottom - 17) + 1);
 					}
 				} else {
 					g.SetColor(255, 255, 255);
-					g.DrawString("どこまで撤去しますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
+					g.DrawString("どこまで撤去しますか？", x + 8, (barBottom - 17) + 1);
 					price = GetDestructRoadPrice(destructRoadModel_);
 				}
 				if (price > 0) {
-					string priceText = MyFormBase.YEN((long)price);
+					string priceText = MyFormBase.YEN(price);
 					if (price > apdat_.save_.lngs[0]) {
 						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 					} else {
 						g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 					}
-					g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
+					g.DrawString(priceText, (x + barWidth) - 8, (barBottom - 17) + 1, 4);
 				}
 			}
 			if (state_ == 2) {
@@ -161,19 +161,19 @@ namespace form
 				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
 				if (buildRoadStartX_ == -1) {
 					g.SetColor(255, 255, 255);
-					g.DrawString(MyFormBase.LT("", name), (float)(x + 8), (float)((barBottom - 17) + 1));
+					g.DrawString(MyFormBase.LT("", name), x + 8, (barBottom - 17) + 1);
 				} else {
 					g.SetColor(255, 255, 255);
-					g.DrawString("どこまで敷きますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
+					g.DrawString("どこまで敷きますか？", x + 8, (barBottom - 17) + 1);
 					int buildRoadPrice = GetBuildRoadPrice();
 					if (buildRoadPrice != -1) {
-						string priceText = MyFormBase.YEN((long)buildRoadPrice);
+						string priceText = MyFormBase.YEN(buildRoadPrice);
 						if (buildRoadPrice > apdat_.save_.lngs[0]) {
 							g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 						} else {
 							g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 						}
-						g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
+						g.DrawString(priceText, (x + barWidth) - 8, (barBottom - 17) + 1, 4);
 					}
 				}
 			}
@@ -189,33 +189,33 @@ namespace form
 					}
 					if (name != null) {
 						g.SetColor(255, 255, 255);
-						g.DrawString(MyFormBase.LT("", name), (float)(x + 8), (float)((barBottom - 17) + 1));
+						g.DrawString(MyFormBase.LT("", name), x + 8, (barBottom - 17) + 1);
 						price = 20;
 					} else {
 						g.SetColor(255, 255, 255);
-						g.DrawString("どの施設を配置換えしますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
+						g.DrawString("どの施設を配置換えしますか？", x + 8, (barBottom - 17) + 1);
 					}
 				} else {
 					g.SetColor(255, 255, 255);
 					if (((cursorChip != null) && (cursorChip.xi_ == replaceFromX_)) && (cursorChip.yi_ == replaceFromY_)) {
 						if (buildFrame_ == cursorChip.GetFrame()) {
-							g.DrawString("どこに移動しますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
+							g.DrawString("どこに移動しますか？", x + 8, (barBottom - 17) + 1);
 						} else {
-							g.DrawString("その場で回転します", (float)(x + 8), (float)((barBottom - 17) + 1));
+							g.DrawString("その場で回転します", x + 8, (barBottom - 17) + 1);
 						}
 					} else {
-						g.DrawString("どこに配置しますか？", (float)(x + 8), (float)((barBottom - 17) + 1));
+						g.DrawString("どこに配置しますか？", x + 8, (barBottom - 17) + 1);
 						price = 20;
 					}
 				}
 				if (price > 0) {
-					string priceText = MyFormBase.YEN((long)price);
+					string priceText = MyFormBase.YEN(price);
 					if (price > apdat_.save_.lngs[0]) {
 						g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
 					} else {
 						g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
 					}
-					g.DrawString(priceText, (x + barWidth) - 8, (float)((barBottom - 17) + 1), 4);
+					g.DrawString(priceText, (x + barWidth) - 8, (barBottom - 17) + 1, 4);
 				}
 			}
 			if ((state_ == 0) && Active()) {
@@ -231,11 +231,11 @@ namespace form
 					int textX = x + 8;
 					int textY = (barBottom - 17) + 1;
 					g.SetColor(255, 255, 255);
-					g.DrawString(LF("10,,+1"), territory.name_, (float)textX, (float)textY);
+					g.DrawString(LF("10,,+1"), territory.name_, textX, textY);
 					g.SetColor(200, 0xff, 0xff);
-					g.DrawString(LF("10,,+1"), "領主", x + (110f * barScale), (float)textY);
+					g.DrawString(LF("10,,+1"), "領主", x + (110f * barScale), textY);
 					g.SetColor(255, 255, 255);
-					g.DrawString(LF("10,-10,+1"), apdat_.lordData_[territory.lord_].fname_, x + (190f * barScale), (float)textY, 2);
+					g.DrawString(LF("10,-10,+1"), apdat_.lordData_[territory.lord_].fname_, x + (190f * barScale), textY, 2);
 					if (territory.ruler_ == 3) {
 						apdat_.DrawResident(g, (x + barWidth) - 12, textY + 14, 0, 0, apdat_.characters_[territory.ruler_].talk_);
 					} else {
@@ -248,7 +248,7 @@ namespace form
 						int textX = x + 8;
 						int textY = (barBottom - 17) + 1;
 						g.SetColor(255, 255, 255);
-						g.DrawString(LF("10,,+1"), "この土地は見えていません", (float)textX, (float)textY);
+						g.DrawString(LF("10,,+1"), "この土地は見えていません", textX, textY);
 						barBottom -= 0x12;
 					}
 				} else {
@@ -261,13 +261,13 @@ namespace form
 							if (building.model_.type_ == 3) {
 								if (building.saleItem_ == -1) {
 									g.SetColor(255, 255, 255);
-									g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
+									g.DrawString(LF("10,,+1"), building.model_.name_, textX, textY);
 									g.SetColor(200, 0, 0);
-									g.DrawString(LF("10,,+1"), "営業停止中", (float)((x + barWidth) - 10), (float)textY, 4);
+									g.DrawString(LF("10,,+1"), "営業停止中", (x + barWidth) - 10, textY, 4);
 								} else {
-									apdat_.resCom_.DrawSeb(g, (float)(x + 2), (float)(textY - 1), 20, apdat_.itemData_[building.saleItem_].icon_);
+									apdat_.resCom_.DrawSeb(g, x + 2, textY - 1, 20, apdat_.itemData_[building.saleItem_].icon_);
 									g.SetColor(255, 255, 255);
-									g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, (float)(textX + 15), (float)textY);
+									g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, textX + 15, textY);
 									textX += 80;
 									if (!MyFormBase.Jp()) {
 										textX += 10;
@@ -278,7 +278,7 @@ namespace form
 								}
 							} else if (building.model_.type_ == 5) {
 								g.SetColor(255, 255, 255);
-								g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, (float)(textX + 0x24), (float)textY, 2);
+								g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, textX + 0x24, textY, 2);
 								textX += 0x4d;
 								if (!MyFormBase.Jp()) {
 									textX += 10;
@@ -295,15 +295,15 @@ namespace form
 						int textX = x + 8;
 						int textY = (barBottom - 17) + 1;
 						g.SetColor(255, 255, 255);
-						g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
+						g.DrawString(LF("10,,+1"), building.model_.name_, textX, textY);
 						g.SetColor(200, 0xff, 0xff);
-						g.DrawString(LF("10,,+1"), "住民", (float)((int)(100f * barScale)), (float)textY);
+						g.DrawString(LF("10,,+1"), "住民", (int)(100f * barScale), textY);
 						Human human = building.human_;
 						g.SetColor(255, 255, 255);
 						if (human == null) {
-							g.DrawString(LF("10,,+1"), "------", (float)((int)(185f * barScale)), (float)textY, 2);
+							g.DrawString(LF("10,,+1"), "------", (int)(185f * barScale), textY, 2);
 						} else {
-							g.DrawString(LF("10,,+1", g, human.GetCharacter().name_, 0x48), human.GetCharacter().name_, (float)((int)(185f * barScale)), (float)textY, 2);
+							g.DrawString(LF("10,,+1", g, human.GetCharacter().name_, 0x48), human.GetCharacter().name_, (int)(185f * barScale), textY, 2);
 							apdat_.DrawHuman(g, (x + barWidth) - 12, textY + 14, 1, 0, human.characterIndex_);
 						}
 						barBottom -= 0x12;
@@ -325,7 +325,7 @@ namespace form
 					}
 					int oneDay = 0x15180;
 					int daysLeft = ((((apdat_.warMarchTimeMax_ - apdat_.warMarchTime_) + oneDay) - 1) - 7200) / oneDay;
-					apdat_.resGame_.DrawSeb(g, (float)markX, (float)markY, 34);
+					apdat_.resGame_.DrawSeb(g, markX, markY, 34);
 					apdat_.DrawNumImage(g, 0x41, daysLeft, (markX + 0x4d) + (MyFormBase.Jp() ? 0 : 10), markY + 13, 0, 68);
 				}
 			}
@@ -357,7 +357,7 @@ namespace form
 					itemData = apdat_.itemData_[casketModel.execItem_];
 					valueText = itemData.name_;
 				} else {
-					valueText = MyFormBase.YEN((long)casketModel.execItemNum_);
+					valueText = MyFormBase.YEN(casketModel.execItemNum_);
 				}
 				int popupY = VIEW_Y + (VIEW_H / 2);
 				popupY -= 6;
@@ -366,16 +366,16 @@ namespace form
 					alpha = Graph.Easing(0xff, 0, 2, frame_ - 20, 0);
 				}
 				g.SetRenderMode(1, alpha, 0xff - alpha);
-				apdat_.resWorld_.DrawSeb(g, (float)(view_.GetGameWidth() / 2), (float)popupY, 9, 1);
+				apdat_.resWorld_.DrawSeb(g, view_.GetGameWidth() / 2, popupY, 9, 1);
 				popupY -= 14;
 				if (frame_ >= 3) {
 					int localFrame = frame_ - 3;
 					g.SetColor(0xff, 0xff, 0xff);
-					g.DrawStringBold(MyFormBase.LT("", valueText), (float)(view_.GetGameWidth() / 2), (float)((popupY + 8) + AppData.ClampMin(2 - localFrame, 0)), Graphics.GetColorOfRGB(0, 0, 0), 2);
+					g.DrawStringBold(MyFormBase.LT("", valueText), view_.GetGameWidth() / 2, (popupY + 8) + AppData.ClampMin(2 - localFrame, 0), Graphics.GetColorOfRGB(0, 0, 0), 2);
 				}
 				if (frame_ >= 5) {
 					apdat_.resCom_.seb[0x30].Frame();
-					apdat_.resCom_.DrawSeb(g, (float)((view_.GetGameWidth() / 2) + 0x55), (float)(popupY + 20), 0x30);
+					apdat_.resCom_.DrawSeb(g, (view_.GetGameWidth() / 2) + 0x55, popupY + 20, 0x30);
 				}
 				g.SetRenderMode();
 			}

@@ -133,7 +133,6 @@ namespace form
 						alpha = 96;
 					}
 					int dataId = modelId;
-					int modelType = model.type_;
 					// The ground under the chip goes one depth unit behind it.
 					if (mc.CheckSpace())
 					{
@@ -147,7 +146,7 @@ namespace form
 						continue;
 					}
 					// Type 8 never shows the construction animation.
-					if (mc.IsConstructing() && modelType != 8)
+					if (mc.IsConstructing() && type != 8)
 					{
 						int buildseb = this.apdat_.chipModels_[1].seb_;
 						game.Building building = mc.GetBuilding();
@@ -424,12 +423,10 @@ namespace form
 							if (drawFrame == 0)
 							{
 								effectX += 80;
-								effectY = effectY;
 							}
 							else
 							{
 								effectX += -20;
-								effectY = effectY;
 							}
 							effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[5], effectX, effectY, drawFrame);
 							effectZlist = this.GetZListBitsFront(frontClips, effectClip);
@@ -447,12 +444,10 @@ namespace form
 							if (drawFrame == 0)
 							{
 								effectX += 80;
-								effectY = effectY;
 							}
 							else
 							{
 								effectX += -20;
-								effectY = effectY;
 							}
 							effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[6], effectX, effectY, drawFrame);
 							effectZlist = this.GetZListBitsFront(frontClips, effectClip);
@@ -781,7 +776,6 @@ namespace form
 				{
 					offz = -15;
 				}
-				bubbleX = bubbleX;
 				bubbleY += offz;
 				// drawFukidashiNo_ is a timed bubble that takes priority over fukidashiNo_. It
 				// clears itself once drawFukidashiTime_ reaches drawFukidashiTimeMax_. The
@@ -839,7 +833,6 @@ namespace form
 			for (int li = 0; li < model.depthLayers_[frame].Length; ++li)
 			{
 				int attr = model.depthLayers_[frame][li][1];
-				int alphaTmp = alpha;
 				if (floor)
 				{
 					if (null == frontClips)
@@ -873,7 +866,7 @@ namespace form
 					continue;
 				}
 				attr += depth;
-				this.InsertGameObjectLayer(zlist, 2, model.id_ * 10000 + mc.yi_ * DLGID_TESTLIMIT + mc.xi_, attr, model.seb_, frame, x, y, flag, model.depthLayers_[frame][li][0], alphaTmp);
+				this.InsertGameObjectLayer(zlist, 2, model.id_ * 10000 + mc.yi_ * DLGID_TESTLIMIT + mc.xi_, attr, model.seb_, frame, x, y, flag, model.depthLayers_[frame][li][0], alpha);
 				if (li != 0)
 				{
 					continue;
@@ -890,8 +883,7 @@ namespace form
 					int no = this.apdat_.save_.ints[23] / 6 % 2 * 2 + sid;
 					seb = this.apdat_.resGame_.seb[33];
 					clip = this.apdat_.GetBRectSeb(seb, x, y, no);
-					bool t = territoryData.CheckVisible();
-					if (t)
+					if (territoryData.CheckVisible())
 					{
 						zlist = this.GetZListBitsFront(frontClips, clip);
 						if (zlist != 0)
