@@ -300,9 +300,9 @@ namespace form
 					float scy = main.AppData.WORLDVIEW_Y - worldCamY_ * scale;
 
 					data.LordData lord = apdat_.lordData_[worldMarkLord_];
-					int i1 = lord.position_[0];
-					int i2 = lord.position_[1];
-					int[] pos = apdat_.GetIsometric(i1,i2,STATE_WORLD_ANIMAL,5);
+					int cellX = lord.position_[0];
+					int cellY = lord.position_[1];
+					int[] pos = apdat_.GetIsometric(cellX,cellY,STATE_WORLD_ANIMAL,5);
 					float w = pos[0];
 					float h = pos[1] - 5;
 					float rw = 20;
