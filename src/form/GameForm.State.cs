@@ -241,7 +241,7 @@ namespace form
 					} else {
 						apdat_.DrawHuman(g, (x + barWidth) - 12, textY + 14, 1, 0, territory.ruler_);
 					}
-					barBottom -= 0x12;
+					barBottom -= 18;
 				} else if (territoryState == 0) {
 					if (((apdat_.map_.mcViewLeft_ <= cell[0]) && (cell[0] <= apdat_.map_.mcViewRight_)) && ((apdat_.map_.mcViewTop_ <= cell[1]) && (cell[1] <= apdat_.map_.mcViewBottom_))) {
 						apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
@@ -249,7 +249,7 @@ namespace form
 						int textY = (barBottom - 17) + 1;
 						g.SetColor(255, 255, 255);
 						g.DrawString(LF("10,,+1"), "この土地は見えていません", textX, textY);
-						barBottom -= 0x12;
+						barBottom -= 18;
 					}
 				} else {
 					if ((focus_ == null) && (building != null)) {
@@ -274,20 +274,20 @@ namespace form
 									}
 									apdat_.DrawRankingGauge(g, textX, textY + 1, (int)(100f * barScale), building.GetStockTotal(), building.GetStockMax(), 0);
 									g.SetColor(255, 255, 255);
-									apdat_.DrawMoney(g, (x + barWidth) - 8, textY + 2, apdat_.itemData_[building.saleItem_].price_, 4, 0x23);
+									apdat_.DrawMoney(g, (x + barWidth) - 8, textY + 2, apdat_.itemData_[building.saleItem_].price_, 4, 35);
 								}
 							} else if (building.model_.type_ == 5) {
 								g.SetColor(255, 255, 255);
-								g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, textX + 0x24, textY, 2);
-								textX += 0x4d;
+								g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, textX + 36, textY, 2);
+								textX += 77;
 								if (!MyFormBase.Jp()) {
 									textX += 10;
 								}
 								apdat_.DrawRankingGauge(g, textX, textY + 1, (int)(100f * barScale), building.GetStockTotal(), building.GetStockMax(), 0);
 								g.SetColor(255, 255, 255);
-								apdat_.DrawMoney(g, (x + barWidth) - 8, textY + 2, apdat_.itemData_[building.GetProductItem()].price_, 4, 0x23);
+								apdat_.DrawMoney(g, (x + barWidth) - 8, textY + 2, apdat_.itemData_[building.GetProductItem()].price_, 4, 35);
 							}
-							barBottom -= 0x12;
+							barBottom -= 18;
 						}
 					}
 					if ((building != null) && (building.model_.type_ == 1)) {
@@ -303,10 +303,10 @@ namespace form
 						if (human == null) {
 							g.DrawString(LF("10,,+1"), "------", (int)(185f * barScale), textY, 2);
 						} else {
-							g.DrawString(LF("10,,+1", g, human.GetCharacter().name_, 0x48), human.GetCharacter().name_, (int)(185f * barScale), textY, 2);
+							g.DrawString(LF("10,,+1", g, human.GetCharacter().name_, 72), human.GetCharacter().name_, (int)(185f * barScale), textY, 2);
 							apdat_.DrawHuman(g, (x + barWidth) - 12, textY + 14, 1, 0, human.characterIndex_);
 						}
-						barBottom -= 0x12;
+						barBottom -= 18;
 					}
 				}
 			}
@@ -323,10 +323,10 @@ namespace form
 					} else {
 						markY += VIEW_Y;
 					}
-					int oneDay = 0x15180;
+					int oneDay = 86400;
 					int daysLeft = ((((apdat_.warMarchTimeMax_ - apdat_.warMarchTime_) + oneDay) - 1) - 7200) / oneDay;
 					apdat_.resGame_.DrawSeb(g, markX, markY, 34);
-					apdat_.DrawNumImage(g, 0x41, daysLeft, (markX + 0x4d) + (MyFormBase.Jp() ? 0 : 10), markY + 13, 0, 68);
+					apdat_.DrawNumImage(g, 65, daysLeft, (markX + 77) + (MyFormBase.Jp() ? 0 : 10), markY + 13, 0, 68);
 				}
 			}
 			if (apdat_.IsTopForm(this) && showPopups) {
@@ -361,11 +361,11 @@ namespace form
 				}
 				int popupY = VIEW_Y + (VIEW_H / 2);
 				popupY -= 6;
-				int alpha = Graph.Easing(0, 0xff, 2, frame_, 0);
+				int alpha = Graph.Easing(0, 255, 2, frame_, 0);
 				if (frame_ > 20) {
-					alpha = Graph.Easing(0xff, 0, 2, frame_ - 20, 0);
+					alpha = Graph.Easing(255, 0, 2, frame_ - 20, 0);
 				}
-				g.SetRenderMode(1, alpha, 0xff - alpha);
+				g.SetRenderMode(1, alpha, 255 - alpha);
 				apdat_.resWorld_.DrawSeb(g, view_.GetGameWidth() / 2, popupY, 9, 1);
 				popupY -= 14;
 				if (frame_ >= 3) {
@@ -374,8 +374,8 @@ namespace form
 					g.DrawStringBold(MyFormBase.LT("", valueText), view_.GetGameWidth() / 2, (popupY + 8) + AppData.ClampMin(2 - localFrame, 0), Graphics.GetColorOfRGB(0, 0, 0), 2);
 				}
 				if (frame_ >= 5) {
-					apdat_.resCom_.seb[0x30].Frame();
-					apdat_.resCom_.DrawSeb(g, (view_.GetGameWidth() / 2) + 0x55, popupY + 20, 0x30);
+					apdat_.resCom_.seb[48].Frame();
+					apdat_.resCom_.DrawSeb(g, (view_.GetGameWidth() / 2) + 85, popupY + 20, 48);
 				}
 				g.SetRenderMode();
 			}
@@ -391,7 +391,7 @@ namespace form
 							worldFocusFrame_ = 0;
 						}
 					}
-					if ((frame_ == 0x2a) && (openLord_.type_ == 1)) {
+					if ((frame_ == 42) && (openLord_.type_ == 1)) {
 						openLord_.ChangeState(2);
 						qWorldCamX_ = 0x7fffffff;
 						qWorldCursorX_ = 0x7fffffff;
@@ -400,7 +400,7 @@ namespace form
 					}
 				}
 			} else if (state_ == 9) {
-				if (frame_ == 0x17) {
+				if (frame_ == 23) {
 					openLord_.ChangeState(1);
 					apdat_.worldMapLord_[openLord_.position_[1]][openLord_.position_[0]] = openLord_.id_;
 					qWorldCamX_ = 0x7fffffff;
@@ -408,7 +408,7 @@ namespace form
 					worldFocusId_ = openLord_.id_;
 					worldFocusFrame_ = 0;
 				}
-				if (frame_ == 0x1a) {
+				if (frame_ == 26) {
 					if (openLord_.type_ == 3) {
 						apdat_.AddPopupMessage(0, MyFormBase.LT("『<co=0,0,200><0></co>』が開放されました", openLord_.name_));
 					} else if (openLord_.type_ == 4) {
@@ -566,18 +566,18 @@ namespace form
 					int right = labels[1];
 					if (((state == 1) || ((state == 2) && (buildRoadStartX_ == -1))) || ((state == 4) && (buildNo_ != -1))) {
 						bool rotate = apdat_.chipModels_[buildNo_].CheckRotate();
-						if ((rotate && (buildNo_ == 0x1f)) && (GetRotateBuildBridge().Length != 2)) {
+						if ((rotate && (buildNo_ == 31)) && (GetRotateBuildBridge().Length != 2)) {
 							rotate = false;
 						}
 						if (rotate) {
-							left = 10;
+							left = AppData.SOFT_ROTATE;
 						}
 					}
 					if ((state == 0) && apdat_.Check(0x10)) {
-						left = 13;
+						left = AppData.SOFT_MAP;
 					}
 					if ((state == 2) && (buildRoadStartX_ != -1)) {
-						right = 0x12;
+						right = AppData.SOFT_CANCEL;
 					}
 					SetSoftLabel(AppData.softLabels_[left], AppData.softLabels_[right], null, null);
 				}
