@@ -74,10 +74,10 @@ namespace form
 			}
 
 			//フェード
-			if(fadeType_ != -1)
+			if(fadeType_ != FADE_NONE)
 			{
 				int b = 0;
-				if(fadeType_ == 1)
+				if(fadeType_ == FADE_OUT)
 				{
 					b = kairo.unity.graph.Graph.Easing(0,255,20,fadeFrame_ , 0);
 				}
@@ -108,29 +108,29 @@ namespace form
 
 			bool updateClickCheck = !sceneMode_;
 
-			if(fadeType_ != -1)
+			if(fadeType_ != FADE_NONE)
 			{
 				updateClickCheck = false;
 			}
 
 			errLine_ = 3;
 
-			if(state_ == 6)
+			if(state_ == STATE_TERRITORY)
 			{
 				updateClickCheck = false;
 			}
 		
-			if(state_ == 0 ||
-				state_ == 1 ||
-				state_ == 3 ||
-				state_ == 2 ||
-				state_ == 5 ||
+			if(state_ == STATE_MAIN ||
+				state_ == STATE_BUILD ||
+				state_ == STATE_DESTRUCT ||
+				state_ == STATE_BUILD_ROAD ||
+				state_ == STATE_CATCH ||
 				state_ == STATE_CAPTURE ||
 				state_ == STATE_TERRITORY_ENABLE ||
 				state_ == STATE_JOIN ||
 				state_ == STATE_CASKET ||
-				state_ == 6 ||
-				state_ == 4 )
+				state_ == STATE_TERRITORY ||
+				state_ == STATE_REPLACE )
 			{
 				if(CheckTouchEnable())
 				{
@@ -151,7 +151,7 @@ namespace form
 					surface.GameView.AddTouch(2);
 				}
 
-				if(state_ == 0)
+				if(state_ == STATE_MAIN)
 				{
 					surface.GameView.AddTouch(g,4,VIEW_X,-200,VIEW_W,200 + VIEW_Y + 10,22,
 					TouchOption.Create(32));
@@ -202,7 +202,7 @@ namespace form
 					}
 				}
 
-				if(state_ == 7)
+				if(state_ == STATE_WORLD)
 				{
 					surface.GameView.AddTouch(g,4,VIEW_X,-200,VIEW_W,200 + VIEW_Y + 10,22,
 					TouchOption.Create(32));
@@ -240,7 +240,7 @@ namespace form
 
 				try
 				{
-					if(state_ == 8)
+					if(state_ == STATE_WORLD_OPEN)
 					{
 						surface.GameView.AddTouch(2);
 					}
@@ -255,7 +255,7 @@ namespace form
 
 			if( worldFocusId_ != -1)
 				{
-					if( state_ == 7 || state_ == 9)
+					if( state_ == STATE_WORLD || state_ == STATE_WORLD_APPEAR)
 					{
 						data.LordData lord = apdat_.lordData_[worldFocusId_];
 						if(lord.type_ == 2 || lord.type_ == 4)
@@ -380,7 +380,7 @@ namespace form
 				apdat_.resWorld_.DrawSeb(g , view_.GetGameWidth() , view_.GetGameHeight() - 94 , 3 , 3);
 
 				//宝箱アイテム取得ポップアップ
-				if(state_ == 8 && worldOpenMode_ == 3)
+				if(state_ == STATE_WORLD_OPEN && worldOpenMode_ == WORLDOPENMODE_CASKET_GET)
 				{
 					data.ItemData item = null;
 					if(worldOpenCasket_[worldOpenCasketIndex_][0] != -1)

@@ -16,7 +16,7 @@ namespace form
 		public void _draw2 (Graphics g) {
 			bool showPopups = !sceneMode_;
 			g.SetClip(VIEW_X, VIEW_Y, VIEW_W, VIEW_H);
-			if ((state_ == 1) || ((state_ == 4) || ((state_ == 2) || (state_ == 3)))) {
+			if ((state_ == STATE_BUILD) || ((state_ == STATE_REPLACE) || ((state_ == STATE_BUILD_ROAD) || (state_ == STATE_DESTRUCT)))) {
 				if (view_.CheckFirstTouch(18) && (!isBuildTrack_ && touchBuildDrag_)) {
 					touchBuildDragFrame_++;
 					int colorA = 255;
@@ -78,7 +78,7 @@ namespace form
 				scaled = true;
 			}
 			int barBottom = view_.GetGameHeight();
-			if (state_ == 1) {
+			if (state_ == STATE_BUILD) {
 				ChipModel chipModel = apdat_.chipModels_[buildNo_];
 				string name = chipModel.name_;
 				int price = chipModel.price_;
@@ -126,7 +126,7 @@ namespace form
 					}
 				}
 			}
-			if (state_ == 3) {
+			if (state_ == STATE_DESTRUCT) {
 				int price = -1;
 				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
 				MapChip cursorChip = GetCursorChip();
@@ -156,7 +156,7 @@ namespace form
 					g.DrawString(priceText, (x + barWidth) - 8, (barBottom - 17) + 1, 4);
 				}
 			}
-			if (state_ == 2) {
+			if (state_ == STATE_BUILD_ROAD) {
 				string name = apdat_.chipModels_[buildNo_].name_;
 				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
 				if (buildRoadStartX_ == -1) {
@@ -177,7 +177,7 @@ namespace form
 					}
 				}
 			}
-			if (state_ == 4) {
+			if (state_ == STATE_REPLACE) {
 				int price = -1;
 				apdat_.DrawSebScale(g, x, barBottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
 				MapChip cursorChip = GetCursorChip();
@@ -218,7 +218,7 @@ namespace form
 					g.DrawString(priceText, (x + barWidth) - 8, (barBottom - 17) + 1, 4);
 				}
 			}
-			if ((state_ == 0) && Active()) {
+			if ((state_ == STATE_MAIN) && Active()) {
 				int[] cell = apdat_.map_.GetCellLocation(apdat_.save_.ints[9], apdat_.map_.GetCursorY());
 				Building building = apdat_.map_.GetBuilding(apdat_.save_.ints[9], apdat_.map_.GetCursorY());
 				if (touchChip_ != null) {
@@ -315,7 +315,7 @@ namespace form
 				g.PopMatrix();
 			}
 			if (((apdat_.warLord_ != -1) && (apdat_.warMarchTimeMax_ != -1)) && (apdat_.warMarchTime_ < apdat_.warMarchTimeMax_)) {
-				if ((state_ == 0) || (state_ == 7)) {
+				if ((state_ == STATE_MAIN) || (state_ == STATE_WORLD)) {
 					int markX = 2;
 					int markY = 2;
 					if (CheckWorldMode()) {
@@ -330,16 +330,16 @@ namespace form
 				}
 			}
 			if (apdat_.IsTopForm(this) && showPopups) {
-				if (((state_ == 0) || (state_ == 7)) || ((state_ == 1) || ((state_ == 2) || (state_ == 3)))) {
+				if (((state_ == STATE_MAIN) || (state_ == STATE_WORLD)) || ((state_ == STATE_BUILD) || ((state_ == STATE_BUILD_ROAD) || (state_ == STATE_DESTRUCT)))) {
 					int category = -1;
-					if ((state_ != 0) && (state_ != 7)) {
+					if ((state_ != STATE_MAIN) && (state_ != STATE_WORLD)) {
 						category = 100;
 					}
-					if (state_ == 7) {
+					if (state_ == STATE_WORLD) {
 						barBottom = AppData.WORLDVIEW_Y + AppData.WORLDVIEW_H;
 						g.SetClip(AppData.WORLDVIEW_X, AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, barBottom - AppData.WORLDVIEW_Y);
 					} else {
-						if ((state_ == 1) || ((state_ == 2) || (state_ == 3))) {
+						if ((state_ == STATE_BUILD) || ((state_ == STATE_BUILD_ROAD) || (state_ == STATE_DESTRUCT))) {
 							barBottom -= 22;
 						}
 						g.SetClip(VIEW_X, VIEW_Y, VIEW_W, barBottom - VIEW_Y);
@@ -349,7 +349,7 @@ namespace form
 					g.ClearClip();
 				}
 			}
-			if ((state_ == 13) && (casketMode_ == 1)) {
+			if ((state_ == STATE_CASKET) && (casketMode_ == 1)) {
 				ChipModel casketModel = casket_.GetModel();
 				ItemData itemData = null;
 				string valueText = null;
@@ -379,8 +379,8 @@ namespace form
 				}
 				g.SetRenderMode();
 			}
-			if (state_ == 8) {
-				if (worldOpenMode_ == 0) {
+			if (state_ == STATE_WORLD_OPEN) {
+				if (worldOpenMode_ == WORLDOPENMODE_FALL) {
 					if (frame_ == 40) {
 						if ((openLord_.type_ == 4) || (openLord_.type_ == 5)) {
 							openLord_.ChangeState(2);
@@ -399,7 +399,7 @@ namespace form
 						worldFocusFrame_ = 0;
 					}
 				}
-			} else if (state_ == 9) {
+			} else if (state_ == STATE_WORLD_APPEAR) {
 				if (frame_ == 23) {
 					openLord_.ChangeState(1);
 					apdat_.worldMapLord_[openLord_.position_[1]][openLord_.position_[0]] = openLord_.id_;
@@ -418,12 +418,12 @@ namespace form
 					} else {
 						apdat_.AddPopupMessage(0, MyFormBase.LT("『<co=200,0,0><0></co>』が出現しました", openLord_.name_));
 					}
-					ChangeState(7);
+					ChangeState(STATE_WORLD);
 					if (openLord_.type_ == 5) {
 						apdat_.WorldMapRoadUpdate();
 					}
 				}
-			} else if ((state_ == 10) && (frame_ == 20)) {
+			} else if ((state_ == STATE_WORLD_ANIMAL) && (frame_ == 20)) {
 				openLord_.ChangeState(2);
 				apdat_.worldMapLord_[openLord_.position_[1]][openLord_.position_[0]] = -1;
 				qWorldCamX_ = 0x7fffffff;
@@ -461,10 +461,10 @@ namespace form
 			worldMarkLordSelect_ = false;
 			dialog_ = null;
 			state_ = state;
-			if ((state == 7) && !apdat_.Check(4)) {
+			if ((state == STATE_WORLD) && !apdat_.Check(4)) {
 				apdat_.save_.ints[11] |= 4;
 			}
-			if (CheckWorldMode() && ((stateBackup != 8) && ((stateBackup != 9) && (stateBackup != 10)))) {
+			if (CheckWorldMode() && ((stateBackup != STATE_WORLD_OPEN) && ((stateBackup != STATE_WORLD_APPEAR) && (stateBackup != STATE_WORLD_ANIMAL)))) {
 				if (!CheckWorldMode(stateBackup)) {
 					LordData lordData = apdat_.lordData_[0];
 					int[] isometric = apdat_.GetIsometric(lordData.position_[0], lordData.position_[1], 10, 5);
@@ -473,7 +473,7 @@ namespace form
 					worldFocusFrame_ = 0;
 				}
 				MakeLordSoldierView();
-				if (state_ == 8) {
+				if (state_ == STATE_WORLD_OPEN) {
 					LordData lord = openLord_ = apdat_.lordData_[apdat_.warLord_];
 					apdat_.warLord_ = -1;
 					worldBeginCursor_[0] = worldCursorX_;
@@ -482,7 +482,7 @@ namespace form
 					worldEndCursor_[0] = isometric[0] + 10;
 					worldEndCursor_[1] = (isometric[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[lord.position_[1]][lord.position_[0]][0]][0];
 					worldFocusId_ = -1;
-					worldOpenMode_ = 0;
+					worldOpenMode_ = WORLDOPENMODE_FALL;
 					Vector vector = new Vector();
 					for (int i = 0; i < lord.winItems_.Length; i++) {
 						if (lord.CheckGetWinItem(i)) {
@@ -495,7 +495,7 @@ namespace form
 					}
 					worldOpenCasketIndex_ = 0;
 				}
-				if (state_ == 9) {
+				if (state_ == STATE_WORLD_APPEAR) {
 					LordData lord = openLord_;
 					int[] appearPos = lord.GetAppearPosition();
 					worldBeginCursor_[0] = worldCursorX_;
@@ -505,7 +505,7 @@ namespace form
 					worldEndCursor_[1] = (isometric[1] + 5) - AppData.WORLDCHIPINFO[apdat_.worldMap_[appearPos[1]][appearPos[0]][0]][0];
 					worldFocusId_ = -1;
 				}
-				if (state_ == 10) {
+				if (state_ == STATE_WORLD_ANIMAL) {
 					LordData lord = openLord_ = apdat_.lordData_[apdat_.warLord_];
 					apdat_.warLord_ = -1;
 					worldBeginCursor_[0] = worldCursorX_;
@@ -532,7 +532,7 @@ namespace form
 					worldFocusId_ = -1;
 				}
 			}
-			if ((state == 7) && !apdat_.CheckAlreadyEvent(140)) {
+			if ((state == STATE_WORLD) && !apdat_.CheckAlreadyEvent(140)) {
 				apdat_.PlayBgm(2);
 				try {
 					apdat_.ExecEvent(140, null, null);
@@ -540,7 +540,7 @@ namespace form
 				}
 			}
 			sceneMode_ = false;
-			if (state == 14) {
+			if (state == STATE_TERRITORY_ENABLE) {
 				focus_ = null;
 				trackingFocus_ = false;
 				catchFrame_ = 0;
@@ -558,13 +558,13 @@ namespace form
 			SetStateSoftLabel(state_);
 		}
 		public void SetStateSoftLabel (int state) {
-			if (fadeType_ != -1) {
+			if (fadeType_ != FADE_NONE) {
 			} else {
 				int[] labels = softLabels_[state];
 				if (labels != null) {
 					int left = labels[0];
 					int right = labels[1];
-					if (((state == 1) || ((state == 2) && (buildRoadStartX_ == -1))) || ((state == 4) && (buildNo_ != -1))) {
+					if (((state == STATE_BUILD) || ((state == STATE_BUILD_ROAD) && (buildRoadStartX_ == -1))) || ((state == STATE_REPLACE) && (buildNo_ != -1))) {
 						bool rotate = apdat_.chipModels_[buildNo_].CheckRotate();
 						if ((rotate && (buildNo_ == 31)) && (GetRotateBuildBridge().Length != 2)) {
 							rotate = false;
@@ -573,10 +573,10 @@ namespace form
 							left = AppData.SOFT_ROTATE;
 						}
 					}
-					if ((state == 0) && apdat_.Check(0x10)) {
+					if ((state == STATE_MAIN) && apdat_.Check(0x10)) {
 						left = AppData.SOFT_MAP;
 					}
-					if ((state == 2) && (buildRoadStartX_ != -1)) {
+					if ((state == STATE_BUILD_ROAD) && (buildRoadStartX_ != -1)) {
 						right = AppData.SOFT_CANCEL;
 					}
 					SetSoftLabel(AppData.softLabels_[left], AppData.softLabels_[right], null, null);

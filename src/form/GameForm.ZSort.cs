@@ -790,7 +790,7 @@ namespace form
 				}
 				else
 				{
-					if (tmpbuilding.fukidashiNo_ != -1 && this.state_ == 0)
+					if (tmpbuilding.fukidashiNo_ != -1 && this.state_ == form.GameForm.STATE_MAIN)
 					{
 						this.apdat_.InsertGameObject(0, 0, -1, depth, form.GameForm.STATE_TERRITORY_ENABLE, tmpbuilding.fukidashiNo_, bubbleX, bubbleY, 0, tmpbuilding.fukidashiTime_);
 					}
