@@ -491,7 +491,7 @@ namespace form
 					}
 					if (dataId == 127)
 					{
-						int no = 15;
+						int offy = 15;
 						effectX += 40;
 						effectY += 18;
 						// The cycle repeats every 98 ticks of param_[0]. Ticks 0..2 show frame 2,
@@ -521,11 +521,11 @@ namespace form
 								}
 							}
 						}
-						effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[38], effectX, effectY - no, drawFrame);
+						effectClip = this.apdat_.GetBRectSeb(this.apdat_.resGame_.seb[38], effectX, effectY - offy, drawFrame);
 						effectZlist = this.GetZListBitsFront(frontClips, effectClip);
 						if (effectZlist != 0)
 						{
-							this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY), 38, drawFrame, effectX, effectY - no);
+							this.InsertGameObject(effectZlist, 3, -1, mc.GetDepth(effectY - drawY), 38, drawFrame, effectX, effectY - offy);
 						}
 					}
 					if (dataId == 128)
