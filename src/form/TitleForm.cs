@@ -15,8 +15,8 @@ namespace form
 	public class TitleForm : MyFormBase
 	{
 		static readonly int[][] softLabels_ = new int[][] {
-			new int[] { 5, 1 },
-			new int[] { 0, 2 },
+			new int[] { AppData.SOFT_SITE, AppData.SOFT_SYURYOU },
+			new int[] { AppData.SOFT_NONE, AppData.SOFT_MODORU },
 		};
 		
 		/**
@@ -63,21 +63,21 @@ namespace form
 			canvas_.SetBackground(Graphics.GetColorOfRGB(255, 255, 255));
 
 			apdat_.resTitle_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-			apdat_.resTitle_.Load(RecordStore.ReadRecord(1, 2), 3);
+			apdat_.resTitle_.Load(RecordStore.ReadRecord(AppData.RS_RESOURCE, AppData.RSRES_TITLE), 3);
 			ChangeState(STATE_MENU);
 			selMenu_ = MENU_START;
-			selectSave_ = apdat_.sysSave_.ints[10];
+			selectSave_ = apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE];
 			logoFrame_ = 0;
-			currentSave_ = apdat_.sysSave_.ints[10];
+			currentSave_ = apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE];
 			selectSaveType_ = 1;
 			camX_ = 0;
 
 			frame_ = 0;
 			SoundPlayer sound = SoundPlayer.GetInstance();
-			sound.SetVolume(0, apdat_.sysSave_.ints[3] * 51);
-			sound.SetMute(0, apdat_.sysSave_.ints[3] == 0);
-			sound.SetVolume(1, apdat_.sysSave_.ints[4] * 51);
-			sound.SetMute(1, apdat_.sysSave_.ints[4] == 0);
+			sound.SetVolume(0, apdat_.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL] * 51);
+			sound.SetMute(0, apdat_.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL] == 0);
+			sound.SetVolume(1, apdat_.sysSave_.ints[AppData.SYSSAVEI_SE_LEVEL] * 51);
+			sound.SetMute(1, apdat_.sysSave_.ints[AppData.SYSSAVEI_SE_LEVEL] == 0);
 			apdat_.PlayBgm(0);
 
 			POUND_PRESS_CNT = 0;
@@ -99,7 +99,7 @@ namespace form
 
 			data.Character ownChara = null;
 			for (int i = 0; i < apdat_.characters_.Length; i++) {
-				if (!apdat_.characters_[i].Check(64)) {
+				if (!apdat_.characters_[i].Check(data.Character.FLAG_MAKE)) {
 					continue;
 				}
 				ownChara = apdat_.characters_[i];
@@ -112,7 +112,7 @@ namespace form
 				if (!apdat_.takeCharas_[i]) {
 					continue;
 				}
-				if (apdat_.characters_[i].type_ == 3) {
+				if (apdat_.characters_[i].type_ == data.Character.TYPE_ANIMAL) {
 					continue;
 				}
 				chvec.AddElement(new JInteger(i));
@@ -127,14 +127,14 @@ namespace form
 			for (int i = 0; i < apdat_.characters_.Length; i++) {
 				data.Character chara = apdat_.characters_[i];
 				bool flag = false;
-				if (chara.type_ == 0) {
-					if (chara.Check(2)
-						|| apdat_.sysSave_.bins[0][i] == 1) {
+				if (chara.type_ == data.Character.TYPE_VILLAGER) {
+					if (chara.Check(data.Character.FLAG_INIT_VILLAGER)
+						|| apdat_.sysSave_.bins[AppData.SYSSAVEB_CHARAS][i] == 1) {
 						flag = true;
 					}
-				} else if (chara.type_ == 3) {
+				} else if (chara.type_ == data.Character.TYPE_ANIMAL) {
 					if (chara.ratioValue_ <= 0
-						&& apdat_.sysSave_.bins[0][i] == 1) {
+						&& apdat_.sysSave_.bins[AppData.SYSSAVEB_CHARAS][i] == 1) {
 					flag = true;
 					}
 				}
@@ -169,9 +169,9 @@ namespace form
 					ch.z_ += 4;
 					ch.x_ -= 50;
 				}
-				ch.ChangeState(2);
+				ch.ChangeState(Fighter.STATE_HIDE);
 				ch.AddCommandWait(10 + i * 3);
-				ch.AddCommandState(0);
+				ch.AddCommandState(Fighter.STATE_NORMAL);
 				ch.AddCommandAppear();
 			}
 			
@@ -235,7 +235,7 @@ namespace form
 					Fighter ch = (Fighter)apdat_.viewFighters2_.elementData[i];
 					ch.maxSpeed_ = 12;
 					ch.speed_ = 2;
-					ch.flag_ |= 8;
+					ch.flag_ |= Fighter.FLAG_DASH;
 					ch.AddCommandMove(int.MaxValue/2, (int)ch.z_);
 				}
 			}
@@ -255,11 +255,11 @@ namespace form
 			
 			if (state_ == STATE_MENU) {
 				if (Config.DEBUG_CMD_DEV && POUND_PRESS_CNT == 0 && 0 < ppc && ppc < 20 && !Config.PTW) {
-					apdat_.sysSave_.ints[1] = BitUtil.Off(apdat_.sysSave_.ints[1], 1);
-					apdat_.sysSave_.ints[2] = 0;
+					apdat_.sysSave_.ints[AppData.SYSSAVEI_FLAG] = BitUtil.Off(apdat_.sysSave_.ints[AppData.SYSSAVEI_FLAG], AppData.SYSSAVE_FLAG_RES_DOWNLOADED);
+					apdat_.sysSave_.ints[AppData.SYSSAVEI_DLCNT] = 0;
 					RecordStore rs = null;
 					try {
-						rs = RecordStore.OpenRecordStore(1);
+						rs = RecordStore.OpenRecordStore(AppData.RS_RESOURCE);
 						rs.RemoveAllRecord();
 						apdat_.SaveSystem();
 					} catch (Exception e) {
@@ -296,11 +296,11 @@ namespace form
 					}
 					dialog_ = null;
 				}
-				if (apdat_.IsPushSoftLabel(1)) {
+				if (apdat_.IsPushSoftLabel(AppData.SOFT_SYURYOU)) {
 					dialog_ = SubForm.MakeDialog("ゲームを終了します", "はい\tいいえ", 1);
 					dialog_.value1_ = 0;
 					return formMan_.Push(dialog_);
-				}else if (apdat_.IsPushSoftLabel(5)) {
+				}else if (apdat_.IsPushSoftLabel(AppData.SOFT_SITE)) {
 					Canvas.OpenBrowser(Config.URL_SITE);
 					return true;
 				}
@@ -342,18 +342,18 @@ namespace form
 					} else if (dialog_.result_ == 1) {
 						NewGame();
 					} else if (dialog_.result_ == 2) {
-						apdat_.sysSave_.ints[(selectSaveType_ == 0 ? 8 : 6) + selectSave_] = -1;
+						apdat_.sysSave_.ints[(selectSaveType_ == 0 ? AppData.SYSSAVEI_AUTO1_DATE : AppData.SYSSAVEI_SAVE1_DATE) + selectSave_] = -1;
 						try {
 							apdat_.SaveSystem();
 						} catch (Exception e) {
 						}
-						RecordStore.WriteRecord(0, (selectSaveType_ == 0 ? 3 : 1) + selectSave_, new byte[0]);
+						RecordStore.WriteRecord(AppData.RS_SYSTEM, (selectSaveType_ == 0 ? AppData.RSSYS_AUTO1 : AppData.RSSYS_SAVE1) + selectSave_, new byte[0]);
 					}
 					dialog_ = null;
 					return false;
 				}
 				if (canvas_.CheckKeyPulse(1048576)) {
-					if (apdat_.sysSave_.ints[(selectSaveType_ == 0 ? 8 : 6) + selectSave_] != -1) {
+					if (apdat_.sysSave_.ints[(selectSaveType_ == 0 ? AppData.SYSSAVEI_AUTO1_DATE : AppData.SYSSAVEI_SAVE1_DATE) + selectSave_] != -1) {
 						if (selectSaveType_ == 0) {
 							ContinueGame();
 							return true;
@@ -367,7 +367,7 @@ namespace form
 						return false;
 					}
 				}
-				if (apdat_.IsPushSoftLabel(2)) {
+				if (apdat_.IsPushSoftLabel(AppData.SOFT_MODORU)) {
 					ChangeState(STATE_MENU);
 				}
 			}
@@ -377,7 +377,7 @@ namespace form
 
 		void ContinueGame()
 		{
-			if (apdat_.sysSave_.ints[(selectSaveType_ == 0 ? 8 : 6) + selectSave_] != -1) {
+			if (apdat_.sysSave_.ints[(selectSaveType_ == 0 ? AppData.SYSSAVEI_AUTO1_DATE : AppData.SYSSAVEI_SAVE1_DATE) + selectSave_] != -1) {
 				try {
 					canvas_.SetSoftLabel("", "");
 					canvas_.UpdateSoftLabel();
@@ -530,7 +530,7 @@ namespace form
 					y2 += 4;
 					for (int i = 0; i < 2; i++) {
 						apdat_.DrawBox(g, posX, y2, posX + boxWidth, y2 + height2);
-						int saveDate = apdat_.sysSave_.ints[(i == 0 ? 8 : 6) + selectSave_];
+						int saveDate = apdat_.sysSave_.ints[(i == 0 ? AppData.SYSSAVEI_AUTO1_DATE : AppData.SYSSAVEI_SAVE1_DATE) + selectSave_];
 						if (saveDate == -1 && i == 0) {
 							apdat_.resCom_.DrawSeb(g, posX + 10, y2 + 15, 78, 1);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
@@ -564,7 +564,7 @@ namespace form
 							GameView.AddTouch(g, 3, 0, y2 - 5, 240, height2 + 10, 131072 | i);
 							apdat_.resCom_.DrawSeb(g, posX + 10, y2 + 6, 78, i == 0 ? 1 : 0);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							TextLayout.Draw(g, apdat_.sysSave_.strs[(i == 0 ? 7 : 3) + selectSave_], 7 + posX + 90 - 42,
+							TextLayout.Draw(g, apdat_.sysSave_.strs[(i == 0 ? AppData.SYSSAVES_AUTO1_NAME : AppData.SYSSAVES_SAVE1_NAME) + selectSave_], 7 + posX + 90 - 42,
 							                y2 + 7, 84, 12, Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
 							int dtime = saveDate / 1000000;
 							int dtime2 = saveDate % (1000000) / 10000;
@@ -574,7 +574,7 @@ namespace form
 							                 + "\t" + StringUtil.FormatString(JString.ValueOf(dtime2 + 1), 2, ' ', false)
 							                 + "\t" + JString.ValueOf(dtime3 + 1))
 							         , 7 + posX + 70 - 72, y2 + 24);
-							g.DrawString(YEN(JLong.ParseLong(apdat_.sysSave_.strs[(i == 0 ? 9 : 5) + selectSave_])),
+							g.DrawString(YEN(JLong.ParseLong(apdat_.sysSave_.strs[(i == 0 ? AppData.SYSSAVES_AUTO1_MONEY : AppData.SYSSAVES_SAVE1_MONEY) + selectSave_])),
 							               posX + 172, y2 + 24, 4);
 							if (selectSaveType_ == i && apdat_.IsTopForm(this)) {
 								apdat_.resCom_.seb[10].Draw(g,
