@@ -30,8 +30,8 @@ namespace form
 		const int MENU_END = 2;
 		int state_;
 		int selMenu_;
-		int POUND_PRESS_CNT = 0;
-		bool STAR = false;
+		int poundPressCount_ = 0;
+		bool star_ = false;
 		int selectSaveType_; // 0: 中断, 1: セーブ
 		int selectSave_;
 		int currentSave_;
@@ -80,8 +80,8 @@ namespace form
 			sound.SetMute(1, apdat_.sysSave_.ints[AppData.SYSSAVEI_SE_LEVEL] == 0);
 			apdat_.PlayBgm(0);
 
-			POUND_PRESS_CNT = 0;
-			STAR = false;
+			poundPressCount_ = 0;
+			star_ = false;
 
 			for (int i = 0; i < apdat_.characterSource_.Length; i++) {
 				if (apdat_.characterSource_[i] != null) {
@@ -220,14 +220,14 @@ namespace form
 			frame_ = (frame_ + 1) % int.MaxValue;
 			logoFrame_ = AppData.ClampMax(logoFrame_ + 1, int.MaxValue - 1);
 			
-			int ppc = POUND_PRESS_CNT;
+			int prevPressCount = poundPressCount_;
 			if (canvas_.CheckKeyState(2048)) {
-				POUND_PRESS_CNT++;
+				poundPressCount_++;
 			} else {
-				POUND_PRESS_CNT = 0;
+				poundPressCount_ = 0;
 			}
-			if (40 < POUND_PRESS_CNT) {
-				STAR = true;
+			if (40 < poundPressCount_) {
+				star_ = true;
 			}
 			
 			if (frame_ == 40) {
@@ -254,7 +254,7 @@ namespace form
 			}
 			
 			if (state_ == STATE_MENU) {
-				if (Config.DEBUG_CMD_DEV && POUND_PRESS_CNT == 0 && 0 < ppc && ppc < 20 && !Config.PTW) {
+				if (Config.DEBUG_CMD_DEV && poundPressCount_ == 0 && 0 < prevPressCount && prevPressCount < 20 && !Config.PTW) {
 					apdat_.sysSave_.ints[AppData.SYSSAVEI_FLAG] = BitUtil.Off(apdat_.sysSave_.ints[AppData.SYSSAVEI_FLAG], AppData.SYSSAVE_FLAG_RES_DOWNLOADED);
 					apdat_.sysSave_.ints[AppData.SYSSAVEI_DLCNT] = 0;
 					RecordStore rs = null;
@@ -497,7 +497,7 @@ namespace form
 					g.DrawString("DEBUG MODE", view_.GetGameWidth() - 2, 2, 4);
 				}
 			}
-			if (STAR) {
+			if (star_) {
 				g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 				g.DrawString("☆", 2, 1);
 			}
@@ -505,11 +505,11 @@ namespace form
 			if (state_ == STATE_SAVESLOT) {
 				if (apdat_.IsTopForm(this)
 				    || formMan_.GetTopForm().GetId() == 5
-				    && ((SubForm)(object)formMan_.GetTopForm()).IsMenu()) {
-					int width2 = 198;
+				    && ((SubForm)formMan_.GetTopForm()).IsMenu()) {
+					int windowWidth = 198;
 					int offx = 146;
 					int offy = py / 2;
-					apdat_.DrawWindow(g, width2, offx, offy, "セーブスロット " + (selectSave_ + 1) + "/2");
+					apdat_.DrawWindow(g, windowWidth, offx, offy, "セーブスロット " + (selectSave_ + 1) + "/2");
 					if (Active()) {
 						GameView.AddTouch(g, 1, 34 - frame_ % 20 / 5, 54 + offy, apdat_.resCom_.seb[1], 3, 16);
 						GameView.AddTouch(g, 1,
@@ -526,10 +526,10 @@ namespace form
 					}
 					int posX = 29;
 					int boxWidth = 181;
-					int height2 = 41;
+					int boxHeight = 41;
 					y2 += 4;
 					for (int i = 0; i < 2; i++) {
-						apdat_.DrawBox(g, posX, y2, posX + boxWidth, y2 + height2);
+						apdat_.DrawBox(g, posX, y2, posX + boxWidth, y2 + boxHeight);
 						int saveDate = apdat_.sysSave_.ints[(i == 0 ? AppData.SYSSAVEI_AUTO1_DATE : AppData.SYSSAVEI_SAVE1_DATE) + selectSave_];
 						if (saveDate == -1 && i == 0) {
 							apdat_.resCom_.DrawSeb(g, posX + 10, y2 + 15, 78, 1);
@@ -537,7 +537,7 @@ namespace form
 							g.DrawString("中断データなし", 7 + posX + boxWidth / 2, y2 + 15, 2);
 							g.SetRenderMode(1, 128);
 							g.SetColor(0, 0, 0);
-							g.FillRect(posX, y2, boxWidth, height2);
+							g.FillRect(posX, y2, boxWidth, boxHeight);
 							g.SetRenderMode();
 							if (selectSaveType_ == i && apdat_.IsTopForm(this)) {
 								apdat_.resCom_.seb[10].Draw(g,
@@ -548,7 +548,7 @@ namespace form
 								g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 								g.FillRect(7 + posX + boxWidth / 2 - 36 - 5, y2 + 15 - 1, 82, 14);
 							}
-							GameView.AddTouch(g, 3, 0, y2 - 5, 240, height2 + 10, 131072 | i);
+							GameView.AddTouch(g, 3, 0, y2 - 5, 240, boxHeight + 10, 131072 | i);
 							apdat_.resCom_.DrawSeb(g, posX + 10, y2 + 15, 78, 0);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 							g.DrawString("空きスロット", 7 + posX + boxWidth / 2, y2 + 15, 2);
@@ -561,18 +561,18 @@ namespace form
 								g.SetColor(Graphics.GetColorOfRGB(200, 200, 255));
 								g.FillRect(7 + posX + 90 - 42 - 5, y2 + 7 - 1, 94, 14);
 							}
-							GameView.AddTouch(g, 3, 0, y2 - 5, 240, height2 + 10, 131072 | i);
+							GameView.AddTouch(g, 3, 0, y2 - 5, 240, boxHeight + 10, 131072 | i);
 							apdat_.resCom_.DrawSeb(g, posX + 10, y2 + 6, 78, i == 0 ? 1 : 0);
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 							TextLayout.Draw(g, apdat_.sysSave_.strs[(i == 0 ? AppData.SYSSAVES_AUTO1_NAME : AppData.SYSSAVES_SAVE1_NAME) + selectSave_], 7 + posX + 90 - 42,
 							                y2 + 7, 84, 12, Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
-							int dtime = saveDate / 1000000;
-							int dtime2 = saveDate % (1000000) / 10000;
-							int dtime3 = saveDate % 10000;
+							int year = saveDate / 1000000;
+							int month = saveDate % (1000000) / 10000;
+							int week = saveDate % 10000;
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							g.DrawString(LF("10,,+2"),LT("<0>年<1>月<2>週", StringUtil.FormatString(JString.ValueOf(dtime + 1), 2, ' ')
-							                 + "\t" + StringUtil.FormatString(JString.ValueOf(dtime2 + 1), 2, ' ', false)
-							                 + "\t" + JString.ValueOf(dtime3 + 1))
+							g.DrawString(LF("10,,+2"),LT("<0>年<1>月<2>週", StringUtil.FormatString(JString.ValueOf(year + 1), 2, ' ')
+							                 + "\t" + StringUtil.FormatString(JString.ValueOf(month + 1), 2, ' ', false)
+							                 + "\t" + JString.ValueOf(week + 1))
 							         , 7 + posX + 70 - 72, y2 + 24);
 							g.DrawString(YEN(JLong.ParseLong(apdat_.sysSave_.strs[(i == 0 ? AppData.SYSSAVES_AUTO1_MONEY : AppData.SYSSAVES_SAVE1_MONEY) + selectSave_])),
 							               posX + 172, y2 + 24, 4);
