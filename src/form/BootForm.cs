@@ -74,17 +74,17 @@ public class BootForm : MyFormBase, JRunnable {
 		}
 		bool sys_save_changed = false;
 		foreach (int[] s in new int[][] { new int[] {6, 3, 5, 1}, new int[] {7, 4, 6, 2}, new int[] {8, 7, 9, 3}, new int[] {9, 8, 10, 4} }) {
-			int isys = s[0], nowssave = s[1], ilast = s[2], iunit = s[3];
-			if (apdat_.sysSave_.ints[isys] != -1) {
+			int dateIndex = s[0], nameIndex = s[1], moneyIndex = s[2], record = s[3];
+			if (apdat_.sysSave_.ints[dateIndex] != -1) {
 				continue;
 			}
 			try {
-				byte[] data = RecordStore.ReadRecord(0, iunit);
+				byte[] data = RecordStore.ReadRecord(AppData.RS_SYSTEM, record);
 				Property sav = new Property(AppData.defSaveP_, AppData.defSaveI_, AppData.defSaveL_, AppData.defSaveS_, AppData.defSaveB_);
 				sav.Load(data);
-				apdat_.sysSave_.ints[isys] = sav.ints[5] * 100 * 10000 + sav.ints[6] * 10000 + sav.ints[7];
-				apdat_.sysSave_.strs[ilast] = JString.ValueOf(sav.lngs[0]);
-				apdat_.sysSave_.strs[nowssave] = sav.strs[0];
+				apdat_.sysSave_.ints[dateIndex] = sav.ints[AppData.SAVEI_YEAR] * 100 * 10000 + sav.ints[AppData.SAVEI_MONTH] * 10000 + sav.ints[AppData.SAVEI_WEEK];
+				apdat_.sysSave_.strs[moneyIndex] = JString.ValueOf(sav.lngs[AppData.SAVEL_MONEY]);
+				apdat_.sysSave_.strs[nameIndex] = sav.strs[AppData.SAVES_NAME];
 				sys_save_changed = true;
 			}
 			catch (Exception e) {
@@ -262,15 +262,15 @@ public class BootForm : MyFormBase, JRunnable {
 		g.SetColor(Graphics.GetColorOfRGB(32, 32, 32));
 		g.DrawString(str, 91, 97);
 		
-		int i2 = 0;
+		int effectFrame = 0;
 		if ((state_ != STATE_FINISH) || (finishAnimFrame_ < 1)) {
 			resLoad_.DrawSeb(g, 175, 137, RESLOAD_SEB_MINAKO, frame_ / 8 % 2);
 		}
 		else {
 			resLoad_.DrawSeb(g, 175, 137, RESLOAD_SEB_MINAKO, 2);
-			i2 = (finishAnimFrame_ - 1) / 2;
-			if (i2 < 2) {
-				resLoad_.DrawSeb(g, 175, 137, RESLOAD_SEB_EFFECT, i2);
+			effectFrame = (finishAnimFrame_ - 1) / 2;
+			if (effectFrame < 2) {
+				resLoad_.DrawSeb(g, 175, 137, RESLOAD_SEB_EFFECT, effectFrame);
 			}
 		}
 		
@@ -403,25 +403,25 @@ public class BootForm : MyFormBase, JRunnable {
 			apdat_.resCom_.Dispose();
 		}
 		apdat_.resCom_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resCom_.Load(RecordStore.ReadRecord(STATE_LOAD, 1), 3);
+		apdat_.resCom_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_COM), 3);
 		loadCnt_++;
 		if (apdat_.resGame_ != null) {
 			apdat_.resGame_.Dispose();
 		}
 		apdat_.resGame_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resGame_.Load(RecordStore.ReadRecord(STATE_LOAD, 10), 3);
+		apdat_.resGame_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_GAME), 3);
 		loadCnt_++;
 		if (apdat_.resChip_[0] != null) {
 			apdat_.resChip_[0].Dispose();
 		}
 		apdat_.resChip_[0] = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resChip_[0].Load(RecordStore.ReadRecord(STATE_LOAD, 7), 3);
+		apdat_.resChip_[0].Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_CHIP), 3);
 		loadCnt_++;
 		if (apdat_.resBody_ != null) {
 			apdat_.resBody_.Dispose();
 		}
 		apdat_.resBody_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(2);
-		apdat_.resBody_.Load(RecordStore.ReadRecord(STATE_LOAD, 11), 3);
+		apdat_.resBody_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_BODY), 3);
 		apdat_.bodyHeadHeight_ = new int[apdat_.resBody_.seb.Length];
 		for (int i = 0; i < apdat_.bodyHeadHeight_.Length; i++) {
 			int[][] sprs = apdat_.resBody_.seb[i].GetSprites(0);
@@ -437,18 +437,18 @@ public class BootForm : MyFormBase, JRunnable {
 			apdat_.resHead_.Dispose();
 		}
 		apdat_.resHead_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resHead_.Load(RecordStore.ReadRecord(STATE_LOAD, 9), 3);
+		apdat_.resHead_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_HEAD), 3);
 		loadCnt_++;
 		if (apdat_.resResident_ != null) {
 			apdat_.resResident_.Dispose();
 		}
 		apdat_.resResident_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resResident_.Load(RecordStore.ReadRecord(STATE_LOAD, 5), 3);
+		apdat_.resResident_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_RESIDENT), 3);
 		loadCnt_++;
 		JarInflater inf = null;
 		String[] imgname = new String[] {"arms", "helm", "armor", "leg"};
 		try {
-			inf = new JarInflater(RecordStore.ReadRecord(STATE_LOAD, 14));
+			inf = new JarInflater(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_EQUIP_ACTION));
 			for (int i = 0; i < apdat_.resEquipAction_.Length; i++) {
 				if (apdat_.resEquipAction_[i] != null) {
 					apdat_.resEquipAction_[i].Dispose();
@@ -469,7 +469,7 @@ public class BootForm : MyFormBase, JRunnable {
 		}
 		loadCnt_++;
 		try {
-			inf = new JarInflater(RecordStore.ReadRecord(STATE_LOAD, 15));
+			inf = new JarInflater(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_EQUIP_NORMAL));
 			for (int i = 0; i < apdat_.resEquipNormal_.Length; i++) {
 				if (apdat_.resEquipNormal_[i] != null) {
 					apdat_.resEquipNormal_[i].Dispose();
@@ -488,31 +488,31 @@ public class BootForm : MyFormBase, JRunnable {
 			apdat_.resBattle_.Dispose();
 		}
 		apdat_.resBattle_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resBattle_.Load(RecordStore.ReadRecord(STATE_LOAD, 12), 3);
+		apdat_.resBattle_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_BATTLE), 3);
 		loadCnt_++;
 		if (apdat_.resStgObj_ != null) {
 			apdat_.resStgObj_.Dispose();
 		}
 		apdat_.resStgObj_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resStgObj_.Load(RecordStore.ReadRecord(STATE_LOAD, 16), 3);
+		apdat_.resStgObj_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_STGOBJ), 3);
 		loadCnt_++;
 		if (apdat_.resGadget_ != null) {
 			apdat_.resGadget_.Dispose();
 		}
 		apdat_.resGadget_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resGadget_.Load(RecordStore.ReadRecord(STATE_LOAD, 13), 3);
+		apdat_.resGadget_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_GADGET), 3);
 		loadCnt_++;
 		if (apdat_.resWorld_ != null) {
 			apdat_.resWorld_.Dispose();
 		}
 		apdat_.resWorld_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resWorld_.Load(RecordStore.ReadRecord(STATE_LOAD, 17), 3);
+		apdat_.resWorld_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_WORLD), 3);
 		loadCnt_++;
 		if (apdat_.resFlag_ != null) {
 			apdat_.resFlag_.Dispose();
 		}
 		apdat_.resFlag_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resFlag_.Load(RecordStore.ReadRecord(STATE_LOAD, 18), 3);
+		apdat_.resFlag_.Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_FLAG), 3);
 		loadCnt_++;
 		if (apdat_.resSound_ != null) {
 			apdat_.resSound_.Dispose();
@@ -537,10 +537,10 @@ public class BootForm : MyFormBase, JRunnable {
 			apdat_.resChip_[1].Dispose();
 		}
 		apdat_.resChip_[1] = new ResourceManager("img0.inf", null, null, null, null, null, null).SetRecordNameBits(0);
-		apdat_.resChip_[1].Load(RecordStore.ReadRecord(STATE_LOAD, 6), 3);
+		apdat_.resChip_[1].Load(RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_SEASON_CHIP), 3);
 		loadCnt_++;
 		
-		byte[] data = RecordStore.ReadRecord(STATE_LOAD, 0);
+		byte[] data = RecordStore.ReadRecord(STATE_LOAD, AppData.RSRES_XLS);
 		loadCnt_++;
 		String[] s;
 		try {
@@ -573,15 +573,15 @@ public class BootForm : MyFormBase, JRunnable {
 			try {
 				ips = inf.GetInputStream("news.txt");
 				byte[] d = StreamUtil.Read(ips);
-				String[] ss = StringUtil.Split(JString.New(d), "|");
-				apdat_.newsTypes_ = new int[ss.Length];
-				apdat_.newsTitles_ = new String[ss.Length];
-				apdat_.newsTexts_ = new String[ss.Length];
-				for (int i = 0; i < ss.Length; i++) {
-					String[] ll = StringUtil.Split(ss[i], "\t");
-					apdat_.newsTypes_[i] = JInteger.ParseInt(ll[0]);
-					apdat_.newsTitles_[i] = ll[1];
-					apdat_.newsTexts_[i] = ll[2];
+				String[] news = StringUtil.Split(JString.New(d), "|");
+				apdat_.newsTypes_ = new int[news.Length];
+				apdat_.newsTitles_ = new String[news.Length];
+				apdat_.newsTexts_ = new String[news.Length];
+				for (int i = 0; i < news.Length; i++) {
+					String[] fields = StringUtil.Split(news[i], "\t");
+					apdat_.newsTypes_[i] = JInteger.ParseInt(fields[0]);
+					apdat_.newsTitles_[i] = fields[1];
+					apdat_.newsTexts_[i] = fields[2];
 				}
 			}
 			finally {
@@ -591,19 +591,19 @@ public class BootForm : MyFormBase, JRunnable {
 				ips = null;
 			}
 			loadCnt_++;
-			Vector m = new Vector();
+			Vector updateEvents = new Vector();
 			s = StringUtil.LoadStringArray(inf, "events.txt");
 			apdat_.eventData_ = new EventData[s.Length];
 			for (int i = 0; i < s.Length; i++) {
 				apdat_.eventData_[i] = new EventData(s[i]);
 				if ((apdat_.eventData_[i].termsScript_.Length == 0) || (apdat_.eventData_[i].termsScript_.Length == 0) || (apdat_.eventData_[i].termsScript_[0][0] != 0)) {
-					m.AddElement(apdat_.eventData_[i]);
+					updateEvents.AddElement(apdat_.eventData_[i]);
 				}
 			}
 			apdat_.eventData_ = (EventData[])apdat_.AdjustDataList(apdat_.eventData_, 1);
-			apdat_.updateEventData_ = new EventData[m.Size()];
+			apdat_.updateEventData_ = new EventData[updateEvents.Size()];
 			for (int i = 0; i < apdat_.updateEventData_.Length; i++) {
-				apdat_.updateEventData_[i] = (EventData)m.ElementAt(i);
+				apdat_.updateEventData_[i] = (EventData)updateEvents.ElementAt(i);
 			}
 			loadCnt_++;
 			try {
@@ -634,7 +634,7 @@ public class BootForm : MyFormBase, JRunnable {
 			apdat_.characters_ = new Character[apdat_.characterSource_.Length];
 			for (int i = 0; i < apdat_.characterSource_.Length; i++) {
 				apdat_.characters_[i] = new Character(i, apdat_.characterSource_[i]);
-				if (!apdat_.characters_[i].Check(64)) {
+				if (!apdat_.characters_[i].Check(Character.FLAG_MAKE)) {
 					apdat_.characterSource_[i] = null;
 				}
 			}
@@ -714,8 +714,8 @@ public class BootForm : MyFormBase, JRunnable {
 		}
 		AppData.Gc();
 		loadCnt_++;
-		if (apdat_.sysSave_.bins[0].Length == 0) {
-			apdat_.sysSave_.bins[0] = new byte[apdat_.characters_.Length];
+		if (apdat_.sysSave_.bins[AppData.SYSSAVEB_CHARAS].Length == 0) {
+			apdat_.sysSave_.bins[AppData.SYSSAVEB_CHARAS] = new byte[apdat_.characters_.Length];
 		}
 		apdat_.LoadTakeData();
 		Log.Info("読み込み=" + loadCnt_ + "/" + loadMax_);
