@@ -21,12 +21,6 @@ public class BootForm : MyFormBase, JRunnable {
 	
 	private const int WAIT = 4, RESLOAD_SEB_LOAD = 0, RESLOAD_SEB_BG = 1, RESLOAD_SEB_SCROLL = 2, RESLOAD_SEB_MINAKO = 3, RESLOAD_SEB_SHURIKEN = 4, RESLOAD_SEB_EFFECT = 5, STATE_BOOT = 0, STATE_LOAD = 1, STATE_REGIST = 2, STATE_ERROR = 3, STATE_FINISH = 4;
 	
-	private AppData apdat_;
-	
-	private Canvas canvas_;
-	
-	private FormManager formMan_;
-	
 	private int frame_;
 	
 	private int loop_;
@@ -34,8 +28,6 @@ public class BootForm : MyFormBase, JRunnable {
 	private int bowWait_, loadMax_, loadCnt_, finishAnimFrame_, preFinishState_;
 	
 	private byte[] regist_;
-	
-	private SubForm dialog_;
 	
 	private String error_;
 	
