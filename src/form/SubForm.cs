@@ -138,9 +138,9 @@ namespace form {
 				page_ = 0;
 			}
 			// 終わりの資金がハイスコアを超えれば村の名前とともにシステムデータに残す
-			if (type_ == TYPE_END && apdat_.save_.lngs[0] > apdat_.sysSave_.lngs[AppData.SYSSAVEL_HIGHSCORE]) {
-				apdat_.sysSave_.lngs[AppData.SYSSAVEL_HIGHSCORE] = apdat_.save_.lngs[0];
-				apdat_.sysSave_.strs[AppData.SYSSAVES_HIGHSCORE_NAME] = apdat_.save_.strs[0];
+			if (type_ == TYPE_END && apdat_.save_.lngs[AppData.SAVEL_MONEY] > apdat_.sysSave_.lngs[AppData.SYSSAVEL_HIGHSCORE]) {
+				apdat_.sysSave_.lngs[AppData.SYSSAVEL_HIGHSCORE] = apdat_.save_.lngs[AppData.SAVEL_MONEY];
+				apdat_.sysSave_.strs[AppData.SYSSAVES_HIGHSCORE_NAME] = apdat_.save_.strs[AppData.SAVES_NAME];
 				apdat_.SaveSystem();
 				highScore_ = true;
 			}
@@ -193,8 +193,8 @@ namespace form {
 				}
 				break;
 			case TYPE_END:
-				title_ = apdat_.save_.strs[0];
-				lines.AddElement(LT("資金 <0>", YEN(apdat_.save_.lngs[0])));
+				title_ = apdat_.save_.strs[AppData.SAVES_NAME];
+				lines.AddElement(LT("資金 <0>", YEN(apdat_.save_.lngs[AppData.SAVEL_MONEY])));
 				break;
 			case TYPE_SAVESLOT:
 				items_ = SAVESLOT_ITEMS;
@@ -235,7 +235,7 @@ namespace form {
 					status += " " + data.Character.STATUSNAME[i] + " " + c.GetStatus(data.Character.MAIN_STATUS[i]);
 				}
 				lines.AddElement(status);
-				lines.AddElement(data.Character.STATUSNAME[4] + " " + c.GetStatus(4) + " " + data.Character.STATUSNAME[5] + " " + c.GetStatus(5) + " " + LT("技 <0>", SkillText(c.skill_)));
+				lines.AddElement(data.Character.STATUSNAME[data.Character.STATUS_OFFENSE] + " " + c.GetStatus(data.Character.STATUS_OFFENSE) + " " + data.Character.STATUSNAME[data.Character.STATUS_DEFENSE] + " " + c.GetStatus(data.Character.STATUS_DEFENSE) + " " + LT("技 <0>", SkillText(c.skill_)));
 				// 村人は装備の欄を選んで替えられ、最高レベルでなく修行中でなければ修行（値段）も選べる
 				bool train = type_ == TYPE_VILLAGER && !c.CheckMaxLevel() && human_.state_ != 5;
 				string[] equips = new string[data.Character.EQUIP_END + (train ? 1 : 0)];
@@ -267,7 +267,7 @@ namespace form {
 			case TYPE_LORDS:
 				data.LordData lord = apdat_.lordData_[list1_[page_]];
 				title_ = lord.name_ + " " + (page_ + 1) + "/" + list1_.Length;
-				lines.AddElement(lord.fname_ + " " + (lord.id_ == 0 ? "協力" : lord.state_ == 2 ? "攻略" : "敵対"));
+				lines.AddElement(lord.fname_ + " " + (lord.id_ == 0 ? "協力" : lord.state_ == data.LordData.ST_ALIVE ? "攻略" : "敵対"));
 				for (int i = 0; i < data.LordData.SOLDIERTYPENAMES.Length; i++) {
 					lines.AddElement(data.LordData.SOLDIERTYPENAMES[i] + " " + lord.GetSoldierPowerMax(i));
 				}
@@ -283,7 +283,7 @@ namespace form {
 					}
 					items_[force_.Length] = "出陣する";
 					lines.AddElement(LT("出陣 <0>/<1>人 行軍費 <2>", num + "\t" + apdat_.GetBattleForceMax(lord) + "\t" + YEN(cost)));
-				} else if ((lord.state_ == 1 || territoryData_ != null) && lord != apdat_.lordGeneral_ && apdat_.warLord_ == -1) {
+				} else if ((lord.state_ == data.LordData.ST_HIDDEN_CONNECT || territoryData_ != null) && lord != apdat_.lordGeneral_ && apdat_.warLord_ == -1) {
 					lines.AddElement(LT("行軍 <0>日", "" + lord.GetMarchTime() / 86400));
 					items_ = new string[] { "出陣" };
 				}
