@@ -659,7 +659,7 @@ namespace form
 		{
 			type = (int)(type & 0xffff0000L);
 			switch (type) {
-			case 196608:
+			case GameView.TOUCH_MENU:
 				return selMenu_;
 			case 131072:
 				return selectSaveType_;
@@ -672,7 +672,7 @@ namespace form
 		{
 			type = (int)(type & 0xffff0000L);
 			switch (type) {
-			case 196608:
+			case GameView.TOUCH_MENU:
 				selMenu_ = value;
 				break;
 			case 131072:
