@@ -417,7 +417,7 @@ namespace Tests {
 				d.frmGame_.Departure(d.lordVillage_, new[] { 1 });
 				game.Close();
 				game.Until(() => game.Top is ActionForm);
-				Fighter f = (Fighter)d.frmAction_.allFighters_.ElementAt(0);
+				Fighter f = (Fighter)d.frmAction_.ownFighters_.ElementAt(0);
 				game.Until(() => f.hp_ < 2, 1000);
 				Assert.Equal(1, f.hp_);
 				game.Until(() => game.Top is not ActionForm, 3000);

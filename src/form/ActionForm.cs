@@ -7,13 +7,13 @@ using surface;
 
 namespace form {
 	/// <summary>
-	/// The battle at the end of a march: allFighters_ is the force that marched (AppData.warBattleForce_), pop_ the lord's
+	/// The battle at the end of a march: ownFighters_ is the force that marched (AppData.warBattleForce_), foeFighters_ the lord's
 	/// soldiers that come out of its forces. Fighters close in and strike until one side falls; the result goes into
 	/// AppData.warResult_ (0 won, 1 lost) and warResultLord_, and the game screen comes back to apply it.
 	/// </summary>
 	public class ActionForm : MyFormBase {
-		public FastVector allFighters_ = new FastVector();
-		public FastVector pop_ = new FastVector();
+		public FastVector ownFighters_ = new FastVector();
+		public FastVector foeFighters_ = new FastVector();
 		/// <summary>Reach of a short-range fighter; each step of its arms' reach adds REACH_STEP.</summary>
 		const int REACH = 16;
 		const int REACH_STEP = 24;
@@ -35,13 +35,13 @@ namespace form {
 		public override bool Init() {
 			base.Init();
 			lord_ = apdat_.lordData_[apdat_.warLord_];
-			allFighters_.RemoveAllElements();
-			pop_.RemoveAllElements();
+			ownFighters_.RemoveAllElements();
+			foeFighters_.RemoveAllElements();
 			int y = view_.GetGameHeight() / 2;
 			int[] force = apdat_.warBattleForce_;
 			for (int i = 0; i < force.Length; i++) {
 				Character c = apdat_.characters_[force[i]];
-				allFighters_.AddElement(NewFighter(0, c, c.GetStatus(Character.STATUS_HP), 30 + c.formation_ * 20, y + i % 5 * 10));
+				ownFighters_.AddElement(NewFighter(0, c, c.GetStatus(Character.STATUS_HP), 30 + c.formation_ * 20, y + i % 5 * 10));
 			}
 			for (int t = 0; t < LordData.SOLDIERTYPENAMES.Length; t++) {
 				int power = lord_.GetSoldierPowerMax(t);
@@ -51,13 +51,13 @@ namespace form {
 				Character c = Character.seriesTable_[lord_.soldiersChara_[t]][0];
 				int n = (power + SOLDIER_POWER - 1) / SOLDIER_POWER;
 				for (int k = 0; k < n; k++) {
-					int i = pop_.Size();
+					int i = foeFighters_.Size();
 					Fighter f = NewFighter(1, c, power / n, view_.GetGameWidth() - 30 - i / 5 * 14, y + i % 5 * 10);
 					f.ChangeState(Fighter.STATE_HIDE);
 					f.AddCommandWait(1 + i * 2);
 					f.AddCommandState(Fighter.STATE_NORMAL);
 					f.AddCommandAppear();
-					pop_.AddElement(f);
+					foeFighters_.AddElement(f);
 				}
 			}
 			frame_ = 0;
@@ -82,17 +82,17 @@ namespace form {
 			base.Update();
 			frame_++;
 			if (result_ == -1) {
-				Fight(allFighters_, pop_);
-				Fight(pop_, allFighters_);
+				Fight(ownFighters_, foeFighters_);
+				Fight(foeFighters_, ownFighters_);
 			}
-			for (int i = 0; i < allFighters_.Size() + pop_.Size(); i++) {
-				Fighter f = (Fighter)(i < allFighters_.Size() ? allFighters_.ElementAt(i) : pop_.ElementAt(i - allFighters_.Size()));
+			for (int i = 0; i < ownFighters_.Size() + foeFighters_.Size(); i++) {
+				Fighter f = (Fighter)(i < ownFighters_.Size() ? ownFighters_.ElementAt(i) : foeFighters_.ElementAt(i - ownFighters_.Size()));
 				f.Update();
 				f.Move();
 			}
 			if (result_ == -1) {
-				if (Standing(pop_) == 0 || Standing(allFighters_) == 0) {
-					result_ = Standing(pop_) == 0 ? 0 : 1;
+				if (Standing(foeFighters_) == 0 || Standing(ownFighters_) == 0) {
+					result_ = Standing(foeFighters_) == 0 ? 0 : 1;
 					frame_ = 0;
 					apdat_.PlayJingle(result_ == 0 ? AppData.RESSOUND_SND_WIN : AppData.RESSOUND_SND_LOSE);
 				}
@@ -184,21 +184,21 @@ namespace form {
 			g.SetColor(90, 120, 60);
 			g.FillRect(0, h / 2 - 20, w, h / 2 + 20);
 			apdat_.ClearZSortObjects(0);
-			for (int i = 0; i < allFighters_.Size() + pop_.Size(); i++) {
-				bool own = i < allFighters_.Size();
-				Fighter f = (Fighter)(own ? allFighters_.ElementAt(i) : pop_.ElementAt(i - allFighters_.Size()));
+			for (int i = 0; i < ownFighters_.Size() + foeFighters_.Size(); i++) {
+				bool own = i < ownFighters_.Size();
+				Fighter f = (Fighter)(own ? ownFighters_.ElementAt(i) : foeFighters_.ElementAt(i - ownFighters_.Size()));
 				f.UpdatePaintInfo(0, 0);
 				for (int j = 0; j < f.paintNum_; j++) {
 					int[] pi = f.paintInfo_[j];
-					apdat_.InsertGameObject(0, pi[0], own ? i : 1000 + i - allFighters_.Size(), pi[2], pi[3], pi[4], pi[5], pi[6], 0, pi[8]);
+					apdat_.InsertGameObject(0, pi[0], own ? i : 1000 + i - ownFighters_.Size(), pi[2], pi[3], pi[4], pi[5], pi[6], 0, pi[8]);
 				}
 			}
 			apdat_.Zsort(0);
 			apdat_.DrawZSortObjects(g, 0);
 			g.SetColor(255, 255, 255);
 			g.DrawString(apdat_.GetWarName(), 4, 4);
-			g.DrawString(LT("自軍 <0>", "" + Standing(allFighters_)), 4, 22);
-			g.DrawString(lord_.fname_ + " " + Standing(pop_), w - 4, 22, 4);
+			g.DrawString(LT("自軍 <0>", "" + Standing(ownFighters_)), 4, 22);
+			g.DrawString(lord_.fname_ + " " + Standing(foeFighters_), w - 4, 22, 4);
 			if (result_ != -1) {
 				apdat_.resBattle_.DrawSeb(g, w / 2, h / 2 - 40, AppData.RESBATTLE_SEB_WAR_RESULT, result_);
 				g.DrawString(result_ == 0 ? "勝利" : "敗北", w / 2, h / 2 - 48, 2);

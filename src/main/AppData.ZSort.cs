@@ -657,13 +657,13 @@ namespace main {
                     break;
                 case 11: //BattleFighter
                     Fighter fighter = null;
-                    // Id ranges pick the source list: below 1000 is allFighters_, 1000-1999 is
-                    // pop_, 2000-2999 is viewFighters_, and 3000 and up is viewFighters2_. The
+                    // Id ranges pick the source list: below 1000 is ownFighters_, 1000-1999 is
+                    // foeFighters_, 2000-2999 is viewFighters_, and 3000 and up is viewFighters2_. The
                     // index is always id % 1000.
                     if(obj[1] < 1000) {
-                        fighter = (Fighter) this.frmAction_.allFighters_.elementData[obj[1]];
+                        fighter = (Fighter) this.frmAction_.ownFighters_.elementData[obj[1]];
                     } else if(obj[1] < 2000) {
-                        fighter = (Fighter) this.frmAction_.pop_.elementData[obj[1] % 1000];
+                        fighter = (Fighter) this.frmAction_.foeFighters_.elementData[obj[1] % 1000];
                     } else if(obj[1] >= 3000) {
                         fighter = (Fighter) this.viewFighters2_.elementData[obj[1] % 1000];
                     } else {
