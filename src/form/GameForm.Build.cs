@@ -44,7 +44,7 @@ namespace form
 						}/* end if */
 						// A cell is buildable when it has flag 0x800, a non-zero model type and
 						// its territory is in state 2.
-						if (group.Check((int)0x800) && group.GetModelType() != 0 && group.GetTerritoryData().state_ == 2)
+						if (group.Check(0x800) && group.GetModelType() != 0 && group.GetTerritoryData().state_ == 2)
 						{
 							buildPermissions_[yi][xi] = true;
 						}/* end if */
@@ -79,7 +79,7 @@ namespace form
 				replaceFromY_=from.yi_;
 				buildNo_=from.GetModelId();
 				
-				BuildMode(buildNo_,false,from,(int)from.GetFrame());
+				BuildMode(buildNo_,false,from,from.GetFrame());
 				// Cleared after BuildMode, which may set it.
 				buildRotate_=false;
 			}
@@ -134,8 +134,8 @@ namespace form
 
 			ChipModel cm0=apdat_.chipModels_[id];
 
-			int w=cm0.GetWidthNum((int)buildFrame_);
-			int h=cm0.GetHeightNum((int)buildFrame_);
+			int w=cm0.GetWidthNum(buildFrame_);
+			int h=cm0.GetHeightNum(buildFrame_);
 
 			// With once set, only the anchor cell itself is tested.
 			if(once)
@@ -203,7 +203,7 @@ namespace form
 						{
 							if(cm0.buildGrounds_.Length==0)
 							{//指定条件無し
-								if(cur.groundModel_!=-1 && apdat_.chipModels_[(int)cur.groundModel_].type_==0)
+								if(cur.groundModel_!=-1 && apdat_.chipModels_[cur.groundModel_].type_==0)
 								{//地面は配置できる
 									return 0;
 								}/* end if */
@@ -211,7 +211,7 @@ namespace form
 							}
 							else
 							{
-								if(main.AppData.Search(cm0.buildGrounds_,(int)cur.groundModel_)!=-1)
+								if(main.AppData.Search(cm0.buildGrounds_,cur.groundModel_)!=-1)
 								{
 									return 0;
 								}/* end if */
@@ -221,7 +221,7 @@ namespace form
 						}/* end if */					
 					}/* end if */
 
-					if(!cm1.Check((int)4) && !cm1.CheckDestruction())
+					if(!cm1.Check(4) && !cm1.CheckDestruction())
 					{//建てられないし，壊すことも出来ない
 						
 						return 1;
@@ -265,14 +265,14 @@ namespace form
 									{
 										if (mapChip.CheckSpace())
 										{
-											if (apdat_.chipModels_[(int)mapChip.groundModel_].Check((int)16))
+											if (apdat_.chipModels_[mapChip.groundModel_].Check(16))
 											{
 												continue;
 											}
 										}
 										else
 										{
-											if (mapChip.Check((int)16))
+											if (mapChip.Check(16))
 											{
 												continue;
 											}
@@ -301,9 +301,9 @@ namespace form
 					if(cm0.buildGrounds_.Length==0)
 					{//指定条件無し
 
-                           	if(apdat_.chipModels_[modelNo].type_!=0 && !cm1.Check((int)0x4000)) //下が歩道ではない
+                           	if(apdat_.chipModels_[modelNo].type_!=0 && !cm1.Check(0x4000)) //下が歩道ではない
          					{
-     							if(cm1.Check((int)0x0800))
+     							if(cm1.Check(0x0800))
      							{
      			                    return 3;
      							}
@@ -457,7 +457,6 @@ namespace form
 				int[] info=(int[])buildRoads.ElementAt(i);
 				
 				MapChip group=map.mapchips_[info[1]][info[0]];
-				ChipModel cm1=group.GetModel();
 									
 				// Only cells that pass the build check are charged, so already-built or blocked
 				// cells cost nothing. The check uses the current buildFrame_.
@@ -767,7 +766,6 @@ namespace form
 		void InsertStockObject(MapChip mc,int x,int y,int stock,int[] clip,int alpha)
 		{
 			int camx=VIEW_X-camX_;
-			int camy=VIEW_Y-camY_;
 			
 			ChipModel cm=mc.GetModel();
 			
@@ -819,7 +817,6 @@ namespace form
 				return;
 			}
 			
-			int x0=x;
 			int y0=y;
 			
 			int capa=cm.capacity_;
@@ -955,7 +952,6 @@ namespace form
 				return;
 			}/* end if */
 			
-			int[] s2=new int[]{symbol};
 			int stk2=0;
 			
 			int order=0;
@@ -968,7 +964,7 @@ namespace form
 				
 				while(lev<level && stock>0)
 				{
-					int[] _brect=apdat_.GetBRectSeb(apdat_.resGame_.seb[s2[0]],sx,sy,direct);
+					int[] _brect=apdat_.GetBRectSeb(apdat_.resGame_.seb[symbol],sx,sy,direct);
 					int viewbits=GetZListBitsFront(clip,_brect);
 					if(viewbits!=0)
 					{
@@ -1063,7 +1059,7 @@ namespace form
 							
 							// A spawn cell must not be under construction or on a slope, must have
 							// flag 0x0004 and must not have flag 0x0010.
-							if(!mc.IsConstructing() && mc.GetSlopeIndex()==-1 && mc.Check((int)0x0004) && !mc.Check((int)0x0010)) 
+							if(!mc.IsConstructing() && mc.GetSlopeIndex()==-1 && mc.Check(0x0004) && !mc.Check(0x0010)) 
 							{/* Checked the Building how about carry out it a preferential treatment */
 								
 								if(first_area==null)
@@ -1073,9 +1069,9 @@ namespace form
 								
 								area=mc;
 								
-								for(int i=0;i<((kairo.unity.util.FastVector)apdat_.humans_[0]).elementCount;i++)
+								for(int i=0;i<apdat_.humans_[0].elementCount;i++)
 								{
-									Human other=(Human)((kairo.unity.util.FastVector)apdat_.humans_[0]).elementData[i];
+									Human other=(Human)apdat_.humans_[0].elementData[i];
 									
 									// A cell where a human without a house stands is rejected, so
 									// new villagers do not stack on one another.
@@ -1199,12 +1195,9 @@ namespace form
 				
 				int power=origin.GetSoldierPowerMax(i);
 				
-				int p0=power;
-				int p1=power;
-				
 				// One figure per 70 power, rounded up. Example: 150 gives 3.
-				curSoldier[i]=(p0+70-1)/70;
-				maxSoldier[i]=(p1+70-1)/70;
+				curSoldier[i]=(power+70-1)/70;
+				maxSoldier[i]=(power+70-1)/70;
 			}
 			
 			/* 兵団別に再分割 */
@@ -1412,7 +1405,7 @@ namespace form
 					}
 					else if (mapChip.CheckSpace())
 					{
-						if (apdat_.chipModels_[(int)mapChip.groundModel_].Check(16))
+						if (apdat_.chipModels_[mapChip.groundModel_].Check(16))
 						{
 							continue;
 						}

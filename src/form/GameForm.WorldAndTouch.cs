@@ -22,7 +22,6 @@ namespace form {
             try {
                 AppData.WORLDVIEW_W = GetGameWidth();
                 AppData.WORLDVIEW_H = GetGameHeight();
-                bool syncAll = apdat_.save_.ints[2] == 1;
                 if (qWorldCamX_ == int.MaxValue) {
                     clipUpdate[clipUpdateSize][0] = AppData.WORLDVIEW_X;
                     clipUpdate[clipUpdateSize][1] = AppData.WORLDVIEW_Y;
@@ -125,7 +124,7 @@ namespace form {
             int strings = 0;
             int width = view_.GetGameWidth();
             int dst = width - strings;
-            float scaleD = (float) dst / 240f;
+            float scaleD = dst / 240f;
             int y = view_.GetGameHeight() - 94;
             apdat_.DrawSebScale(g, strings + AppData.WORLDVIEW_X, y, apdat_.resCom_.seb[64], 0, dst, -1);
             int line2Image;
@@ -188,7 +187,7 @@ namespace form {
                     strings += softWidth;
                     width -= softWidth;
                     dst = width - strings;
-                    scaleD = (float) dst / 240f;
+                    scaleD = dst / 240f;
                     for (int i = 0; i < 4; ++i) {
                         int ty = y + 5 + i / 2 * 16;
                         int[] area = apdat_.GetEvenlyDivisionArea(strings + 5, width - 5, (int) (10f * scaleD), i % 2, 2);
@@ -274,7 +273,7 @@ namespace form {
             if (h == null) {
                 g.DrawString("空き家", x + areaW / 2, y, 2);
             } else {
-                g.DrawString(LF((string) null, g, h.GetCharacter().name_, areaW), h.GetCharacter().name_, x + areaW / 2, y, 2);
+                g.DrawString(LF(null, g, h.GetCharacter().name_, areaW), h.GetCharacter().name_, x + areaW / 2, y, 2);
                 apdat_.DrawHuman(g, x + areaW + 8, y + STATE_TERRITORY_ENABLE, 1, 0, h.characterIndex_);
             }
         }
@@ -297,7 +296,6 @@ namespace form {
          }
 
         public void OnTouchCamera(int type, int v, TouchEvent e) {
-            TouchComponent t = e.component;
             int[] tmp = null;
             int x = camX_ + e.x * DLGID_TESTLIMIT / GetScale();
             int y = camY_ + (e.y - VIEW_Y) * DLGID_TESTLIMIT / GetScale();
@@ -498,7 +496,7 @@ namespace form {
                                 int cy = camY_ + (e.y - VIEW_Y) * DLGID_TESTLIMIT / GetScale();
                                 int fx = focus_.drawX_;
                                 int fy = focus_.drawY_ - focus_.GetHeight() - focus_.h_;
-                                if (focus_.Visible() && KairoMath.CheckHitPointRect(cx, cy, fx - STATE_CASKET, fy - (38), 26, 38)) {
+                                if (focus_.Visible() && KairoMath.CheckHitPointRect(cx, cy, fx - STATE_CASKET, fy - 38, 26, 38)) {
                                     canvas_.KeyClick(1048576);
                                 }
                             } else {
