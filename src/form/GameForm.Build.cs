@@ -84,7 +84,7 @@ namespace form
 				buildRotate_=false;
 			}
 
-			ChangeState(4);
+			ChangeState(STATE_REPLACE);
 			focus_=null;
 			trackingFocus_=false;
 			catchHuman_=null;
@@ -100,7 +100,7 @@ namespace form
 		
 		public bool IsBuildPossible(int id,int xi,int yi,MapChip replace)
 		{
-			return GetBuildPossible(id,xi,yi,replace)==0;
+			return GetBuildPossible(id,xi,yi,replace)==BUILDINFO_OK;
 		}
 		
 		
@@ -152,7 +152,7 @@ namespace form
 					
 					if(!map.CheckLot(_xi,_yi))
 					{
-						return 1;
+						return BUILDINFO_NG;
 					}
 
 					// Cells under the building being moved count as free, so it may be placed
@@ -174,7 +174,7 @@ namespace form
 					
 					if(cur==null)
 					{
-						return 1;
+						return BUILDINFO_NG;
 					}/* end if */
 					
 					ChipModel cm1=cur.GetModel();
@@ -185,13 +185,13 @@ namespace form
 					{	//新規
 						if(!cur.IsEmptyChip())
 						{
-							return 1;
+							return BUILDINFO_NG;
 						}/* end if */
 					}/* end if */
 					
 					if(modelNo==cm0.id_)
 					{
-						return 3;
+						return BUILDINFO_EXIST;
 					}/* end if */
 					
 					
@@ -205,7 +205,7 @@ namespace form
 							{//指定条件無し
 								if(cur.groundModel_!=-1 && apdat_.chipModels_[cur.groundModel_].type_==0)
 								{//地面は配置できる
-									return 0;
+									return BUILDINFO_OK;
 								}/* end if */
 								
 							}
@@ -213,7 +213,7 @@ namespace form
 							{
 								if(main.AppData.Search(cm0.buildGrounds_,cur.groundModel_)!=-1)
 								{
-									return 0;
+									return BUILDINFO_OK;
 								}/* end if */
 								
 							}/* end if */
@@ -224,20 +224,20 @@ namespace form
 					if(!cm1.Check(4) && !cm1.CheckDestruction())
 					{//建てられないし，壊すことも出来ない
 						
-						return 1;
+						return BUILDINFO_NG;
 					}/* end if */
 
 					int slopeIndex=cur.GetSlopeIndex();
 
 					if (cm0.type_ == 9 && cm0.GetSlopeIndex(buildFrame_) != slopeIndex)
 					{
-						return 9;
+						return BUILDINFO_UNSLOPE;
 					}
 					else
 					{
 						if (slopeIndex != -1 && cm0.GetSlopeFrame(slopeIndex) == -1)
 						{
-							return 8;
+							return BUILDINFO_SLOPE;
 						}
 						else if (id == 31)
 						{
@@ -285,7 +285,7 @@ namespace form
 							}
 							if (!exist)
 							{
-								return 7;
+								return BUILDINFO_BRIDGE_NO_LAND;
 							}
 						}
 						
@@ -305,11 +305,11 @@ namespace form
          					{
      							if(cm1.Check(0x0800))
      							{
-     			                    return 3;
+     			                    return BUILDINFO_EXIST;
      							}
      			                else
      							{
-                                     return 1;
+                                     return BUILDINFO_NG;
      							}
      						} 
 
@@ -318,59 +318,59 @@ namespace form
 					{
 						if(main.AppData.Search(cm0.buildGrounds_,modelNo)==-1) 
 						{
-							return 1;
+							return BUILDINFO_NG;
 						} 
 					}
 					
 				}
 			}
 			
-			return 0;
+			return BUILDINFO_OK;
 		}
 
 		public string GetBuildImpossibleExplain(int info)
 		{
-			if(info==1)
+			if(info==BUILDINFO_NG)
 			{
 				return "そこには建てられません";
 			}/* end if */
 			
-			if(info==2)
+			if(info==BUILDINFO_YET)
 			{
 				return "そこにはまだ建てられません";
 			}/* end if */
 			
-			if(info==3)
+			if(info==BUILDINFO_EXIST)
 			{
 				return "施設と重なっています";
 			}/* end if */
 			
-			if(info==4)
+			if(info==BUILDINFO_WALL)
 			{
 				return "壁と重なっています";
 			}/* end if */
 
-			if(info==5)
+			if(info==BUILDINFO_EQUAL_PLACE)
 			{
 				return "同じ場所に配置替えは出来ません";
 			}/* end if */
 
-			if(info==6)
+			if(info==BUILDINFO_NO_ROAD)
 			{
 				return "道路に面していません";
 			}/* end if */
 
-			if(info==7)
+			if(info==BUILDINFO_BRIDGE_NO_LAND)
 			{
 				return "橋は陸に接続して下さい";
 			}/* end if */
 
-			if(info==8)
+			if(info==BUILDINFO_SLOPE)
 			{
 				return "坂には建てられません";
 			}/* end if */
 
-			if (info == 9)
+			if (info == BUILDINFO_UNSLOPE)
 			{
 				return "坂以外には建てられません";
 			}/* end if */
@@ -501,9 +501,9 @@ namespace form
 		
 		public void BuildAfter()
 		{
-			if(state_!=3)
+			if(state_!=STATE_DESTRUCT)
 			{
-				// The new_ flag is cleared after a build in any state but 3.
+				// The new_ flag is cleared after a build in any state but STATE_DESTRUCT.
 				if(buildNo_!=-1 && apdat_.chipModels_[buildNo_].new_)
 				{//建物を建てた場合の効果    
 					apdat_.chipModels_[buildNo_].new_=false;
@@ -520,9 +520,9 @@ namespace form
 			catchFrame_=0;
 			// The cursor position in save_.ints[9] and [10] is kept as the start point of the
 			// drag.
-			catchStartCursorX_=apdat_.save_.ints[9];
-			catchStartCursorY_=apdat_.save_.ints[10];
-			ChangeState(5);
+			catchStartCursorX_=apdat_.save_.ints[AppData.SAVEI_CURSOR_X];
+			catchStartCursorY_=apdat_.save_.ints[AppData.SAVEI_CURSOR_Y];
+			ChangeState(STATE_CATCH);
 			trackingFocus_=true;
 		}
 		
@@ -534,9 +534,9 @@ namespace form
 			catchHuman_=null;
 			catchMapChip_=mc;
 			catchFrame_=0;
-			catchStartCursorX_=apdat_.save_.ints[9];
-			catchStartCursorY_=apdat_.save_.ints[10];
-			ChangeState(5);
+			catchStartCursorX_=apdat_.save_.ints[AppData.SAVEI_CURSOR_X];
+			catchStartCursorY_=apdat_.save_.ints[AppData.SAVEI_CURSOR_Y];
+			ChangeState(STATE_CATCH);
 			trackingFocus_=false;
 		}
 		//道に面していない建物が出来たことを住民に通知
@@ -595,12 +595,12 @@ namespace form
 			bool firstTraveler=false;
 			
 			// firstTraveler is true only on the call that sets bit 8 of save_.ints[11].
-			if(!apdat_.Check(8) && apdat_.save_.ints[27]>=150)
+			if(!apdat_.Check(AppData.FLAG_TRAVELLER) && apdat_.save_.ints[AppData.SAVEI_TIMECOUNT]>=150)
 			{
-				apdat_.save_.ints[11]|=8;
+				apdat_.save_.ints[AppData.SAVEI_FLAG]|=AppData.FLAG_TRAVELLER;
 				firstTraveler=true;
 			}/* end if */
-			if(!apdat_.Check(8))
+			if(!apdat_.Check(AppData.FLAG_TRAVELLER))
 			{
 				return;
 			}/* end if */
@@ -609,7 +609,7 @@ namespace form
 			{
 				Character travel=apdat_.characters_[i];
 				
-				if(travel.type_!=1 || travel.state_!=1)
+				if(travel.type_!=Character.TYPE_TRAVELER || travel.state_!=Character.STATE_FINDED)
 				{
 					continue;
 				}/* end if */
@@ -636,7 +636,7 @@ namespace form
 				{
 					travel=apdat_.characters_[j];
 					
-					if(travel.type_==1 && travel.state_==1 && travel.appearTime_<5)
+					if(travel.type_==Character.TYPE_TRAVELER && travel.state_==Character.STATE_FINDED && travel.appearTime_<5)
 					{
 						travel.appearTime_+=5;
 					}/* end if */
@@ -757,7 +757,7 @@ namespace form
 			TerritoryData data=apdat_.territoryData_[territory];
 			
 			data.ChangeState(2);
-			ChangeState(6);
+			ChangeState(STATE_TERRITORY);
 			ResetOffscreen();
 			
 			territory_=data;
@@ -1139,7 +1139,7 @@ namespace form
 			
 			if(skip)
 			{
-				chara.ChangeState(2);
+				chara.ChangeState(Character.STATE_VILLAGE);
 				
 				if(var_event)
 				{
@@ -1163,7 +1163,7 @@ namespace form
 			{
 				// save_.ints[13] holds the villager id before the employ script runs; a
 				// failing script is ignored so the villager is still added.
-				apdat_.save_.ints[13]=chara.id_;
+				apdat_.save_.ints[AppData.SAVEI_TALK_CHARA]=chara.id_;
 				apdat_.ExecuteScript(chara.employScript_,true,null,null,0);
 			}
 			catch(System.Exception)
@@ -1222,8 +1222,8 @@ namespace form
 
 						soldier[soi][3] = 0;
 
-						// Field 3 is 1 only in STATE_WORLD_ANIMAL and state 8.
-						if (state_ == STATE_WORLD_ANIMAL || state_ == 8)
+						// Field 3 is 1 only in STATE_WORLD_ANIMAL and STATE_WORLD_OPEN.
+						if (state_ == STATE_WORLD_ANIMAL || state_ == STATE_WORLD_OPEN)
 						{
        						soldier[soi][3] = 1;
 						}/* end if */
@@ -1295,8 +1295,7 @@ namespace form
 		
 		bool CheckWorldMode(int state)
 		{
-			// States 7, 8, 9 and STATE_WORLD_ANIMAL are the world-map states.
-			if(state==7 || state==8 || state==9 || state==STATE_WORLD_ANIMAL)
+			if(state==STATE_WORLD || state==STATE_WORLD_OPEN || state==STATE_WORLD_APPEAR || state==STATE_WORLD_ANIMAL)
 			{
 				return true;
 			}
@@ -1309,8 +1308,8 @@ namespace form
 			focus_=null;
 			trackingFocus_=false;
 			catchFrame_=0;
-			catchStartCursorX_=apdat_.save_.ints[9];
-			catchStartCursorY_=apdat_.save_.ints[10];
+			catchStartCursorX_=apdat_.save_.ints[AppData.SAVEI_CURSOR_X];
+			catchStartCursorY_=apdat_.save_.ints[AppData.SAVEI_CURSOR_Y];
 			captureTerritory_=territory;
 			ChangeState(STATE_CAPTURE);
 			sceneMode_=true;
@@ -1328,7 +1327,7 @@ namespace form
 				if (res.Length == 1 && buildFrame_ != res[0])
 				{
 					this.buildFrame_ = res[0];
-					if (state_ == 4 && buildNo_ != -1)
+					if (state_ == STATE_REPLACE && buildNo_ != -1)
 					{
 						this.UpdateBuildPermissions(apdat_.map_.mapchips_[this.replaceFromY_][this.replaceFromX_]);
 					}
@@ -1355,7 +1354,7 @@ namespace form
 				if (frame != -1)
 				{
 					this.buildFrame_ = frame;
-					if (state_ == 4 && buildNo_ != -1)
+					if (state_ == STATE_REPLACE && buildNo_ != -1)
 					{
 						this.UpdateBuildPermissions(apdat_.map_.mapchips_[this.replaceFromY_][this.replaceFromX_]);
 					}

@@ -22,7 +22,7 @@ namespace form
 			int state = state_;
 			bool result = _update(0, false);
 			// ゲーム速度の分だけ余分に進める
-			for (int i = 1; i <= apdat_.save_.ints[3] && result; i++)
+			for (int i = 1; i <= apdat_.save_.ints[AppData.SAVEI_GAME_SPEED] && result; i++)
 			{
 				result = _update(i, true);
 			}
@@ -33,7 +33,7 @@ namespace form
 				{
 					result = Push(menu_);
 				}
-				else if (state_ == STATE_MAIN && apdat_.Check(0x10) && apdat_.IsPushSoftLabel(AppData.SOFT_MAP))
+				else if (state_ == STATE_MAIN && apdat_.Check(AppData.FLAG_MAP) && apdat_.IsPushSoftLabel(AppData.SOFT_MAP))
 				{
 					ChangeState(STATE_WORLD);
 				}
@@ -235,8 +235,8 @@ namespace form
 			}
 			else
 			{
-				apdat_.save_.ints[9] = AppData.Clamp(x, camX_, camX_ + GetGameWidth() - 1);
-				apdat_.save_.ints[10] = AppData.Clamp(y, camY_, camY_ + GetGameHeight() - 1);
+				apdat_.save_.ints[AppData.SAVEI_CURSOR_X] = AppData.Clamp(x, camX_, camX_ + GetGameWidth() - 1);
+				apdat_.save_.ints[AppData.SAVEI_CURSOR_Y] = AppData.Clamp(y, camY_, camY_ + GetGameHeight() - 1);
 			}
 		}
 
@@ -283,7 +283,7 @@ namespace form
 			}
 			else
 			{
-				SetCursor(apdat_.save_.ints[9] + dx * step, apdat_.save_.ints[10] + dy * step / 2);
+				SetCursor(apdat_.save_.ints[AppData.SAVEI_CURSOR_X] + dx * step, apdat_.save_.ints[AppData.SAVEI_CURSOR_Y] + dy * step / 2);
 			}
 			cursorHideWait_ = CURSOR_HIDE_WAIT;
 			return true;
@@ -301,7 +301,7 @@ namespace form
 
 		public int[] GetCurCellLocation()
 		{
-			int[] pos = GetCellLocation(apdat_.save_.ints[9], apdat_.save_.ints[10]);
+			int[] pos = GetCellLocation(apdat_.save_.ints[AppData.SAVEI_CURSOR_X], apdat_.save_.ints[AppData.SAVEI_CURSOR_Y]);
 			getCurCellLocation_tmp[0] = pos[0];
 			getCurCellLocation_tmp[1] = pos[1];
 			return getCurCellLocation_tmp;

@@ -132,7 +132,7 @@ namespace form {
                 line2Image = 2;
             } else if (ld.type_ == 2 || ld.type_ == 4) {
                 line2Image = 1;
-            } else if (ld.id_ == 0 || ld.state_ == 1) {
+            } else if (ld.id_ == 0 || ld.state_ == LordData.ST_HIDDEN_CONNECT) {
                 line2Image = 0;
             } else {
                 line2Image = 2;
@@ -147,7 +147,7 @@ namespace form {
                 int textY = y + 7;
                 g.SetColor(255, 255, 255);
                 g.DrawStringBold(ld.fname_, strings + 35, textY, Graphics.GetColorOfRGB(0, 0, 0));
-                if (ld.id_ == 0 || ld.state_ == 2) {
+                if (ld.id_ == 0 || ld.state_ == LordData.ST_ALIVE) {
                     apdat_.resWorld_.DrawSeb(g, width - 60, y + 5, 5, 1);
                     g.SetColor(0, 255, 255);
                     if (ld.id_ == 0) {
@@ -155,17 +155,17 @@ namespace form {
                     } else {
                         g.DrawStringBold(LF("10,,+1"), "攻略", width - STATE_WORLD_ANIMAL, textY, Graphics.GetColorOfRGB(0, 0, 0), 4);
                     }
-                } else if (ld.state_ == 1) {
+                } else if (ld.state_ == LordData.ST_HIDDEN_CONNECT) {
                     if (ld.type_ == 3) {
                         apdat_.resCom_.DrawSebAnchor(g, width - 35, textY + STATE_JOIN, 23, 68);
-                        apdat_.DrawNumImage(g, 32, apdat_.save_.ints[40], width - 5, textY + STATE_JOIN, 0, 68);
+                        apdat_.DrawNumImage(g, 32, apdat_.save_.ints[AppData.SAVEI_IMPERIAL_LEVEL], width - 5, textY + STATE_JOIN, 0, 68);
                     } else {
                         apdat_.resWorld_.DrawSeb(g, width - 60, y + 5, 5, 2);
                         g.SetColor(255, 0, 0);
                         g.DrawStringBold(LF("10,+2,+1"), "敵対", width - STATE_WORLD_ANIMAL, textY, Graphics.GetColorOfRGB(0, 0, 0), 4);
                     }
                 }
-                if (ld == apdat_.lordGeneral_ || ld.state_ != 2) {
+                if (ld == apdat_.lordGeneral_ || ld.state_ != LordData.ST_ALIVE) {
                     y += h;
                     h = 33;
                     if (ld.type_ == 1 || ld.type_ == 3 || ld.type_ == 5) {
@@ -306,19 +306,19 @@ namespace form {
             float dx = e.dx * DLGID_TESTLIMIT / GetScale();
             float dy = e.dy * DLGID_TESTLIMIT / GetScale();
             switch (type) {
-            case 0:
+            case TouchEvent.DOWN:
                 touchCameraPoint_.RemoveAllElements();
                 touchCameraSpeed_.Set(0f, 0f, 0f);
                 touchDragCamera_ = true;
                 touchBuildDrag_ = false;
-                cursorHideWait_ = 40;
+                cursorHideWait_ = CURSOR_HIDE_WAIT;
                 buildDownX_ = e.x;
                 buildDownY_ = e.y;
                 isBuildTrack_ = false;
                 buildLock_ = true;
                 touchBuildDragFrame_ = 0;
                 touchChip_ = null;
-                if (state_ == 7) {
+                if (state_ == STATE_WORLD) {
                     worldCursorX_ = x;
                     worldCursorY_ = y;
                     touchCursorRevision_ = true;
@@ -329,7 +329,7 @@ namespace form {
                         if (ld.position_.Length == 0 || apdat_.worldMapLord_[ld.position_[1]][ld.position_[0]] != ld.id_) {
                             continue;
                         }
-                        if (ld.state_ == 1 || ld.state_ == 2) {
+                        if (ld.state_ == LordData.ST_HIDDEN_CONNECT || ld.state_ == LordData.ST_ALIVE) {
                             int[] iso = apdat_.GetIsometric(ld.position_[0], ld.position_[1], STATE_WORLD_ANIMAL, 5);
                             iso[0] = STATE_WORLD_ANIMAL + iso[0];
                             iso[1] = 5 + iso[1] - AppData.WORLDCHIPINFO[
@@ -357,7 +357,7 @@ namespace form {
                     }
                     worldMarkLord_ = -1;
                     if (worldFocusId_ != -1 && !worldMarkLordSelect_) {
-                        if (apdat_.lordData_[worldFocusId_].state_ == 1 || worldFocusId_ == 0) {
+                        if (apdat_.lordData_[worldFocusId_].state_ == LordData.ST_HIDDEN_CONNECT || worldFocusId_ == 0) {
                             worldMarkLord_ = worldFocusId_;
                         }
                     }
@@ -372,7 +372,7 @@ namespace form {
                             effect.arg_ = ld;
                         }
                     }
-                } else if (state_ == 0) {
+                } else if (state_ == STATE_MAIN) {
                     apdat_.save_.ints[9] = x;
                     apdat_.save_.ints[STATE_WORLD_ANIMAL] = y;
                     touchCursorRevision_ = true;
@@ -407,8 +407,8 @@ namespace form {
                             }
                         }
                     }
-                } else if (state_ == 1 || state_ == 2 || state_ == 3 ||
-                           state_ == 4) {
+                } else if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT ||
+                           state_ == STATE_REPLACE) {
                     touchBuildDrag_ = false;
 
                     int ye = apdat_.map_.GetPointY(x, y);
@@ -416,7 +416,7 @@ namespace form {
                     int px = pos[0];
                     int py = pos[1];
                     int[] from = GetBuildRoadLastLocation();
-                    if (state_ == 2) {
+                    if (state_ == STATE_BUILD_ROAD) {
                         if (!apdat_.map_.CheckLot(px, py)) {
                             break;
                         }
@@ -425,7 +425,7 @@ namespace form {
                         if ((px == from[0] && py == from[1]) || CheckTouchCell(from[0], from[1], x, y)) {
                             touchBuildDrag_ = true;
                             touchDragCamera_ = false;
-                            if (state_ == 2) {
+                            if (state_ == STATE_BUILD_ROAD) {
                                 if (buildRoadStartX_ == -1) {
                                     touchCameraPoint_.AddElement(new int[] {0, 0});
                                     canvas_.KeyClick(1048576);
@@ -435,7 +435,7 @@ namespace form {
                     }
                 }
                 break;
-            case 8:
+            case TouchEvent.MOVE:
                 if (UnityEngine.Input.touchCount >= 2) {
                     break;
                 }
@@ -458,8 +458,8 @@ namespace form {
                         touchSkip_ = true;
                     }
                     cursorHideWait_ = 0;
-                    if (state_ == 1 || state_ == 2 || state_ == 3 ||
-                        state_ == 4) {
+                    if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT ||
+                        state_ == STATE_REPLACE) {
                         SetCursor(apdat_.save_.ints[9] - (int) dx, apdat_.save_.ints[STATE_WORLD_ANIMAL] - (int) dy);
                     } else if (CheckWorldMode()) {
                         SetCameraPosition(worldCamX_ - (int) dx, worldCamY_ - (int) dy);
@@ -472,9 +472,9 @@ namespace form {
                     apdat_.save_.ints[STATE_WORLD_ANIMAL] = y;
                     touchCursorRevision_ = true;
                 }
-                if (state_ == 1 || state_ == 2 || state_ == 3 ||
-                    state_ == 4) {
-                    cursorHideWait_ = 40;
+                if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT ||
+                    state_ == STATE_REPLACE) {
+                    cursorHideWait_ = CURSOR_HIDE_WAIT;
                 }
                 tmp = null;
                 if (touchCameraPoint_.Size() < 5) {
@@ -487,9 +487,9 @@ namespace form {
                 }
                 touchCameraPoint_.InsertElementAt(tmp, 0);
                 break;
-            case 5:
+            case TouchEvent.CLICK:
                 if (touchCameraPoint_.Size() == 0) {
-                    if (state_ == 0) {
+                    if (state_ == STATE_MAIN) {
                         if (focus_ != null) {
                             if (trackingFocus_) {
                                 int cx = camX_ + e.x * DLGID_TESTLIMIT / GetScale();
@@ -512,7 +512,7 @@ namespace form {
                             canvas_.KeyClick(1048576);
                         }
                     }
-                    if (state_ == 7) {
+                    if (state_ == STATE_WORLD) {
                         if (worldMarkLordSelect_) {
                             canvas_.KeyClick(1048576);
                         }
@@ -523,21 +523,21 @@ namespace form {
                         int[] pos = GetCurCellLocation();
                         MapChip cursor = GetCursorChip();
                         bool enabled = false;
-                        if (state_ == 4 && buildNo_ != -1 && replaceFromX_ != -1 && cursor != null &&
+                        if (state_ == STATE_REPLACE && buildNo_ != -1 && replaceFromX_ != -1 && cursor != null &&
                             buildPermissions_[cursor.yi_][cursor.xi_]) {
                             if (cursor.xi_ != replaceFromX_ || cursor.yi_ != replaceFromY_) {
                                 enabled = true;
                             }
                         }
-                        if ((state_ == 1 && cursor != null && buildPermissions_[cursor.yi_][cursor.xi_]) ||
-                            (state_ == 4 && enabled)) {
+                        if ((state_ == STATE_BUILD && cursor != null && buildPermissions_[cursor.yi_][cursor.xi_]) ||
+                            (state_ == STATE_REPLACE && enabled)) {
                             if (apdat_.map_.CheckDataRange(pos[0], pos[1])) {
                                 surface.TouchEffect effect = view_.AddEffect(3, 0, 0, -1, null);
                                 effect.arg_ = new int[] {pos[0], pos[1], buildNo_, buildFrame_};
                             }
                         }
-                    } else if (state_ == 1 || state_ == 2 || state_ == 3 ||
-                               state_ == 4) {
+                    } else if (state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT ||
+                               state_ == STATE_REPLACE) {
                         int xe = camX_ + e.x * DLGID_TESTLIMIT / GetScale();
                         int ye = camY_ + (e.y - VIEW_Y) * DLGID_TESTLIMIT / GetScale();
                         ye = apdat_.map_.GetPointY(xe, ye);
@@ -550,7 +550,7 @@ namespace form {
                     }
                 }
                 break;
-            case 1:
+            case TouchEvent.UP:
                 if (touchCameraPoint_.Size() > 0 && touchDragCamera_) {
                     int[] u = (int[]) touchCameraPoint_.FirstElement();
                     touchCameraSpeed_.Set((int) dx - u[0], 0, (int) dy - u[1]);
@@ -558,18 +558,18 @@ namespace form {
                 }
                 touchDragCamera_ = false;
                 break;
-            case 12:
+            case TouchEvent.PINCH:
                 touchBuildDrag_ = false;
 
                 if (CheckWorldMode()) {
-                    worldPinchScaleValue_ = main.AppData.Clamp(worldPinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + 40);
+                    worldPinchScaleValue_ = main.AppData.Clamp(worldPinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
                 }
                 else {
-                    pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + 40);
+                    pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
                 }
                 int sv_ = CheckWorldMode() ? worldPinchScaleValue_ : pinchScaleValue_;
                 if (sv_ > DLGID_TESTLIMIT) {
-                    sv_ = main.AppData.ClampMin(sv_ - 40, DLGID_TESTLIMIT);
+                    sv_ = main.AppData.ClampMin(sv_ - PINCH_SACLE_PADDING, DLGID_TESTLIMIT);
                 }
                 SetScale(sv_);
 
