@@ -542,21 +542,21 @@ namespace form
 		//道に面していない建物が出来たことを住民に通知
 		public void LostwayCheck()
 		{
-			Building[] array=apdat_.map_.GetMapChips(1024);
-			for (int i = 0; i < array.Length; i++)
+			Building[] buildings=apdat_.map_.GetMapChips(1024);
+			for (int i = 0; i < buildings.Length; i++)
 			{
-				Building building=array[i];
+				Building building=buildings[i];
 				if (building.IsConstructing())
 				{
 					continue;
 				}/* end if */
-				bool flag=false;
+				bool facesRoad=false;
 				// Only the border cells of the footprint are checked; interior cells cannot touch
 				// a road. A building counts as connected when any border cell has a non-negative
 				// entry in neighborRouteCost_[0].
-				for (int j = 0; j < building.mapchips_.Length && !flag; j++)
+				for (int j = 0; j < building.mapchips_.Length && !facesRoad; j++)
 				{
-					for (int k = 0; k < building.mapchips_[j].Length && !flag; k++)
+					for (int k = 0; k < building.mapchips_[j].Length && !facesRoad; k++)
 					{
 						if (0 < j && j < building.mapchips_.Length - 1 && 0 < k && k < building.mapchips_[j].Length - 1)
 						{
@@ -569,22 +569,22 @@ namespace form
 						}/* end if */
 						for (int l = 0; l < mapChip.neighborRouteCost_[0].Length; l++)
 						{
-							int num=mapChip.neighborRouteCost_[0][l];
-							if (num >= 0)
+							int cost=mapChip.neighborRouteCost_[0][l];
+							if (cost >= 0)
 							{
-								flag=true;
+								facesRoad=true;
 								break;
 							}/* end if */
 						}
 					}
 				}
-				if (!flag)
+				if (!facesRoad)
 				{
 					// fukidashiNo_ 4 is shown for 40 frames, counting up from 0.
-					array[i].fukidashiNo_=4;
-					array[i].fukidashiTimeMax_=40;
-					array[i].fukidashiTime_=0;
-					apdat_.map_.UpdateBuildingList(array[i]);
+					buildings[i].fukidashiNo_=4;
+					buildings[i].fukidashiTimeMax_=40;
+					buildings[i].fukidashiTime_=0;
+					apdat_.map_.UpdateBuildingList(buildings[i]);
 				}/* end if */
 			}/* end if */
 		}
@@ -690,14 +690,14 @@ namespace form
 
 			if(apdat_.map_.entrance_.Length>0)
 			{
-				int ed=0;
+				int weightSum=0;
 				// Weighted pick by entrance_[i][2] out of entrancePointTotal_. Example: weights 3
 				// and 1 give the first entrance for draws 0-2 and the second for draw 3.
-				int oi=main.AppData.Random(apdat_.map_.entrancePointTotal_);
+				int draw=main.AppData.Random(apdat_.map_.entrancePointTotal_);
 				for(int i=0;i<apdat_.map_.entrance_.Length;i++)
 				{
-					ed+=apdat_.map_.entrance_[i][2];
-					if(oi<ed)
+					weightSum+=apdat_.map_.entrance_[i][2];
+					if(draw<weightSum)
 					{
 						entrance=apdat_.map_.entrance_[i];
 						break;
@@ -807,9 +807,9 @@ namespace form
 				int layer=1+stock*(seb.GetLayersNum()-1)/cm.capacity_;
 				layer=main.AppData.ClampMax(layer,seb.GetLayersNum()-1);
 				
-				int[] _brect=apdat_.GetBRectSeb(seb,x,y,frame);
+				int[] brect=apdat_.GetBRectSeb(seb,x,y,frame);
 				
-				int viewbits=GetZListBitsFront(clip,_brect);
+				int viewbits=GetZListBitsFront(clip,brect);
 				if(viewbits!=0)
 				{
 					InsertGameObjectLayer(viewbits,8,-1,mc.GetDepth(depth)+1,cm.stockShow_,frame,x,y,0,layer<<16|1,alpha);						
@@ -859,7 +859,7 @@ namespace form
 			
 			int line=4;
 			
-			int level2=0;
+			int depthBias=0;
 			int unit=2;
 			
 			int symbol=-1;
@@ -873,7 +873,7 @@ namespace form
 				symbol=17;
 				x-=12*mirror;
 				y-=6;
-				level2=1200;
+				depthBias=1200;
 				break;
 			case 10:
 				symbol=18;
@@ -952,7 +952,7 @@ namespace form
 				return;
 			}/* end if */
 			
-			int stk2=0;
+			int symbolIndex=0;
 			
 			int order=0;
 			
@@ -964,13 +964,13 @@ namespace form
 				
 				while(lev<level && stock>0)
 				{
-					int[] _brect=apdat_.GetBRectSeb(apdat_.resGame_.seb[symbol],sx,sy,direct);
-					int viewbits=GetZListBitsFront(clip,_brect);
+					int[] brect=apdat_.GetBRectSeb(apdat_.resGame_.seb[symbol],sx,sy,direct);
+					int viewbits=GetZListBitsFront(clip,brect);
 					if(viewbits!=0)
 					{
-					// Higher rows get a larger depth offset; level2 adds a fixed bias for model 4.
-					InsertGameObjectLayer(viewbits,16,-1,mc.GetDepth(sy-y0)+order*line*2*DLGID_TESTLIMIT+level2,
-					                      insertStockObject_stock[stk2++],direct,sx,sy,0,x1<<16|x2,alpha);
+					// Higher rows get a larger depth offset; depthBias adds a fixed bias for model 4.
+					InsertGameObjectLayer(viewbits,16,-1,mc.GetDepth(sy-y0)+order*line*2*DLGID_TESTLIMIT+depthBias,
+					                      insertStockObject_stock[symbolIndex++],direct,sx,sy,0,x1<<16|x2,alpha);
 					}
 					lev++;
 					stock--;
@@ -995,14 +995,14 @@ namespace form
 			AppearNewVillager(chara,skip,true);
 		}
 			
-		public void AppearNewVillager(Character chara, bool skip, bool var_event)
+		public void AppearNewVillager(Character chara, bool skip, bool employ)
 		{
 			// Searches outward from the cell at the screen centre in square rings of odd size 1,
 			// 3, 5 ... 19.
-			int[] P=GetCellLocation(camX_+VIEW_W/2,camY_+VIEW_H/2);
+			int[] center=GetCellLocation(camX_+VIEW_W/2,camY_+VIEW_H/2);
 			
-			int x=main.AppData.Clamp(P[0],0,apdat_.map_.GetWidthNum()-1);
-			int y=main.AppData.Clamp(P[1],0,apdat_.map_.GetHeightNum()-1);
+			int x=main.AppData.Clamp(center[0],0,apdat_.map_.GetWidthNum()-1);
+			int y=main.AppData.Clamp(center[1],0,apdat_.map_.GetHeightNum()-1);
 
 			MapChip area=null;
 			MapChip first_area=null;
@@ -1141,7 +1141,7 @@ namespace form
 			{
 				chara.ChangeState(Character.STATE_VILLAGE);
 				
-				if(var_event)
+				if(employ)
 				{
 					Employ(chara);
 				}
@@ -1202,7 +1202,7 @@ namespace form
 			
 			/* 兵団別に再分割 */
 			
-			Vector types=new Vector();
+			Vector squads=new Vector();
 			
 			for(int i=0;i<4;i++)
 			{
@@ -1231,31 +1231,31 @@ namespace form
 						curSoldier[i]--;
 					}
 					
-					types.AddElement(soldier);
+					squads.AddElement(soldier);
 				}/* end while */
 			}/* end for */
 			
 			
 			Vector sorts=new Vector();
 			
-			for(int i=0;i<types.Size();i++)
+			for(int i=0;i<squads.Size();i++)
 			{
 				// Each group gets an equal slice of the range 20 to 220 by its index.
-				int[] rect=apdat_.GetEvenlyDivisionArea(20,220,0,i,types.Size());
+				int[] rect=apdat_.GetEvenlyDivisionArea(20,220,0,i,squads.Size());
 				
-				int[][] typess=(int[][])types.ElementAt(i);
+				int[][] squad=(int[][])squads.ElementAt(i);
 				
-				for(int j=0;j<typess.Length;j++)
+				for(int j=0;j<squad.Length;j++)
 				{
 					// Figures in a group step 3 pixels diagonally around the slice centre.
 					// Example: a group of 3 gets offsets +3, 0 and -3.
-					typess[j][1]=rect[0]+(rect[1]-rect[0])/2+(typess.Length-1)*3/2-j*3;
+					squad[j][1]=rect[0]+(rect[1]-rect[0])/2+(squad.Length-1)*3/2-j*3;
 					//左寄せ-右寄せ
 					
-					typess[j][2]=(typess.Length-1)*3/2-j*3;
+					squad[j][2]=(squad.Length-1)*3/2-j*3;
 					//y位置
 					
-					sorts.AddElement(typess[j]);
+					sorts.AddElement(squad[j]);
 				}/* end for */
 			}/* end for */
 			
@@ -1326,14 +1326,14 @@ namespace form
 				// source.
 				if (res.Length == 1 && buildFrame_ != res[0])
 				{
-					this.buildFrame_ = res[0];
+					buildFrame_ = res[0];
 					if (state_ == STATE_REPLACE && buildNo_ != -1)
 					{
-						this.UpdateBuildPermissions(apdat_.map_.mapchips_[this.replaceFromY_][this.replaceFromX_]);
+						UpdateBuildPermissions(apdat_.map_.mapchips_[replaceFromY_][replaceFromX_]);
 					}
 					else
 					{
-						this.UpdateBuildPermissions();
+						UpdateBuildPermissions();
 					}
 				}
 			}
@@ -1347,20 +1347,20 @@ namespace form
 					return;
 				}
 				MapChip mc = apdat_.map_.mapchips_[y][x];
-				int slopcurIndex = mc.GetSlopeIndex();
+				int slopeIndex = mc.GetSlopeIndex();
 				// Model 10 takes the frame that matches the slope under the cursor; -1 leaves the
 				// frame as it is.
-				int frame = apdat_.chipModels_[buildNo_].GetSlopeFrame(slopcurIndex);
+				int frame = apdat_.chipModels_[buildNo_].GetSlopeFrame(slopeIndex);
 				if (frame != -1)
 				{
-					this.buildFrame_ = frame;
+					buildFrame_ = frame;
 					if (state_ == STATE_REPLACE && buildNo_ != -1)
 					{
-						this.UpdateBuildPermissions(apdat_.map_.mapchips_[this.replaceFromY_][this.replaceFromX_]);
+						UpdateBuildPermissions(apdat_.map_.mapchips_[replaceFromY_][replaceFromX_]);
 					}
 					else
 					{
-						this.UpdateBuildPermissions();
+						UpdateBuildPermissions();
 					}
 				}
 			}
@@ -1380,8 +1380,8 @@ namespace form
 			int x = res[0];
 			int y = res[1];
 			ChipModel cm = apdat_.chipModels_[buildNo_];
-			int[] array = getRotateBuildBridge_tmp2;
-			int num = 0;
+			int[] validFrames = getRotateBuildBridge_tmp2;
+			int frameCount = 0;
 			for (int fi = 0; fi < 2; fi++)
 			{
 				int direct = cm.GetRotateDirect(fi);
@@ -1425,15 +1425,15 @@ namespace form
 				}
 				// Collects the frames (0 or 1) whose bridge direction touches land, using the same
 				// rule as GetBuildPossible.
-				array[num] = fi;
-				num++;
+				validFrames[frameCount] = fi;
+				frameCount++;
 			}
-			if (num == 0)
+			if (frameCount == 0)
 			{
 				return getRotateBuildBridge_tmp0;
 			}
 			// With both frames valid, tmp2 already holds {0,1}.
-			if (num == 2)
+			if (frameCount == 2)
 			{
 				return getRotateBuildBridge_tmp2;
 			}

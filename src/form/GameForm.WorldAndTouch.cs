@@ -121,12 +121,12 @@ namespace form {
             if (worldFocusId_ != -1) {
                 ld = apdat_.lordData_[worldFocusId_];
             }
-            int strings = 0;
+            int left = 0;
             int width = view_.GetGameWidth();
-            int dst = width - strings;
+            int dst = width - left;
             float scaleD = dst / 240f;
             int y = view_.GetGameHeight() - 94;
-            apdat_.DrawSebScale(g, strings + AppData.WORLDVIEW_X, y, apdat_.resCom_.seb[64], 0, dst, -1);
+            apdat_.DrawSebScale(g, left + AppData.WORLDVIEW_X, y, apdat_.resCom_.seb[64], 0, dst, -1);
             int line2Image;
             if (ld == null) {
                 line2Image = 2;
@@ -137,16 +137,16 @@ namespace form {
             } else {
                 line2Image = 2;
             }
-            apdat_.DrawSebScale(g, strings + AppData.WORLDVIEW_X, y + 24, apdat_.resWorld_.seb[6], line2Image, dst,
+            apdat_.DrawSebScale(g, left + AppData.WORLDVIEW_X, y + 24, apdat_.resWorld_.seb[6], line2Image, dst,
                 -1);
             int h = 24;
             if (ld != null) {
                 if (ld.kamon_ != -1) {
-                    apdat_.resCom_.DrawSeb(g, strings + 1, y + 1, 22, ld.kamon_);
+                    apdat_.resCom_.DrawSeb(g, left + 1, y + 1, 22, ld.kamon_);
                 }
                 int textY = y + 7;
                 g.SetColor(255, 255, 255);
-                g.DrawStringBold(ld.fname_, strings + 35, textY, Graphics.GetColorOfRGB(0, 0, 0));
+                g.DrawStringBold(ld.fname_, left + 35, textY, Graphics.GetColorOfRGB(0, 0, 0));
                 if (ld.id_ == 0 || ld.state_ == LordData.ST_ALIVE) {
                     apdat_.resWorld_.DrawSeb(g, width - 60, y + 5, 5, 1);
                     g.SetColor(0, 255, 255);
@@ -169,13 +169,13 @@ namespace form {
                     y += h;
                     h = 33;
                     if (ld.type_ == 1 || ld.type_ == 3 || ld.type_ == 5) {
-                        g.SetClip(strings, y, width, h);
+                        g.SetClip(left, y, width, h);
                         for (int i = 0; i < worldSoldier_.Length; ++i) {
-                            apdat_.resWorld_.DrawSeb(g, strings + worldSoldier_[i][1] * scaleD,
+                            apdat_.resWorld_.DrawSeb(g, left + worldSoldier_[i][1] * scaleD,
                                 y + h - 4 + worldSoldier_[i][2], 1, worldSoldier_[i][0] * 2 + worldSoldier_[i][3]);
                         }
                         int[] src = apdat_.resFlag_.seb[1].GetSprite(0, 0);
-                        g.DrawImage(apdat_.resFlag_.img[ld.flagNo_], strings + 5 + src[6], y + h + src[7], src[2], src[3],
+                        g.DrawImage(apdat_.resFlag_.img[ld.flagNo_], left + 5 + src[6], y + h + src[7], src[2], src[3],
                             src[4], src[5]);
                         g.DrawImage(apdat_.resFlag_.img[ld.flagNo_], width - 15 + src[6], y + h + src[7], src[2], src[3],
                             src[4], src[5]);
@@ -184,13 +184,13 @@ namespace form {
                     y += h;
                     h = view_.GetGameHeight() - y;
                     int softWidth = view_.GetSideSoftWidth();
-                    strings += softWidth;
+                    left += softWidth;
                     width -= softWidth;
-                    dst = width - strings;
+                    dst = width - left;
                     scaleD = dst / 240f;
                     for (int i = 0; i < 4; ++i) {
                         int ty = y + 5 + i / 2 * 16;
-                        int[] area = apdat_.GetEvenlyDivisionArea(strings + 5, width - 5, (int) (10f * scaleD), i % 2, 2);
+                        int[] area = apdat_.GetEvenlyDivisionArea(left + 5, width - 5, (int) (10f * scaleD), i % 2, 2);
                         g.SetColor(60, DLGID_TESTLIMIT, 200);
                         if (ld.type_ == 2 || ld.type_ == 4) {
                             g.SetColor(255, 255, 255);
@@ -211,31 +211,29 @@ namespace form {
 	 * ワールドマップ
 	 */
         public void BgWorld(Graphics g) {
-            int px = AppData.WORLDVIEW_X - worldCamX_;
-            int py = AppData.WORLDVIEW_Y - worldCamY_;
             int xFrom = 0, xFromTo = 0, yFrom = 0, yFromTo = 0;
             xFrom = apdat_.GetWorldMapLocation(worldCamX_, worldCamY_)[0];
             yFrom = apdat_.GetWorldMapLocation(worldCamX_ + GetGameWidth(), worldCamY_)[1];
             xFromTo = apdat_.GetWorldMapLocation(worldCamX_ + GetGameWidth(), worldCamY_ + GetGameHeight())[0];
             yFromTo = apdat_.GetWorldMapLocation(worldCamX_, worldCamY_ + GetGameHeight())[1];
-            for (int py_ = yFrom; py_ <= yFromTo; ++py_) {
-                for (int px_ = xFrom; px_ <= xFromTo; ++px_) {
-                    int[] iso = apdat_.GetIsometric(px_, py_, STATE_WORLD_ANIMAL, 5);
+            for (int py = yFrom; py <= yFromTo; ++py) {
+                for (int px = xFrom; px <= xFromTo; ++px) {
+                    int[] iso = apdat_.GetIsometric(px, py, STATE_WORLD_ANIMAL, 5);
                     int drawX = iso[0];
                     int drawY = iso[1];
                     int cellIndex = iso[1] * DLGID_TESTLIMIT;
-                    if (!apdat_.CheckWorldInside(px_, py_) || apdat_.worldMap_[py_][px_][0] == -1) {
+                    if (!apdat_.CheckWorldInside(px, py) || apdat_.worldMap_[py][px][0] == -1) {
                         apdat_.resWorld_.DrawSeb(g, drawX, drawY, 7, STATE_CAPTURE);
                     } else {
                         int calcY = 0;
-                        for (int i = 0; i < apdat_.worldMap_[py_][px_].Length; ++i) {
-                            if (apdat_.worldMap_[py_][px_][i] == -1) {
+                        for (int i = 0; i < apdat_.worldMap_[py][px].Length; ++i) {
+                            if (apdat_.worldMap_[py][px][i] == -1) {
                                 continue;
                             }
-                            int no = apdat_.worldMap_[py_][px_][i];
+                            int no = apdat_.worldMap_[py][px][i];
                             if (AppData.WORLDCHIPINFO[no][0] > 0) {
-                                if (AppData.WORLDCHIPINFO[apdat_.worldMap_[py_ + 1][px_][0]][0] == 0 ||
-                                    AppData.WORLDCHIPINFO[apdat_.worldMap_[py_][px_ + 1][0]][0] == 0) {
+                                if (AppData.WORLDCHIPINFO[apdat_.worldMap_[py + 1][px][0]][0] == 0 ||
+                                    AppData.WORLDCHIPINFO[apdat_.worldMap_[py][px + 1][0]][0] == 0) {
                                     apdat_.resWorld_.DrawSeb(g, drawX, drawY - calcY, 7, 23);
                                 }
                                 if (AppData.WORLDCHIPINFO[no][1] != 1) {
@@ -249,10 +247,10 @@ namespace form {
                             calcY += AppData.WORLDCHIPINFO[no][0];
                             apdat_.resWorld_.DrawSeb(g, drawX, drawY - calcY, 7, no);
                         }
-                        if (apdat_.worldMapRoad_[py_][px_] != -1) {
-                            apdat_.InsertGameObject(0, 20, -1, cellIndex - 2, 7, apdat_.worldMapRoad_[py_][px_], drawX,
+                        if (apdat_.worldMapRoad_[py][px] != -1) {
+                            apdat_.InsertGameObject(0, 20, -1, cellIndex - 2, 7, apdat_.worldMapRoad_[py][px], drawX,
                                 drawY - 5);
-                            apdat_.resWorld_.DrawSeb(g, drawX, drawY - 5, 7, apdat_.worldMapRoad_[py_][px_]);
+                            apdat_.resWorld_.DrawSeb(g, drawX, drawY - 5, 7, apdat_.worldMapRoad_[py][px]);
                         }
                     }
                 }
@@ -334,16 +332,16 @@ namespace form {
                             iso[0] = STATE_WORLD_ANIMAL + iso[0];
                             iso[1] = 5 + iso[1] - AppData.WORLDCHIPINFO[
                                 apdat_.worldMap_[ld.position_[1]][ld.position_[0]][0]][0] - 4;
-                            int dx_ = iso[0] - worldCursorX_;
-                            int dy_ = (iso[1] - worldCursorY_) * 2;
-                            int rr = dx_ * dx_ + dy_ * dy_;
+                            int lordDx = iso[0] - worldCursorX_;
+                            int lordDy = (iso[1] - worldCursorY_) * 2;
+                            int rr = lordDx * lordDx + lordDy * lordDy;
                             if (rr < d) {
                                 d = rr;
                                 n = i;
                             }
                         }
                     }
-                    int worldFocusId_Old = worldFocusId_;
+                    int oldFocusId = worldFocusId_;
                     if (d < 625) {
                         worldFocusId_ = n;
                     } else {
@@ -361,7 +359,7 @@ namespace form {
                             worldMarkLord_ = worldFocusId_;
                         }
                     }
-                    if (worldFocusId_Old != worldFocusId_) {
+                    if (oldFocusId != worldFocusId_) {
                         worldMarkFrame_ = 0;
                         worldFocusFrame_ = 0;
                         MakeLordSoldierView();
@@ -567,11 +565,11 @@ namespace form {
                 else {
                     pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
                 }
-                int sv_ = CheckWorldMode() ? worldPinchScaleValue_ : pinchScaleValue_;
-                if (sv_ > DLGID_TESTLIMIT) {
-                    sv_ = main.AppData.ClampMin(sv_ - PINCH_SACLE_PADDING, DLGID_TESTLIMIT);
+                int pinchScale = CheckWorldMode() ? worldPinchScaleValue_ : pinchScaleValue_;
+                if (pinchScale > DLGID_TESTLIMIT) {
+                    pinchScale = main.AppData.ClampMin(pinchScale - PINCH_SACLE_PADDING, DLGID_TESTLIMIT);
                 }
-                SetScale(sv_);
+                SetScale(pinchScale);
 
                 touchDragCamera_ = false;
                 break;
@@ -687,20 +685,20 @@ namespace form {
             Human h = null;
             int d = int.MaxValue;
             for (int i = 0; i < apdat_.allHumans_.Size(); ++i) {
-                Human h_ = (Human) apdat_.allHumans_.ElementAt(i);
-                if (!h_.draw_ || (h_.type_ != 0 && h_.type_ != 1)) {
+                Human candidate = (Human) apdat_.allHumans_.ElementAt(i);
+                if (!candidate.draw_ || (candidate.type_ != 0 && candidate.type_ != 1)) {
                     continue;
                 }
-                int[] pi = h_.paintInfo_[0];
-                int htx = pi[5] - h_.paintCalcOffsetX_ - width / 2;
-                int hty = pi[6] - h_.paintCalcOffsetY_ - height;
-                bool bt_ = (htx < x && x < htx + width && hty < y && y < hty + height);
-                if (bt_ && h_.Visible()) {
-                    int dx = (int) (h_.x_ - x);
-                    int dy = (int) (h_.y_ - 15 - y);
+                int[] pi = candidate.paintInfo_[0];
+                int htx = pi[5] - candidate.paintCalcOffsetX_ - width / 2;
+                int hty = pi[6] - candidate.paintCalcOffsetY_ - height;
+                bool hit = (htx < x && x < htx + width && hty < y && y < hty + height);
+                if (hit && candidate.Visible()) {
+                    int dx = (int) (candidate.x_ - x);
+                    int dy = (int) (candidate.y_ - 15 - y);
                     int dr = dx * dx + dy * dy;
                     if (dr < d) {
-                        h = h_;
+                        h = candidate;
                         d = dr;
                     }
                 }
