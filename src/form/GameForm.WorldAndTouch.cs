@@ -560,14 +560,14 @@ namespace form {
                 touchBuildDrag_ = false;
 
                 if (CheckWorldMode()) {
-                    worldPinchScaleValue_ = main.AppData.Clamp(worldPinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
+                    worldPinchScaleValue_ = AppData.Clamp(worldPinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
                 }
                 else {
-                    pinchScaleValue_ = main.AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
+                    pinchScaleValue_ = AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
                 }
                 int pinchScale = CheckWorldMode() ? worldPinchScaleValue_ : pinchScaleValue_;
                 if (pinchScale > DLGID_TESTLIMIT) {
-                    pinchScale = main.AppData.ClampMin(pinchScale - PINCH_SACLE_PADDING, DLGID_TESTLIMIT);
+                    pinchScale = AppData.ClampMin(pinchScale - PINCH_SACLE_PADDING, DLGID_TESTLIMIT);
                 }
                 SetScale(pinchScale);
 
@@ -585,9 +585,9 @@ namespace form {
             if (CheckWorldMode()) {
                 int limitW = apdat_.worldMapView_[0] + apdat_.worldMapView_[2];
                 int limitH = apdat_.worldMapView_[1] + apdat_.worldMapView_[3];
-                worldCamX_ = main.AppData.Clamp(x, apdat_.worldMapView_[0], limitW - GetGameWidth());
-                worldCamY_ = main.AppData.ClampMin(y, apdat_.worldMapView_[1]);
-                worldCamY_ = main.AppData.ClampMax(worldCamY_, limitH - GetGameHeight());
+                worldCamX_ = AppData.Clamp(x, apdat_.worldMapView_[0], limitW - GetGameWidth());
+                worldCamY_ = AppData.ClampMin(y, apdat_.worldMapView_[1]);
+                worldCamY_ = AppData.ClampMax(worldCamY_, limitH - GetGameHeight());
                 if (apdat_.worldMapView_[2] < GetGameWidth()) {
                     worldCamX_ = apdat_.worldMapView_[0] + (apdat_.worldMapView_[2] - GetGameWidth()) / 2;
                 }
@@ -599,9 +599,9 @@ namespace form {
             } else {
                 int limitW = map.viewX_ + map.viewW_;
                 int limitH = map.viewY_ + map.viewH_;
-                camX_ = main.AppData.Clamp(x, map.viewX_, limitW - GetGameWidth());
-                camY_ = main.AppData.ClampMin(y, map.viewY_);
-                camY_ = main.AppData.ClampMax(camY_, limitH - GetGameHeight());
+                camX_ = AppData.Clamp(x, map.viewX_, limitW - GetGameWidth());
+                camY_ = AppData.ClampMin(y, map.viewY_);
+                camY_ = AppData.ClampMax(camY_, limitH - GetGameHeight());
                 apdat_.save_.ints[9] = camX_ + GetGameWidth() / 2;
                 apdat_.save_.ints[STATE_WORLD_ANIMAL] = camY_ + GetGameHeight() / 2;
             }
@@ -626,7 +626,7 @@ namespace form {
 
         private void SetScale(int scale) {
             int[] r = GetScaleRange();
-            scale = main.AppData.Clamp(scale, r[0], r[1]);
+            scale = AppData.Clamp(scale, r[0], r[1]);
             if (CheckWorldMode()) {
                 if (scale == worldScale_) {
                     return;
