@@ -1315,7 +1315,7 @@ namespace form
 			sceneMode_=true;
 		}
 
-		public void AutoRotateBuilde()
+		public void AutoRotateBuild()
 		{
 			//建てられる方向が一つの時、自動で方向を合わせます。
 			if (buildNo_ == 31)

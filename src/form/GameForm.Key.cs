@@ -166,7 +166,7 @@ namespace form
 			else if (this.state_ == 1)
 			{
 				this.MoveCursor();
-				this.AutoRotateBuilde();
+				this.AutoRotateBuild();
 				MapChip cursorChip3 = this.GetCursorChip();
 				// The build effect is cancelled as soon as the cursor leaves the chip it was
 				// started on.
@@ -452,7 +452,7 @@ namespace form
 				// confirm only selects the building to move.
 				if (this.buildNo_ != -1)
 				{
-					this.AutoRotateBuilde();
+					this.AutoRotateBuild();
 				}
 				MapChip cursorChip6 = this.GetCursorChip();
 				if (this.canvas_.CheckKeyPulse(1048576) && cursorChip6 != null)
@@ -829,7 +829,7 @@ namespace form
 				}
 				num++;
 			}
-			this.AutoRotateBuilde();
+			this.AutoRotateBuild();
 			if (this.state_ == 4 && this.buildNo_ != -1)
 			{
 				MapChip mapChip = this.apdat_.map_.mapchips_[this.replaceFromY_][this.replaceFromX_];

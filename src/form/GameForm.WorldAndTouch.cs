@@ -560,14 +560,14 @@ namespace form {
                 touchBuildDrag_ = false;
 
                 if (CheckWorldMode()) {
-                    worldPinchScaleValue_ = AppData.Clamp(worldPinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
+                    worldPinchScaleValue_ = AppData.Clamp(worldPinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SCALE_PADDING);
                 }
                 else {
-                    pinchScaleValue_ = AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
+                    pinchScaleValue_ = AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SCALE_PADDING);
                 }
                 int pinchScale = CheckWorldMode() ? worldPinchScaleValue_ : pinchScaleValue_;
                 if (pinchScale > DLGID_TESTLIMIT) {
-                    pinchScale = AppData.ClampMin(pinchScale - PINCH_SACLE_PADDING, DLGID_TESTLIMIT);
+                    pinchScale = AppData.ClampMin(pinchScale - PINCH_SCALE_PADDING, DLGID_TESTLIMIT);
                 }
                 SetScale(pinchScale);
 

@@ -140,7 +140,7 @@ namespace form {
         // 放置用のお宝
         private int casketMode_;
         private MapChip casket_;
-        public const int PINCH_SACLE_PADDING = 40;
+        public const int PINCH_SCALE_PADDING = 40;
         public int scale_;
         public int pinchScaleValue_;
         public int worldScale_;
