@@ -16,8 +16,6 @@ public partial class GameForm : MyFormBase
 	public void MakeZObjects(int[] frontClips)
 	{
 		bool timeEnable = apdat_.IsTimeEffectEnable();
-		bool fukiDisable = apdat_.save_.ints[2] == 1;
-		bool playMode = !sceneMode_;
 		
 		/* マップチップ */
 		MakeZMapChips(frontClips);
@@ -60,11 +58,10 @@ public partial class GameForm : MyFormBase
 				//フキダシ
 				if(!sceneMode_ && human_.fukidashiNo_ != -1 && state_ == 0)
 				{
-					int font_y = human_.headCenterX_;
-					int fky = human_.headTopY_ - 6;
-					int ton = human_.fukidashiNo_;
+					int fukiX = human_.headCenterX_;
+					int fukiY = human_.headTopY_ - 6;
 					apdat_.InsertGameObject(0, 0,-1, human_.paintInfo_[0][2]+1, 14, 
-								human_.fukidashiNo_, font_y, fky, 0, 
+								human_.fukidashiNo_, fukiX, fukiY, 0, 
 								human_.fukidashiTime_);
 				}
 			}
@@ -156,8 +153,7 @@ public partial class GameForm : MyFormBase
 				 yy = Graph.Easing(basePosY - 30, basePosY - 10, 8, time_-8, -80);
 				}
 				int iconNo = apdat_.itemData_[human_.buyItem_].icon_;
-				int[] magicRect = {frontClips[0], frontClips[1], frontClips[2], frontClips[3]};
-				if(KairoMath.CheckHitRect(magicRect[0], magicRect[1], magicRect[2], magicRect[3], xx - 10, yy - 20, 20, 20))
+				if(KairoMath.CheckHitRect(frontClips[0], frontClips[1], frontClips[2], frontClips[3], xx - 10, yy - 20, 20, 20))
 				{
 				apdat_.InsertGameObject(0, 4, -1, mapchip.GetDepth(20), 
 				20, iconNo, xx, yy, 0, 1);
@@ -183,22 +179,22 @@ public partial class GameForm : MyFormBase
 				int frame = fireworks_[1]%2;
 				if(fireworks_[1] < fireworks_[2]-6)
 				{
-					int alpha_ = 255;
+					int alpha = 255;
 					if(fireworks_[1] >= fireworks_[2]-8)
 					{
-						alpha_ = 1000 + Graph.Easing(255, 0, 2, fireworks_[1] - (fireworks_[2]-8), 0);
+						alpha = 1000 + Graph.Easing(255, 0, 2, fireworks_[1] - (fireworks_[2]-8), 0);
 					}
 					int[] brect = apdat_.GetBRectSeb(apdat_.resGame_.seb[44], cx, cy, frame);
 					int maskBit = GetZListBitsFront(frontClips, brect);
 					if(maskBit != 0)
 					{
-					InsertGameObject(maskBit, 3, -1, zz, 44, frame, cx, cy, 0, alpha_);
+					InsertGameObject(maskBit, 3, -1, zz, 44, frame, cx, cy, 0, alpha);
 					}
 				}
 				else if(fireworks_[1] >= fireworks_[2])
 				{
-					int frame_ = fireworks_[1] - fireworks_[2];
-					frame = frame_ / 2;
+					int burstFrame = fireworks_[1] - fireworks_[2];
+					frame = burstFrame / 2;
 					int[] brect = apdat_.GetBRectSeb(apdat_.resGame_.seb[43], cx, cy, frame);
 					int maskBit = GetZListBitsFront(frontClips, brect);
 					if(maskBit != 0)
@@ -238,7 +234,6 @@ public partial class GameForm : MyFormBase
 	public void MakeZMapChips_()
 	{
 		bool timeEnable = apdat_.IsTimeEffectEnable();
-		bool fukiDisable = apdat_.save_.ints[2] == 1;
 		
 		for(int y = apdat_.map_.mcViewTop_; y <= apdat_.map_.mcViewBottom_; y++)
 		{
@@ -275,23 +270,23 @@ public partial class GameForm : MyFormBase
 					alpha = mapchip.alpha_;
 				}
 				
-				int id_ = model.id_;
-				int _type = model.type_;
+				int modelId = model.id_;
+				int modelType = model.type_;
 
 				
-				int index_ = mapchip.GetSlopeIndex();
-				TerritoryData territory_ = apdat_.territoryData_[mapchip.territory_];
+				int slopeIndex = mapchip.GetSlopeIndex();
+				TerritoryData territory = apdat_.territoryData_[mapchip.territory_];
 
 
 				/* チェック：いない */
-				if(territory_.state_== 0)
+				if(territory.state_== 0)
 				{
 					continue;
 				}
 
 
 				/* チェック：地形区分情報最適化を反映 */
-				if(territory_.state_==1 && apdat_.save_.ints[2]==1)
+				if(territory.state_==1 && apdat_.save_.ints[2]==1)
 				{
 					alpha = 96;
 				}
@@ -308,7 +303,7 @@ public partial class GameForm : MyFormBase
 				{
 					continue;
 				}
-				if(mapchip.IsConstructing() && _type != 8)
+				if(mapchip.IsConstructing() && modelType != 8)
 				{
 					continue;
 				}
@@ -318,12 +313,12 @@ public partial class GameForm : MyFormBase
 				}
 				
 				/* すでに地面は描いてしまっているのでとばす*/
-				if(_type == 0)
+				if(modelType == 0)
 				{
 					continue;
 				}
 				/* 斜面の真上のチップは描かない */
-				if(index_ != -1 && model.type_ != 9)
+				if(slopeIndex != -1 && model.type_ != 9)
 				{
 					continue;
 				}
@@ -333,31 +328,31 @@ public partial class GameForm : MyFormBase
 				{
 					depth -= 10000;
 				}
-				else if(index_ != -1 && model.type_ == 9)
+				else if(slopeIndex != -1 && model.type_ == 9)
 				{
-					InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, id_, frame, null, alpha, true);
+					InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, modelId, frame, null, alpha, true);
 					continue;
 				}
 
-				if(_type == 7)
+				if(modelType == 7)
 				{
-					InsertGameObjectMapChip(drawX, drawY, depth + 500, ambience, mapchip, id_, frame, null, alpha, true);
+					InsertGameObjectMapChip(drawX, drawY, depth + 500, ambience, mapchip, modelId, frame, null, alpha, true);
 				}
-				else if(_type == 10)
+				else if(modelType == 10)
 				{
 					MapChip cursorChip = GetCursorChip();
 					if(state_ == STATE_CASKET && casketMode_ != 2 && cursorChip == mapchip)
 					{
-						InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, id_, 1, null, alpha, true);
+						InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, modelId, 1, null, alpha, true);
 					}
 					else
 					{
-						InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, id_, 0, null, alpha, true);
+						InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, modelId, 0, null, alpha, true);
 					}
 				}
 				else
 				{
-					InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, id_, frame, null, alpha, true);
+					InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, modelId, frame, null, alpha, true);
 				}
 			}
 		}
@@ -366,7 +361,6 @@ public partial class GameForm : MyFormBase
 	public void MakeStaticsZMapChips()
 	{
 		bool timeEnable = apdat_.IsTimeEffectEnable();
-		bool fukiDisable = apdat_.save_.ints[2] == 1;
 		for(int y = apdat_.map_.mcViewTop_; y <= apdat_.map_.mcViewBottom_; y++)
 		{
 			for(int x = apdat_.map_.mcViewLeft_; x <= apdat_.map_.mcViewRight_; x++)
@@ -391,7 +385,7 @@ public partial class GameForm : MyFormBase
 					continue;
 				}
 
-				int id_ = model.id_;
+				int modelId = model.id_;
 				int type_ = model.type_;
 
 				/* 書く位置の計算 */
@@ -407,17 +401,17 @@ public partial class GameForm : MyFormBase
 					alpha = mapchip.alpha_;
 				}
 
-				int index_ = mapchip.GetSlopeIndex();
-				TerritoryData territory_ = apdat_.territoryData_[mapchip.territory_];
+				int slopeIndex = mapchip.GetSlopeIndex();
+				TerritoryData territory = apdat_.territoryData_[mapchip.territory_];
 
 				/* チェック：いない */
-				if(territory_.state_ == 0)
+				if(territory.state_ == 0)
 				{
 					continue;
 				}
 
 				/* チェック：地形区分情報最適化を反映 */
-				if(territory_.state_ == 1 && apdat_.save_.ints[2] == 1)
+				if(territory.state_ == 1 && apdat_.save_.ints[2] == 1)
 				{
 					alpha = 96;
 				}
@@ -451,14 +445,14 @@ public partial class GameForm : MyFormBase
 				}
 
 				/* 地面を斜めに置く */
-				if(index_ != -1 && model.type_ != 9)
+				if(slopeIndex != -1 && model.type_ != 9)
 				{
-					InsertGameObjectMapChip(drawX, drawY, depth - 10000, ambience, mapchip, id_, frame, null, alpha, true);
+					InsertGameObjectMapChip(drawX, drawY, depth - 10000, ambience, mapchip, modelId, frame, null, alpha, true);
 				}
 
 				if(model.id_ == 31)
 				{
-					InsertGameObjectMapChip(drawX, drawY, depth + 2000, ambience, mapchip, id_, frame, null, alpha, true);
+					InsertGameObjectMapChip(drawX, drawY, depth + 2000, ambience, mapchip, modelId, frame, null, alpha, true);
 				}
 				else
 				{
@@ -467,7 +461,7 @@ public partial class GameForm : MyFormBase
 					case 0:
 					case 4:
 					{
-						InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, id_, frame, null, alpha, true);
+						InsertGameObjectMapChip(drawX, drawY, depth, ambience, mapchip, modelId, frame, null, alpha, true);
 						break;
 					}
 					}
