@@ -21,7 +21,7 @@ namespace form
 
 	public partial class GameForm : MyFormBase
 	{				
-		public bool RenderGameScreen(kairo.unity.ui.Graphics g, kairo.unity.graphics.Offscreen offscreen)
+		public bool RenderGameScreen(Graphics g, Offscreen offscreen)
 		{
 			bool cursorHide = (!sceneMode_); // 通常
 			if (fadeType_ != -1)
@@ -48,8 +48,8 @@ namespace form
 			// The inset sizes are saved here because town drawing works with the full game size in
 			// VIEW_W and VIEW_H, and the finally block puts the inset sizes back even if drawing
 			// throws.
-			int steV_W = VIEW_W;
-			int steV_H = VIEW_H;
+			int savedViewW = VIEW_W;
+			int savedViewH = VIEW_H;
 			VIEW_W = GetGameWidth();
 			VIEW_H = GetGameHeight();
 			MapChip cursorChip = GetCursorChip();
@@ -90,9 +90,9 @@ namespace form
 						// draw_ is reset for every human before culling, so anyone who leaves the
 						// view stops being drawn. An exception ends the loop, and the humans after
 						// it stay undrawn for this frame while the rest of the screen still draws.
-						for (int i = 0; i < ((kairo.unity.util.FastVector)apdat_.allHumans_).elementCount; i++)
+						for (int i = 0; i < apdat_.allHumans_.elementCount; i++)
 						{
-							Human ch = (Human)((kairo.unity.util.FastVector)apdat_.allHumans_).elementData[i];
+							Human ch = (Human)apdat_.allHumans_.elementData[i];
 							ch.draw_ = false;
 							int height = ch.GetHeight(); // 背が高いのもいる
 							// The head anchor is updated even for invisible humans, because the
@@ -230,9 +230,9 @@ namespace form
 						// with pt[2] used as the frame.
 						if (apdat_.save_.ints[2] == 1) // 全体表示
 						{
-							for (int i = 0; i < ((java.util.Vector)territory.mapchips_).Size(); i++)
+							for (int i = 0; i < territory.mapchips_.Size(); i++)
 							{
-								MapChip mapChip = (MapChip)((java.util.Vector)territory.mapchips_).ElementAt(i);
+								MapChip mapChip = (MapChip)territory.mapchips_.ElementAt(i);
 								int slopeIndex = mapChip.GetSlopeIndex();
 
 								int[] brect = apdat_.GetBRectSeb(apdat_.resGame_.seb[STATE_JOIN], mapChip.GetDrawX(), mapChip.GetDrawY(), 0);
@@ -323,7 +323,7 @@ namespace form
 						// Only the outer band two cells thick is drawn. For a 7-wide rect, xo 2 to
 						// 4 are skipped inside the band, and offsets run from -3 to 3 around the
 						// cursor.
-						int[] buildRect = Building.GetAroundRect(apdat_.chipModels_[buildNo_], (int)cursorChip.xi_, (int)cursorChip.yi_, buildFrame_, 2);
+						int[] buildRect = Building.GetAroundRect(apdat_.chipModels_[buildNo_], cursorChip.xi_, cursorChip.yi_, buildFrame_, 2);
 						for (int yo = 0; yo < buildRect[3]; yo++)
 						{
 							for (int xo = 0; xo < buildRect[2]; xo++)
@@ -522,9 +522,9 @@ namespace form
 					if (state_ == 2 || (state_ == 3 && buildRoadStartX_ != -1))
 					{
 						java.util.Vector cells = GetBuildRoadList();
-						for (int i = 0; i < ((java.util.Vector)cells).Size(); i++)
+						for (int i = 0; i < cells.Size(); i++)
 						{
-							int[] pt = (int[])((java.util.Vector)cells).ElementAt(i);
+							int[] pt = (int[])cells.ElementAt(i);
 							MapChip mapChip = apdat_.map_.mapchips_[pt[1]][pt[0]];
 
 							int x = mapChip.GetDrawX();
@@ -589,7 +589,7 @@ namespace form
 						{
 							// Frame 1 marks a cell where building is not allowed, or no cell at
 							// all. buildPermissions_ is indexed [y][x].
-							if (cursorChip == null || !buildPermissions_[(int)cursorChip.yi_][(int)cursorChip.xi_])
+							if (cursorChip == null || !buildPermissions_[cursorChip.yi_][cursorChip.xi_])
 							{
 								mapFrame = 1;
 							}
@@ -609,8 +609,8 @@ namespace form
 				finally
 				{
 					// ----- ------ ---- ---
-					VIEW_W = steV_W;
-					VIEW_H = steV_H;
+					VIEW_W = savedViewW;
+					VIEW_H = savedViewH;
 					// ----- ------ ---- ---
 				}
 			} // if s
@@ -648,10 +648,10 @@ namespace form
 						{
 							// Depth is the screen row times DLGID_TESTLIMIT, so lower tiles draw
 							// in front.
-							int[] p3i_ = apdat_.GetIsometric(x, y, STATE_WORLD_ANIMAL, 5);
-							int xx = p3i_[0];
-							int zz = p3i_[1];
-							int zj = p3i_[1] * DLGID_TESTLIMIT;
+							int[] iso = apdat_.GetIsometric(x, y, STATE_WORLD_ANIMAL, 5);
+							int xx = iso[0];
+							int zz = iso[1];
+							int zj = iso[1] * DLGID_TESTLIMIT;
 
 							if (!KairoMath.CheckHitRect(worldCamX_ - AppData.WORLDVIEW_X, worldCamY_ - AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, AppData.WORLDVIEW_H, xx, zz - 20, 20, 30))
 							{
@@ -755,7 +755,7 @@ namespace form
 							// and never below 0. marchC starts at 25. With warMarchTime_ at half
 							// of warMarchTimeMax_, marchC is 25 + march / 2. A max of -1 puts the
 							// army at the end.
-							int march = main.AppData.ClampMin((route.Length - 1) * DLGID_TESTLIMIT - 50 - 25, 0); // 戦争到着まで
+							int march = AppData.ClampMin((route.Length - 1) * DLGID_TESTLIMIT - 50 - 25, 0); // 戦争到着まで
 							int marchC = 25; // 戦争開始まで
 							if (apdat_.warMarchTimeMax_ == -1)
 							{
@@ -768,8 +768,8 @@ namespace form
 
 							int cell = marchC / DLGID_TESTLIMIT;
 							// The last cell is paired with itself, so the army stops on it.
-							int cellLast = main.AppData.ClampMax(cell + 1, route.Length - 1);
-							int cx = marchC % DLGID_TESTLIMIT;
+							int cellLast = AppData.ClampMax(cell + 1, route.Length - 1);
+							int cellProgress = marchC % DLGID_TESTLIMIT;
 							int[] p2 = null;
 							p2 = apdat_.GetIsometric(route[cell][0], route[cell][1], STATE_WORLD_ANIMAL, 5);
 							int bx1 = p2[0] + STATE_WORLD_ANIMAL;
@@ -777,8 +777,8 @@ namespace form
 							p2 = apdat_.GetIsometric(route[cellLast][0], route[cellLast][1], STATE_WORLD_ANIMAL, 5);
 							int bx2 = p2[0] + STATE_WORLD_ANIMAL;
 							int by2 = p2[1] + 5;
-							int x = bx1 + (bx2 - bx1) * cx / DLGID_TESTLIMIT;
-							int y = by1 + (by2 - by1) * cx / DLGID_TESTLIMIT;
+							int x = bx1 + (bx2 - bx1) * cellProgress / DLGID_TESTLIMIT;
+							int y = by1 + (by2 - by1) * cellProgress / DLGID_TESTLIMIT;
 							int z = y * DLGID_TESTLIMIT;
 
 							// A change in y decides the direction before a change in x. When both
@@ -824,7 +824,6 @@ namespace form
 					{
 						int eFrame = frame_ - 20;
 						int model = 27; // 横
-						int whry = -10;
 						int wTate = 0;
 						int wYoko = 0;
 						int x = openLord_.position_[0];
@@ -863,7 +862,6 @@ namespace form
 						if (wTate > wYoko)
 						{
 							model = 26; // 縦
-							whry *= -1;
 						}
 
 						int npandax = Graph.Easing(worldEndCursor_[0], worldEndCursor_[0], 8, eFrame, 20);
