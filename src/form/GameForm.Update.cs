@@ -18,8 +18,8 @@ public partial class GameForm : MyFormBase
 		VIEW_W = (view_.GetGameWidth() - VIEW_X);
 		VIEW_H = (view_.GetGameHeight() - VIEW_Y);
 
-		main.AppData.WORLDVIEW_W = (view_.GetGameWidth() - main.AppData.WORLDVIEW_X);
-		main.AppData.WORLDVIEW_H = (view_.GetGameHeight() - main.AppData.WORLDVIEW_Y - 94);
+		AppData.WORLDVIEW_W = (view_.GetGameWidth() - AppData.WORLDVIEW_X);
+		AppData.WORLDVIEW_H = (view_.GetGameHeight() - AppData.WORLDVIEW_Y - 94);
 
     errLine_ = 1;
 		// Script arguments are reset every frame so nothing set earlier carries into this frame's
@@ -138,16 +138,16 @@ public partial class GameForm : MyFormBase
 	// Humans in humans_[0] holding script 23 get an extra Update each frame. State 0 returns once
 	// none hold it.
 	if (state_ == STATE_JOIN) {
-		bool flag = true;
+		bool allJoined = true;
 		for (int i = 0; i < apdat_.humans_[0].elementCount; i++) {
 			game.Human human = (game.Human)apdat_.humans_[0].elementData[i];
 			int handle = human.SearchScript(23);
 			if (handle != -1) {
 				human.Update(-1);
-				flag = false;
+				allJoined = false;
 			}
 		}
-		if (flag) {
+		if (allJoined) {
 			ChangeState(0);
 		}
 	}
@@ -433,13 +433,13 @@ public partial class GameForm : MyFormBase
 		if (apdat_.lordEvents_.elementCount > 0) {
 			if (apdat_.lordEventWait_ > 0) {
 				if ((--apdat_.lordEventWait_) <= 0) {
-					int handle = ((JInteger)apdat_.lordEvents_.elementData[0]).IntValue();
+					int eventId = ((JInteger)apdat_.lordEvents_.elementData[0]).IntValue();
 					apdat_.lordEvents_.RemoveElementAt(0);
 
-					apdat_.ExecEvent(handle);
+					apdat_.ExecEvent(eventId);
 				}
 			} else {
-				int num = 0;
+				int allyCount = 0;
 				for (int i = 0; i < apdat_.lordData_.Length; i ++) {
 					data.LordData lord = apdat_.lordData_[i];
 					if (lord.state_ != 1) {
@@ -448,9 +448,9 @@ public partial class GameForm : MyFormBase
 					if (lord.Check(1) == false) {
 						continue;
 					}
-					num ++;
+					allyCount ++;
 				}
-				if (num < 2) {
+				if (allyCount < 2) {
 					apdat_.lordEventWait_ = 2000;
 				}
 			}
@@ -542,9 +542,9 @@ public partial class GameForm : MyFormBase
 		try {
 			humanIndex = apdat_.allHumans_.elementCount - 1;
 			for ( ; humanIndex >= 0; humanIndex--) {
-		      	game.Human iH = human = (game.Human)apdat_.allHumans_.elementData[humanIndex];
+		      	human = (game.Human)apdat_.allHumans_.elementData[humanIndex];
 	
-		      	iH.Control(humanIndex);
+		      	human.Control(humanIndex);
 			}
 		} catch (System.Exception ee) {
 			if (Config.PRINT) {
@@ -574,18 +574,18 @@ public partial class GameForm : MyFormBase
 		try {
 			humanIndex = apdat_.allHumans_.elementCount - 1;
 			for ( ; humanIndex >= 0; humanIndex--) {
-		      	game.Human iH = human = (game.Human)apdat_.allHumans_.elementData[humanIndex];
+		      	human = (game.Human)apdat_.allHumans_.elementData[humanIndex];
 	
 		      	// Humans whose Update returns false are collected and removed after the loop, so
 		      	// allHumans_ is not changed while it is being walked.
-		      	bool uret = iH.Update(-1);
-		      	if (uret == false) {
+		      	bool alive = human.Update(-1);
+		      	if (alive == false) {
 			        if (sleeper == null) {
 				      	sleeper = new Vector();
 			        }
-			        sleeper.AddElement(iH);
+			        sleeper.AddElement(human);
 		      	} else {
-			      	iH.RecordPosition();
+			      	human.RecordPosition();
 		      	}
 			}
 		} catch (System.Exception ee) {
@@ -630,9 +630,9 @@ public partial class GameForm : MyFormBase
 		// element that moved into its slot.
 		for (int i2 = 0; i2 < apdat_.map_.updateBuildings_.Size(); i2 ++) {
 			try {
-				game.Building d = (game.Building)apdat_.map_.updateBuildings_.ElementAt(i2);
-				bool b = d.Update();
-				if (b) {
+				game.Building building = (game.Building)apdat_.map_.updateBuildings_.ElementAt(i2);
+				bool changed = building.Update();
+				if (changed) {
 					updateAroundBuildingsCache = true;
 			    }
 			} catch (System.Exception) {
@@ -908,14 +908,12 @@ public partial class GameForm : MyFormBase
 	}
 
 	try {
-      	int count = 0;
       	for (int iq = apdat_.map_.invalidBuildings_.Size() - 1; iq >= 0; iq--) {
 			game.Building iBuilding =
 				(game.Building)apdat_.map_.invalidBuildings_.ElementAt(iq);
 	
 	      	if (iBuilding.invalidAroundInfluence_) {
 				iBuilding.UpdateAroundInfluence(true);
-				count++;
 	      	}
 		}
   	} catch (System.Exception ee) {
