@@ -24,10 +24,10 @@ public partial class GameForm : MyFormBase
 		/* 人物 */
 		for(int humanNo = 0; humanNo <apdat_.allHumans_.elementCount; humanNo++)
 		{
-			Human human_	= (Human) apdat_.allHumans_.elementData[humanNo];
+			Human human	= (Human) apdat_.allHumans_.elementData[humanNo];
 
 			/* 人物の明るさを読み込み */
-			int[] xy 		= apdat_.map_.GetCellLocation((int)human_.x_, (int)human_.y_);
+			int[] xy 		= apdat_.map_.GetCellLocation((int)human.x_, (int)human.y_);
 			MapChip ground	= apdat_.map_.mapchips_[xy[1]][xy[0]];
 
 			int humanLight = 0;
@@ -39,11 +39,11 @@ public partial class GameForm : MyFormBase
 			}
 		
 			/*人物本体*/
-			if(human_.draw_)
+			if(human.draw_)
 			{
-				for(int i = 0; i < human_.paintNum_; i++)
+				for(int i = 0; i < human.paintNum_; i++)
 				{
-					int[] paintInfo = human_.paintInfo_[i];
+					int[] paintInfo = human.paintInfo_[i];
 					if(paintInfo[1] == -1)
 					{
 						paintInfo[1] = humanNo;
@@ -56,13 +56,13 @@ public partial class GameForm : MyFormBase
 				}
 				
 				//フキダシ
-				if(!sceneMode_ && human_.fukidashiNo_ != -1 && state_ == 0)
+				if(!sceneMode_ && human.fukidashiNo_ != -1 && state_ == 0)
 				{
-					int fukiX = human_.headCenterX_;
-					int fukiY = human_.headTopY_ - 6;
-					apdat_.InsertGameObject(0, 0,-1, human_.paintInfo_[0][2]+1, 14, 
-								human_.fukidashiNo_, fukiX, fukiY, 0, 
-								human_.fukidashiTime_);
+					int fukiX = human.headCenterX_;
+					int fukiY = human.headTopY_ - 6;
+					apdat_.InsertGameObject(0, 0,-1, human.paintInfo_[0][2]+1, 14, 
+								human.fukidashiNo_, fukiX, fukiY, 0, 
+								human.fukidashiTime_);
 				}
 			}
 
@@ -72,22 +72,22 @@ public partial class GameForm : MyFormBase
 				continue;
 			}
 			
-			Building building = human_.GetBuilding();
+			Building building = human.GetBuilding();
 			/* 木こり・採掘の進捗バー */
 				if(ground != null)
 				{
-					if( (human_.state_==7 && ground.GetModelType()==8 && building.param_[1] == 0) 
-					 	|| (human_.state_==8 && ground.GetModelType()==9 && building.param_[1] == 0) )
+					if( (human.state_==7 && ground.GetModelType()==8 && building.param_[1] == 0) 
+					 	|| (human.state_==8 && ground.GetModelType()==9 && building.param_[1] == 0) )
 					 				//木こり場と採掘場で動いている人が対象
 					{
 					int[] spr = apdat_.resGame_.seb[32].GetSprite(0, 0);
 					int sebX = ground.GetDrawX() + 30 - spr[4] / 2, sebY = ground.GetDrawY() - 20;
 					int ratio = 0;
-					if(human_.state_==7)
+					if(human.state_==7)
 					{
 						ratio = building.param_[0] * 100 / ground.GetModel().GetLoggingTime();
 					}
-					else if(human_.state_==8)
+					else if(human.state_==8)
 					{
 						ratio = building.param_[0] * 100 / ground.GetModel().GetMiningTime();
 					}
@@ -110,22 +110,22 @@ public partial class GameForm : MyFormBase
 		/* 縁日の景品 */
 		for(int i = 0; i < apdat_.humans_[1].elementCount; i++)
 		{
-			Human human_ = (Human)apdat_.humans_[1].elementData[i];
-			if(human_.state_!=6 || human_.buyItem_ == -1 || human_.buyNum_ == 0)
+			Human human = (Human)apdat_.humans_[1].elementData[i];
+			if(human.state_!=6 || human.buyItem_ == -1 || human.buyNum_ == 0)
 			{
 				continue;
 			}
-			MapChip mapchip = human_.visit_.mapchip_;
+			MapChip mapchip = human.visit_.mapchip_;
 
 			/* タイプが違う */
 			if(mapchip.GetModelType() != 3)
 			{
 				continue;
 			}
-			int time_ = human_.frame_ - 10;
+			int prizeFrame = human.frame_ - 10;
 
 			/* 描画時間切れ */
-			if(time_ > 14)
+			if(prizeFrame > 14)
 			{
 				continue;
 			}
@@ -144,15 +144,15 @@ public partial class GameForm : MyFormBase
 				basePosY += -1;
 			}
 			
-			for(int j = 0; j < human_.buyNum_; j++)
+			for(int j = 0; j < human.buyNum_; j++)
 			{
-				int xx = Graph.Easing(basePosX, basePosX - (human_.buyNum_ - 1) * 10/2 + j * 10, 14, time_+2, 80);
-				int yy = Graph.Easing(basePosY - 10, basePosY - 30, 8, time_, 80);
-				if(time_ > 8)
+				int xx = Graph.Easing(basePosX, basePosX - (human.buyNum_ - 1) * 10/2 + j * 10, 14, prizeFrame+2, 80);
+				int yy = Graph.Easing(basePosY - 10, basePosY - 30, 8, prizeFrame, 80);
+				if(prizeFrame > 8)
 				{
-				 yy = Graph.Easing(basePosY - 30, basePosY - 10, 8, time_-8, -80);
+				 yy = Graph.Easing(basePosY - 30, basePosY - 10, 8, prizeFrame-8, -80);
 				}
-				int iconNo = apdat_.itemData_[human_.buyItem_].icon_;
+				int iconNo = apdat_.itemData_[human.buyItem_].icon_;
 				if(KairoMath.CheckHitRect(frontClips[0], frontClips[1], frontClips[2], frontClips[3], xx - 10, yy - 20, 20, 20))
 				{
 				apdat_.InsertGameObject(0, 4, -1, mapchip.GetDepth(20), 
@@ -164,25 +164,25 @@ public partial class GameForm : MyFormBase
 		/* 花火 */
 		for(int i = 0; i < apdat_.fireworks_.elementCount; i++)
 		{
-			int[] fireworks_ = (int[])apdat_.fireworks_.elementData[i];
+			int[] firework = (int[])apdat_.fireworks_.elementData[i];
 
-			if(fireworks_[0] == 0)
+			if(firework[0] == 0)
 		    {
-				int cx = Graph.Easing(fireworks_[4], fireworks_[7], fireworks_[2], fireworks_[1], 0);
-				int cy = Graph.Easing(fireworks_[5], fireworks_[8], fireworks_[2], fireworks_[1], 0);
-				int cy2 = Graph.Easing(fireworks_[6], fireworks_[9], fireworks_[2], fireworks_[1], 60);
+				int cx = Graph.Easing(firework[4], firework[7], firework[2], firework[1], 0);
+				int cy = Graph.Easing(firework[5], firework[8], firework[2], firework[1], 0);
+				int cy2 = Graph.Easing(firework[6], firework[9], firework[2], firework[1], 60);
 				int zz = cy * 100 + 1;
 				cy -= cy2;
 
 
 
-				int frame = fireworks_[1]%2;
-				if(fireworks_[1] < fireworks_[2]-6)
+				int frame = firework[1]%2;
+				if(firework[1] < firework[2]-6)
 				{
 					int alpha = 255;
-					if(fireworks_[1] >= fireworks_[2]-8)
+					if(firework[1] >= firework[2]-8)
 					{
-						alpha = 1000 + Graph.Easing(255, 0, 2, fireworks_[1] - (fireworks_[2]-8), 0);
+						alpha = 1000 + Graph.Easing(255, 0, 2, firework[1] - (firework[2]-8), 0);
 					}
 					int[] brect = apdat_.GetBRectSeb(apdat_.resGame_.seb[44], cx, cy, frame);
 					int maskBit = GetZListBitsFront(frontClips, brect);
@@ -191,9 +191,9 @@ public partial class GameForm : MyFormBase
 					InsertGameObject(maskBit, 3, -1, zz, 44, frame, cx, cy, 0, alpha);
 					}
 				}
-				else if(fireworks_[1] >= fireworks_[2])
+				else if(firework[1] >= firework[2])
 				{
-					int burstFrame = fireworks_[1] - fireworks_[2];
+					int burstFrame = firework[1] - firework[2];
 					frame = burstFrame / 2;
 					int[] brect = apdat_.GetBRectSeb(apdat_.resGame_.seb[43], cx, cy, frame);
 					int maskBit = GetZListBitsFront(frontClips, brect);
@@ -203,11 +203,11 @@ public partial class GameForm : MyFormBase
 					}
 				}
 			}
-			else if(fireworks_[0] == 1)
+			else if(firework[0] == 1)
 			{
-				int cx = Graph.Easing(fireworks_[4], fireworks_[7], fireworks_[2], fireworks_[1], 0);
-				int cy = Graph.Easing(fireworks_[5], fireworks_[8], fireworks_[2], fireworks_[1], 0);
-				int size = AppData.Easing2(fireworks_[6], fireworks_[9], fireworks_[2], fireworks_[1], 80);
+				int cx = Graph.Easing(firework[4], firework[7], firework[2], firework[1], 0);
+				int cy = Graph.Easing(firework[5], firework[8], firework[2], firework[1], 0);
+				int size = AppData.Easing2(firework[6], firework[9], firework[2], firework[1], 80);
 				int zz = cy * 100 + 1;
 				cy -= size;
 				int[] brect = apdat_.GetBRectSeb(apdat_.resGame_.seb[41], cx, cy, 1);
@@ -386,7 +386,7 @@ public partial class GameForm : MyFormBase
 				}
 
 				int modelId = model.id_;
-				int type_ = model.type_;
+				int modelType = model.type_;
 
 				/* 書く位置の計算 */
 				int drawX = mapchip.GetDrawX();
@@ -435,7 +435,7 @@ public partial class GameForm : MyFormBase
 					continue;
 				}
 
-				if(mapchip.IsConstructing() && type_ != 8)
+				if(mapchip.IsConstructing() && modelType != 8)
 				{
 					continue;
 				}
@@ -456,7 +456,7 @@ public partial class GameForm : MyFormBase
 				}
 				else
 				{
-					switch(type_)
+					switch(modelType)
 					{
 					case 0:
 					case 4:
