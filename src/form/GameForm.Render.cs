@@ -770,8 +770,7 @@ namespace form
 							// The last cell is paired with itself, so the army stops on it.
 							int cellLast = AppData.ClampMax(cell + 1, route.Length - 1);
 							int cellProgress = marchC % DLGID_TESTLIMIT;
-							int[] p2 = null;
-							p2 = apdat_.GetIsometric(route[cell][0], route[cell][1], STATE_WORLD_ANIMAL, 5);
+							int[] p2 = apdat_.GetIsometric(route[cell][0], route[cell][1], STATE_WORLD_ANIMAL, 5);
 							int bx1 = p2[0] + STATE_WORLD_ANIMAL;
 							int by1 = p2[1] + 5;
 							p2 = apdat_.GetIsometric(route[cellLast][0], route[cellLast][1], STATE_WORLD_ANIMAL, 5);

@@ -285,7 +285,7 @@ public partial class GameForm : MyFormBase
 
 					if (StringEx.Length(text) > 0) {
 						int ctg = ((JInteger)q[1]).IntValue();
-						apdat_.AddPopupMessage(ctg, (string )q[2]);
+						apdat_.AddPopupMessage(ctg, text);
 					}
 				}
 			}
@@ -293,22 +293,22 @@ public partial class GameForm : MyFormBase
 		// Removing the element at i shifts later ones down. Decrementing i and size keeps the scan
 		// from skipping or overrunning.
 		for (int i = 0, size = apdat_.delayEvents_.elementCount; i < size; i ++) {
-			game.DelayEvent q = (game.DelayEvent)apdat_.delayEvents_.elementData[i];
+			game.DelayEvent delay = (game.DelayEvent)apdat_.delayEvents_.elementData[i];
 			// hour_ == -1 means there is no hour gate. A matching hour clears the gate, so from
 			// then on only wait_ is counted down.
-			if (q.hour_ != -1) {
-				if (hour == q.hour_) {
-					q.hour_ = -1;
+			if (delay.hour_ != -1) {
+				if (hour == delay.hour_) {
+					delay.hour_ = -1;
 				} else {
 					continue;
 				}
 			}
-			if (--q.wait_ <= 0) {
+			if (--delay.wait_ <= 0) {
 				apdat_.delayEvents_.RemoveElementAt(i);
 				i--;
 				size--;
-				apdat_.save_.ints[STATE_CASKET] = q.rideChara_;
-				apdat_.ExecuteScript(apdat_.GetDelayScript(q.delayId_), true, q.args_, q.argi_, q.line_);
+				apdat_.save_.ints[STATE_CASKET] = delay.rideChara_;
+				apdat_.ExecuteScript(apdat_.GetDelayScript(delay.delayId_), true, delay.args_, delay.argi_, delay.line_);
 			}
 		}
 		
@@ -626,18 +626,18 @@ public partial class GameForm : MyFormBase
 		bool updateAroundBuildingsCache = false;
 		apdat_.map_.update_ = false;
 
-		// A building that throws is dropped from updateBuildings_. Decrementing i2 rechecks the
+		// A building that throws is dropped from updateBuildings_. Decrementing i rechecks the
 		// element that moved into its slot.
-		for (int i2 = 0; i2 < apdat_.map_.updateBuildings_.Size(); i2 ++) {
+		for (int i = 0; i < apdat_.map_.updateBuildings_.Size(); i ++) {
 			try {
-				game.Building building = (game.Building)apdat_.map_.updateBuildings_.ElementAt(i2);
+				game.Building building = (game.Building)apdat_.map_.updateBuildings_.ElementAt(i);
 				bool changed = building.Update();
 				if (changed) {
 					updateAroundBuildingsCache = true;
 			    }
 			} catch (System.Exception) {
-				apdat_.map_.updateBuildings_.RemoveElementAt(i2);
-				i2 --;
+				apdat_.map_.updateBuildings_.RemoveElementAt(i);
+				i --;
 			}
 		}
 		apdat_.map_.update_ = true;

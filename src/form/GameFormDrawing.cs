@@ -391,8 +391,7 @@ public partial class GameForm : MyFormBase
 				/* 書く位置の計算 */
 				int drawX = mapchip.GetDrawX();
 				int drawY = mapchip.GetDrawY();
-				int depth = 0;
-					depth = mapchip.GetDepth(-12);
+				int depth = mapchip.GetDepth(-12);
 
 				int ambience = 0;
 				int alpha = 255;
