@@ -23,10 +23,10 @@ namespace form
 	{				
 		public bool RenderGameScreen(Graphics g, Offscreen offscreen)
 		{
-			bool cursorHide = (!sceneMode_); // 通常
+			bool showCursor = (!sceneMode_); // 通常
 			if (fadeType_ != -1)
 			{
-					cursorHide = false;
+					showCursor = false;
 			}
 			VIEW_W = view_.GetGameWidth() - VIEW_X;
 			VIEW_H = view_.GetGameHeight() - VIEW_Y;
@@ -276,7 +276,7 @@ namespace form
 						// In the build states the border always shows. In other states it shows
 						// only while the cursor hide timer is running and the cursor is not
 						// hidden.
-						if ((cursorHideWait_ > 0 && cursorHide) || state_ == 3 || state_ == 1 || state_ == 2 || state_ == 4) // 工事中７秒以内または動く工事以外で表示		
+						if ((cursorHideWait_ > 0 && showCursor) || state_ == 3 || state_ == 1 || state_ == 2 || state_ == 4) // 工事中７秒以内または動く工事以外で表示		
 						{
 							if (cursorChip != null)
 							{
@@ -502,7 +502,7 @@ namespace form
 
 					// ---------- 高さの表示
 					errLine_ = 20;
-					if (cursorHide)
+					if (showCursor)
 					{
 						apdat_.DrawZSortObjects(g, 0, 1);
 					}
@@ -575,14 +575,14 @@ namespace form
 
 					// ---------- ポインタ
 					errLine_ = 31;
-					if (apdat_.IsTopForm(this) && !trackingFocus_ && cursorHideWait_ > 0 && cursorHide && focus_ != null && state_ != STATE_JOIN)
+					if (apdat_.IsTopForm(this) && !trackingFocus_ && cursorHideWait_ > 0 && showCursor && focus_ != null && state_ != STATE_JOIN)
 					{
 						// paintInfo_ holds screen x, so offX is taken off to match headTopY_. The
 						// arrow sits 4 px above the head.
 						apdat_.resCom_.DrawSeb(g, focus_.paintInfo_[0][5] - offX, focus_.headTopY_ - 4, 9, 0); // 矢印は６色まで
 					}
 
-					if (apdat_.IsTopForm(this) && cursorHideWait_ > 0 && !trackingFocus_ && cursorHide && state_ != STATE_JOIN)
+					if (apdat_.IsTopForm(this) && cursorHideWait_ > 0 && !trackingFocus_ && showCursor && state_ != STATE_JOIN)
 					{
 						int mapFrame = 0;
 						if (state_ == 1 || state_ == 3 || state_ == 4)
@@ -976,7 +976,7 @@ namespace form
 					} // if
 
 					// ---------- マウスカーソル
-					if (state_ == 7 && apdat_.IsTopForm(this) && cursorHide && !view_.CheckTouch(18))
+					if (state_ == 7 && apdat_.IsTopForm(this) && showCursor && !view_.CheckTouch(18))
 					{
 						// The cursor is hidden while the camera is still moving.
 						if (touchCameraSpeed_.GetX() == 0 && touchCameraSpeed_.GetZ() == 0)
