@@ -454,23 +454,22 @@ namespace form
 				{
 					this.AutoRotateBuild();
 				}
-				MapChip cursorChip6 = this.GetCursorChip();
-				if (this.canvas_.CheckKeyPulse(1048576) && cursorChip6 != null)
+				MapChip cursorChip = this.GetCursorChip();
+				if (this.canvas_.CheckKeyPulse(1048576) && cursorChip != null)
 				{
-					bool flag4 = false;
 					if (this.buildNo_ != -1)
 					{
-						if (this.buildPermissions_[(int)cursorChip6.yi_][(int)cursorChip6.xi_])
+						if (this.buildPermissions_[cursorChip.yi_][cursorChip.xi_])
 						{
-							ChipModel chipModel3 = this.apdat_.chipModels_[this.buildNo_];
+							ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
 							MapChip mapChip5 = this.apdat_.map_.mapchips_[this.replaceFromY_][this.replaceFromX_];
 							Building building3 = mapChip5.GetBuilding();
 							// Confirming on the building's own origin chip with an unchanged frame
 							// cancels the move. A changed frame rotates the building in place, and
 							// no money is deducted for that.
-							if (cursorChip6.xi_ == (short)this.replaceFromX_ && cursorChip6.yi_ == (short)this.replaceFromY_)
+							if (cursorChip.xi_ == (short)this.replaceFromX_ && cursorChip.yi_ == (short)this.replaceFromY_)
 							{
-								if (cursorChip6.GetFrame() == (int)this.buildFrame_)
+								if (cursorChip.GetFrame() == this.buildFrame_)
 								{
 									this.ReplaceMode(null);
 								}
@@ -480,36 +479,36 @@ namespace form
 									// rename flag are read before Destruct, because afterwards the
 									// building is gone.
 									Human human = null;
-									int num = -1;
-									int num2 = -1;
-									string text = null;
-									bool isNameChange_ = false;
+									int residentState = -1;
+									int saleItem = -1;
+									string buildingName = null;
+									bool isNameChange = false;
 									if (building3 != null)
 									{
 										if (building3.model_.type_ == 1 && building3.human_ != null)
 										{
 											human = building3.human_;
-											num = human.state_;
+											residentState = human.state_;
 										}
 										if (building3.model_.type_ == 3)
 										{
-											num2 = building3.saleItem_;
+											saleItem = building3.saleItem_;
 										}
-										text = building3.name_;
-										isNameChange_ = building3.isNameChange_;
+										buildingName = building3.name_;
+										isNameChange = building3.isNameChange_;
 									}
 									// destructDust_ is off only for this in-place demolition and
 									// is switched back on immediately after.
 									this.apdat_.map_.destructDust_ = false;
-									this.apdat_.map_.Destruct(cursorChip6, true);
+									this.apdat_.map_.Destruct(cursorChip, true);
 									this.apdat_.map_.destructDust_ = true;
-									for (int i = 0; i < (int)chipModel3.sizeHeight_; i++)
+									for (int i = 0; i < chipModel.sizeHeight_; i++)
 									{
-										for (int j = 0; j < (int)chipModel3.sizeHeight_; j++)
+										for (int j = 0; j < chipModel.sizeHeight_; j++)
 										{
-											int num3 = (int)(cursorChip6.xi_ - (short)j);
-											int num4 = (int)(cursorChip6.yi_ - (short)i);
-											mapChip5 = this.apdat_.map_.mapchips_[num4][num3];
+											int chipX = cursorChip.xi_ - j;
+											int chipY = cursorChip.yi_ - i;
+											mapChip5 = this.apdat_.map_.mapchips_[chipY][chipX];
 											if (mapChip5.Check(4) || mapChip5.GetModelType() == 0)
 											{
 												if (!mapChip5.CheckEqualUnderStack(mapChip5.GetModelId()))
@@ -519,7 +518,7 @@ namespace form
 											}
 										}
 									}
-									mapChip5 = this.apdat_.map_.Build((int)chipModel3.id_, (int)cursorChip6.xi_, (int)cursorChip6.yi_, true, (int)this.buildFrame_);
+									mapChip5 = this.apdat_.map_.Build(chipModel.id_, cursorChip.xi_, cursorChip.yi_, true, this.buildFrame_);
 									building3 = mapChip5.GetBuilding();
 									ChipModel model = mapChip5.GetModel();
 									model.buildCount_ -= 1;
@@ -529,19 +528,19 @@ namespace form
 										human.house_ = building3;
 										// A resident that was in state 5 is put back into state 5
 										// after being assigned to the rebuilt house.
-										if (num == 5)
+										if (residentState == 5)
 										{
 											human.ChangeState(5);
 										}
 									}
-									if (model.type_ == 3 && num2 != -1)
+									if (model.type_ == 3 && saleItem != -1)
 									{
-										building3.saleItem_ = num2;
+										building3.saleItem_ = saleItem;
 									}
 									if (building3 != null)
 									{
-										building3.name_ = text;
-										building3.isNameChange_ = isNameChange_;
+										building3.name_ = buildingName;
+										building3.isNameChange_ = isNameChange;
 									}
 									if (building3 != null)
 									{
@@ -553,24 +552,24 @@ namespace form
 							}
 							else
 							{
-								Human human2 = null;
-								int num5 = -1;
-								int num6 = -1;
-								string text2 = null;
-								bool isNameChange_2 = false;
+								Human human = null;
+								int residentState = -1;
+								int saleItem = -1;
+								string buildingName = null;
+								bool isNameChange = false;
 								if (building3 != null)
 								{
 									if (building3.model_.type_ == 1 && building3.human_ != null)
 									{
-										human2 = building3.human_;
-										num5 = human2.state_;
+										human = building3.human_;
+										residentState = human.state_;
 									}
 									if (building3.model_.type_ == 3)
 									{
-										num6 = building3.saleItem_;
+										saleItem = building3.saleItem_;
 									}
-									text2 = building3.name_;
-									isNameChange_2 = building3.isNameChange_;
+									buildingName = building3.name_;
+									isNameChange = building3.isNameChange_;
 								}
 								// Moving to another spot demolishes the origin first and always
 								// charges 20. The same 20 was checked against funds before the
@@ -579,13 +578,13 @@ namespace form
 								this.apdat_.PlaySe(5);
 								this.apdat_.SubMoney(20L, 2);
 								this.BuildBefore();
-								for (int k = 0; k < (int)chipModel3.sizeHeight_; k++)
+								for (int k = 0; k < chipModel.sizeHeight_; k++)
 								{
-									for (int l = 0; l < (int)chipModel3.sizeHeight_; l++)
+									for (int l = 0; l < chipModel.sizeHeight_; l++)
 									{
-										int num7 = (int)(cursorChip6.xi_ - (short)l);
-										int num8 = (int)(cursorChip6.yi_ - (short)k);
-										mapChip5 = this.apdat_.map_.mapchips_[num8][num7];
+										int chipX = cursorChip.xi_ - l;
+										int chipY = cursorChip.yi_ - k;
+										mapChip5 = this.apdat_.map_.mapchips_[chipY][chipX];
 										if (mapChip5.Check(4) || mapChip5.GetModelType() == 0)
 										{
 											if (!mapChip5.CheckEqualUnderStack(mapChip5.GetModelId()))
@@ -595,27 +594,27 @@ namespace form
 										}
 									}
 								}
-								mapChip5 = this.apdat_.map_.Build((int)chipModel3.id_, (int)cursorChip6.xi_, (int)cursorChip6.yi_, false, (int)this.buildFrame_);
+								mapChip5 = this.apdat_.map_.Build(chipModel.id_, cursorChip.xi_, cursorChip.yi_, false, this.buildFrame_);
 								building3 = mapChip5.GetBuilding();
-								ChipModel model2 = mapChip5.GetModel();
-								model2.buildCount_ -= 1;
-								if (model2.type_ == 1 && human2 != null)
+								ChipModel model = mapChip5.GetModel();
+								model.buildCount_ -= 1;
+								if (model.type_ == 1 && human != null)
 								{
-									building3.human_ = human2;
-									human2.house_ = building3;
-									if (num5 == 5)
+									building3.human_ = human;
+									human.house_ = building3;
+									if (residentState == 5)
 									{
-										human2.ChangeState(5);
+										human.ChangeState(5);
 									}
 								}
-								if (model2.type_ == 3 && num6 != -1)
+								if (model.type_ == 3 && saleItem != -1)
 								{
-									building3.saleItem_ = num6;
+									building3.saleItem_ = saleItem;
 								}
 								if (building3 != null)
 								{
-									building3.name_ = text2;
-									building3.isNameChange_ = isNameChange_2;
+									building3.name_ = buildingName;
+									building3.isNameChange_ = isNameChange;
 								}
 								this.ReplaceMode(null);
 								this.buildEffectWait_ = 40;
@@ -624,14 +623,14 @@ namespace form
 							}
 						}
 					}
-					else if (this.buildPermissions_[(int)cursorChip6.yi_][(int)cursorChip6.xi_])
+					else if (this.buildPermissions_[cursorChip.yi_][cursorChip.xi_])
 					{
 						// The 20 for a move must be affordable before a building can be picked up.
 						if (20L > this.apdat_.save_.lngs[0])
 						{
 							return base.Push(SubForm.MakeDialog("資金が足りません"));
 						}
-						this.ReplaceMode(cursorChip6);
+						this.ReplaceMode(cursorChip);
 					}
 				}
 				else if (this.apdat_.IsPushSoftLabel(2))
