@@ -26,30 +26,30 @@ namespace form
 				// clears it sooner.
 				this.focusWait_--;
 				Human human = null;
-				int num2 = this.apdat_.save_.ints[9];
-				int num3 = this.apdat_.save_.ints[10];
-				bool flag = this.MoveCursor();
-				if (flag)
+				int cursorX = this.apdat_.save_.ints[9];
+				int cursorY = this.apdat_.save_.ints[10];
+				bool cursorMoved = this.MoveCursor();
+				if (cursorMoved)
 				{
 					int i = 0;
 					int elementCount = this.apdat_.allHumans_.elementCount;
 					while (i < elementCount)
 					{
-						Human human2 = (Human)this.apdat_.allHumans_.elementData[i];
+						Human candidate = (Human)this.apdat_.allHumans_.elementData[i];
 						// Only humans of type 0 or 1 can be picked, and the first match in
 						// allHumans_ order wins.
-						if (human2.draw_ && (human2.type_ == 0 || human2.type_ == 1))
+						if (candidate.draw_ && (candidate.type_ == 0 || candidate.type_ == 1))
 						{
-							int[] array = human2.paintInfo_[0];
-							int num4 = array[5] - human2.paintCalcOffsetX_ - 7;
-							int num5 = array[6] - human2.paintCalcOffsetY_ - 25;
+							int[] paintInfo = candidate.paintInfo_[0];
+							int hitLeft = paintInfo[5] - candidate.paintCalcOffsetX_ - 7;
+							int hitTop = paintInfo[6] - candidate.paintCalcOffsetY_ - 25;
 							// The hit box is 15 wide and 25 tall, placed left of and above the
 							// human's paint point. Edges are excluded, e.g. paint x 100 with
 							// offset 0 hits only for x 94..107.
-							bool flag2 = num4 < num2 && num2 < num4 + 15 && num5 < num3 && num3 < num5 + 25;
-							if (flag2 && human2.Visible())
+							bool hit = hitLeft < cursorX && cursorX < hitLeft + 15 && hitTop < cursorY && cursorY < hitTop + 25;
+							if (hit && candidate.Visible())
 							{
-								human = human2;
+								human = candidate;
 								break;
 							}
 						}
@@ -81,13 +81,13 @@ namespace form
 					int elementCount2 = this.apdat_.allHumans_.elementCount;
 					while (j < elementCount2)
 					{
-						Human human3 = (Human)this.apdat_.allHumans_.elementData[j];
-						if (human3.draw_ && human3.Visible() && (human3.type_ == 0 || human3.type_ == 1))
+						Human candidate = (Human)this.apdat_.allHumans_.elementData[j];
+						if (candidate.draw_ && candidate.Visible() && (candidate.type_ == 0 || candidate.type_ == 1))
 						{
-							int[] array2 = human3.paintInfo_[0];
-							if (KairoMath.CheckHitPointRect(num2, num3, array2[5] - human3.paintCalcOffsetX_ - 7, array2[6] - human3.paintCalcOffsetY_ - 25, 15, 25))
+							int[] paintInfo = candidate.paintInfo_[0];
+							if (KairoMath.CheckHitPointRect(cursorX, cursorY, paintInfo[5] - candidate.paintCalcOffsetX_ - 7, paintInfo[6] - candidate.paintCalcOffsetY_ - 25, 15, 25))
 							{
-								human = human3;
+								human = candidate;
 								break;
 							}
 						}
@@ -167,17 +167,17 @@ namespace form
 			{
 				this.MoveCursor();
 				this.AutoRotateBuild();
-				MapChip cursorChip3 = this.GetCursorChip();
+				MapChip cursorChip = this.GetCursorChip();
 				// The build effect is cancelled as soon as the cursor leaves the chip it was
 				// started on.
-				if (cursorChip3 == null || (this.buildEffectWait_ > 0 && ((int)cursorChip3.xi_ != this.buildEffectX_ || (int)cursorChip3.yi_ != this.buildEffectY_)))
+				if (cursorChip == null || (this.buildEffectWait_ > 0 && (cursorChip.xi_ != this.buildEffectX_ || cursorChip.yi_ != this.buildEffectY_)))
 				{
 					this.buildEffectWait_ = 0;
 				}
-				if (this.canvas_.CheckKeyPulse(1048576) && cursorChip3 != null)
+				if (this.canvas_.CheckKeyPulse(1048576) && cursorChip != null)
 				{
 					ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
-					if (this.buildPermissions_[(int)cursorChip3.yi_][(int)cursorChip3.xi_])
+					if (this.buildPermissions_[cursorChip.yi_][cursorChip.xi_])
 					{
 						// Funds are checked before anything is changed, so a shortage leaves the
 						// map and money untouched.
@@ -185,15 +185,15 @@ namespace form
 						{
 							return base.Push(SubForm.MakeDialog("資金が足りません"));
 						}
-						Human human4 = null;
+						Human resident = null;
 						// When one type-1 model is built over another, the old building's resident
 						// is carried over to the new building below.
-						if (chipModel.type_ == 1 && cursorChip3.GetModelType() == 1)
+						if (chipModel.type_ == 1 && cursorChip.GetModelType() == 1)
 						{
-							Building building = cursorChip3.GetBuilding();
+							Building building = cursorChip.GetBuilding();
 							if (building != null)
 							{
-								human4 = building.human_;
+								resident = building.human_;
 							}
 						}
 						this.apdat_.RemovePopupMessages(100);
@@ -210,9 +210,9 @@ namespace form
 								// The footprint extends from the cursor chip toward lower x and y,
 								// so the cursor marks the footprint's max-x, max-y corner. For
 								// example, a 2x2 model at (10,10) covers x 9..10 and y 9..10.
-								int num = (int)(cursorChip3.xi_ - (short)j);
-								int num2 = (int)(cursorChip3.yi_ - (short)i);
-								MapChip mapChip = this.apdat_.map_.mapchips_[num2][num];
+								int chipX = cursorChip.xi_ - j;
+								int chipY = cursorChip.yi_ - i;
+								MapChip mapChip = this.apdat_.map_.mapchips_[chipY][chipX];
 								// A chip with flag 4 and a non-type-0 model has its current model
 								// pushed onto the under stack before the build. The push is
 								// skipped if that model is already on the stack, so repeated
@@ -230,12 +230,12 @@ namespace form
 							// Build and never goes below 0.
 							this.apdat_.chipModels_[this.buildNo_].haveNum_ = main.AppData.ClampMin(this.apdat_.chipModels_[this.buildNo_].haveNum_ - 1, 0);
 						}
-						MapChip mapChip2 = this.apdat_.map_.Build(this.buildNo_, (int)cursorChip3.xi_, (int)cursorChip3.yi_, false, (int)this.buildFrame_);
-						if (human4 != null)
+						MapChip builtChip = this.apdat_.map_.Build(this.buildNo_, cursorChip.xi_, cursorChip.yi_, false, this.buildFrame_);
+						if (resident != null)
 						{
-							Building building2 = mapChip2.GetBuilding();
-							building2.human_ = human4;
-							human4.house_ = building2;
+							Building newBuilding = builtChip.GetBuilding();
+							newBuilding.human_ = resident;
+							resident.house_ = newBuilding;
 						}
 						// When the last stocked unit is placed, build mode is left. Otherwise
 						// build mode is entered again with the same model and frame.
@@ -246,10 +246,10 @@ namespace form
 						}
 						else
 						{
-							this.BuildMode(this.buildNo_, false, null, (int)this.buildFrame_);
+							this.BuildMode(this.buildNo_, false, null, this.buildFrame_);
 						}
-						this.buildEffectX_ = (int)cursorChip3.xi_;
-						this.buildEffectY_ = (int)cursorChip3.yi_;
+						this.buildEffectX_ = cursorChip.xi_;
+						this.buildEffectY_ = cursorChip.yi_;
 						this.buildEffectWait_ = 40;
 						this.BuildAfter();
 						// Building model 31 also refreshes the territory search.
@@ -261,7 +261,7 @@ namespace form
 					}
 					else
 					{
-						return base.Push(SubForm.MakeDialog(this.GetBuildImpossibleExplain((int)this.buildPerInfo_[(int)cursorChip3.yi_][(int)cursorChip3.xi_])));
+						return base.Push(SubForm.MakeDialog(this.GetBuildImpossibleExplain(this.buildPerInfo_[cursorChip.yi_][cursorChip.xi_])));
 					}
 				}
 				else if (this.apdat_.IsPushSoftLabel(2))
