@@ -283,15 +283,15 @@ namespace form
 				this.MoveCursor();
 				if (this.canvas_.CheckKeyPulse(1048576))
 				{
-					bool flag3 = false;
+					bool shortOfFunds = false;
 					// A set road start means this press is the second one. Every chip on the line
 					// between the two points whose model matches the recorded one is destroyed.
 					if (this.buildRoadStartX_ != -1)
 					{
-						int destructRoadPrice = this.GetDestructRoadPrice((int)this.destructRoadModel_);
+						int destructRoadPrice = this.GetDestructRoadPrice(this.destructRoadModel_);
 						if (destructRoadPrice > 0 && (long)destructRoadPrice > this.apdat_.save_.lngs[0])
 						{
-							flag3 = true;
+							shortOfFunds = true;
 						}
 						else
 						{
@@ -302,12 +302,12 @@ namespace form
 							int i = 0;
 							while (i < buildRoadList.Size())
 							{
-								int[] array = (int[])buildRoadList.ElementAt(i);
-								MapChip mapChip3 = this.apdat_.map_.mapchips_[array[1]][array[0]];
-								ChipModel model = mapChip3.GetModel();
-								if (model.id_ == (int)this.destructRoadModel_)
+								int[] cell = (int[])buildRoadList.ElementAt(i);
+								MapChip roadChip = this.apdat_.map_.mapchips_[cell[1]][cell[0]];
+								ChipModel model = roadChip.GetModel();
+								if (model.id_ == this.destructRoadModel_)
 								{
-									this.apdat_.map_.Destruct(mapChip3);
+									this.apdat_.map_.Destruct(roadChip);
 								}
 								i++;
 							}
@@ -320,44 +320,43 @@ namespace form
 					}
 					else
 					{
-						MapChip cursorChip4 = this.GetCursorChip();
-						if (cursorChip4 != null && this.buildPermissions_[(int)cursorChip4.yi_][(int)cursorChip4.xi_])
+						MapChip cursorChip = this.GetCursorChip();
+						if (cursorChip != null && this.buildPermissions_[cursorChip.yi_][cursorChip.xi_])
 						{
 							// Flag-512 chips start a line removal. This first press only records
 							// the start point and the model.
-							if (cursorChip4.Check(512))
+							if (cursorChip.Check(512))
 							{
-								this.destructRoadModel_ = cursorChip4.GetModelId();
-								this.buildRoadStartX_ = (int)cursorChip4.xi_;
-								this.buildRoadStartY_ = (int)cursorChip4.yi_;
+								this.destructRoadModel_ = cursorChip.GetModelId();
+								this.buildRoadStartX_ = cursorChip.xi_;
+								this.buildRoadStartY_ = cursorChip.yi_;
 							}
 							else
 							{
-								ChipModel model2 = cursorChip4.GetModel();
-								int frame = cursorChip4.GetFrame();
+								ChipModel model = cursorChip.GetModel();
 								// A removal cost of 0 or less always passes the funds check.
-								if (model2.removal_ > 0 && !this.apdat_.CheckMoney((long)model2.removal_))
+								if (model.removal_ > 0 && !this.apdat_.CheckMoney(model.removal_))
 								{
-									flag3 = true;
+									shortOfFunds = true;
 								}
-								if (!flag3)
+								if (!shortOfFunds)
 								{
-									this.apdat_.SubMoney((long)model2.removal_, 2);
+									this.apdat_.SubMoney(model.removal_, 2);
 									// Removing a flag-128 model returns one unit to its stock.
-									if (cursorChip4.Check(128))
+									if (cursorChip.Check(128))
 									{
-										int modelId = (int)cursorChip4.GetModelId();
+										int modelId = cursorChip.GetModelId();
 										this.apdat_.chipModels_[modelId].haveNum_++;
 									}
 									this.apdat_.PlaySe(6);
-									this.apdat_.map_.Destruct(cursorChip4, true);
+									this.apdat_.map_.Destruct(cursorChip, true);
 									this.apdat_.map_.ClearAroundBuildingsCache();
 									this.DestructMode();
 								}
 							}
 						}
 					}
-					if (flag3)
+					if (shortOfFunds)
 					{
 						return base.Push(SubForm.MakeDialog("資金が足りません"));
 					}
@@ -375,18 +374,18 @@ namespace form
 				int num5 = cellLocation2[0];
 				int num6 = cellLocation2[1];
 				this.MoveCursor();
-				MapChip cursorChip5 = this.GetCursorChip();
+				MapChip cursorChip = this.GetCursorChip();
 				if (this.canvas_.CheckKeyPulse(1048576))
 				{
 					// Both the start press and the end press need a chip that passes CheckLot.
-					if (cursorChip5 != null && this.apdat_.map_.CheckLot(cursorChip5))
+					if (cursorChip != null && this.apdat_.map_.CheckLot(cursorChip))
 					{
 						if (this.buildRoadStartX_ == -1)
 						{
-							if (cursorChip5 != null)
+							if (cursorChip != null)
 							{
-								this.buildRoadStartX_ = (int)cursorChip5.xi_;
-								this.buildRoadStartY_ = (int)cursorChip5.yi_;
+								this.buildRoadStartX_ = cursorChip.xi_;
+								this.buildRoadStartY_ = cursorChip.yi_;
 								this.SetStateSoftLabel();
 							}
 						}
@@ -401,28 +400,27 @@ namespace form
 							this.apdat_.PlaySe(5);
 							this.apdat_.SubMoney((long)buildRoadPrice, 2);
 							this.BuildBefore();
-							Vector buildRoadList2 = this.GetBuildRoadList();
+							Vector buildRoadList = this.GetBuildRoadList();
 							int i = 0;
-							while (i < buildRoadList2.Size())
+							while (i < buildRoadList.Size())
 							{
-								int[] array2 = (int[])buildRoadList2.ElementAt(i);
-								MapChip mapChip4 = this.apdat_.map_.mapchips_[array2[1]][array2[0]];
-								ChipModel model3 = mapChip4.GetModel();
-								if (this.IsBuildPossible(this.apdat_.chipModels_[this.buildNo_].id_, (int)mapChip4.xi_, (int)mapChip4.yi_))
+								int[] cell = (int[])buildRoadList.ElementAt(i);
+								MapChip roadChip = this.apdat_.map_.mapchips_[cell[1]][cell[0]];
+								if (this.IsBuildPossible(this.apdat_.chipModels_[this.buildNo_].id_, roadChip.xi_, roadChip.yi_))
 								{
 									// Any non-type-0 model is pushed onto the under stack before
 									// the road is built over it.
-									if (mapChip4.GetModelId() != -1 && mapChip4.GetModelType() != 0)
+									if (roadChip.GetModelId() != -1 && roadChip.GetModelType() != 0)
 									{
-										mapChip4.InsertUnderStack(mapChip4.GetModelId(), mapChip4.GetFrame(), 0);
+										roadChip.InsertUnderStack(roadChip.GetModelId(), roadChip.GetFrame(), 0);
 									}
-									mapChip4 = this.apdat_.map_.Build(this.buildNo_, array2[0], array2[1], false);
+									roadChip = this.apdat_.map_.Build(this.buildNo_, cell[0], cell[1], false);
 								}
 								i++;
 							}
 							this.apdat_.map_.ChangeMapChip();
 							this.ResetOffscreen();
-							this.BuildMode(this.buildNo_, false, null, (int)this.buildFrame_);
+							this.BuildMode(this.buildNo_, false, null, this.buildFrame_);
 							this.BuildAfter();
 							this.apdat_.map_.ClearAroundBuildingsCache();
 						}
@@ -646,17 +644,17 @@ namespace form
 			}
 			else if (this.state_ == 7)
 			{
-				int num9 = this.worldCursorX_;
-				int num10 = this.worldCursorY_;
-				bool flag5 = this.MoveCursor();
-				if (flag5)
+				int prevCursorX = this.worldCursorX_;
+				int prevCursorY = this.worldCursorY_;
+				bool cursorMoved = this.MoveCursor();
+				if (cursorMoved)
 				{
-					if (num9 != this.worldCursorX_ || num10 != this.worldCursorY_)
+					if (prevCursorX != this.worldCursorX_ || prevCursorY != this.worldCursorY_)
 					{
 						this.worldMarkLord_ = -1;
 						this.worldMarkLordSelect_ = false;
-						int num11 = -1;
-						int num12 = int.MaxValue;
+						int nearestLord = -1;
+						int nearestDistance = int.MaxValue;
 						for (int m = 0; m < this.apdat_.lordData_.Length; m++)
 						{
 							LordData lordData = this.apdat_.lordData_[m];
@@ -674,27 +672,27 @@ namespace form
 									int[] isometric = this.apdat_.GetIsometric(lordData.position_[0], lordData.position_[1], 10, 5);
 									isometric[0] += 10;
 									isometric[1] += 5 - (int)main.AppData.WORLDCHIPINFO[this.apdat_.worldMap_[lordData.position_[1]][lordData.position_[0]][0]][0] - 4;
-									int num13 = isometric[0] - this.worldCursorX_;
+									int dx = isometric[0] - this.worldCursorX_;
 									// The y difference is doubled so that distance on the
 									// flattened 2:1 isometric view is measured as if it were
 									// square. For example, dx 15 and dy 10 give 15*15 + 20*20 =
 									// 625.
-									int num14 = (isometric[1] - this.worldCursorY_) * 2;
-									int num15 = num13 * num13 + num14 * num14;
-									if (num15 < num12)
+									int dy = (isometric[1] - this.worldCursorY_) * 2;
+									int distance = dx * dx + dy * dy;
+									if (distance < nearestDistance)
 									{
-										num12 = num15;
-										num11 = m;
+										nearestDistance = distance;
+										nearestLord = m;
 									}
 								}
 							}
 						}
-						int num16 = this.worldFocusId_;
+						int prevFocusId = this.worldFocusId_;
 						// A squared distance of 625 or more, i.e. 25 pixels or more, leaves no
 						// lord focused. The example above (exactly 625) therefore focuses nothing.
-						if (num12 < 625)
+						if (nearestDistance < 625)
 						{
-							this.worldFocusId_ = num11;
+							this.worldFocusId_ = nearestLord;
 						}
 						else
 						{
@@ -702,7 +700,7 @@ namespace form
 						}
 						// These are refreshed only when the focused lord actually changes, not on
 						// every cursor move.
-						if (num16 != this.worldFocusId_)
+						if (prevFocusId != this.worldFocusId_)
 						{
 							this.worldFocusFrame_ = 0;
 							this.MakeLordSoldierView();
@@ -780,22 +778,22 @@ namespace form
 					if (this.canvas_.CheckKeyPulse(1048576) && this.frame_ < 20)
 					{
 						this.frame_ = 20;
-						ChipModel model4 = this.casket_.GetModel();
-						if (model4.execItem_ == -1)
+						ChipModel model = this.casket_.GetModel();
+						if (model.execItem_ == -1)
 						{
-							this.apdat_.AddMoney((long)model4.execItemNum_, 2);
+							this.apdat_.AddMoney(model.execItemNum_, 2);
 						}
 						else
 						{
-							ItemData itemData2 = this.apdat_.itemData_[model4.execItem_];
-							itemData2.Find(true);
-							if (itemData2.state_ == 3)
+							ItemData itemData = this.apdat_.itemData_[model.execItem_];
+							itemData.Find(true);
+							if (itemData.state_ == 3)
 							{
-								itemData2.stock_++;
+								itemData.stock_++;
 							}
 						}
 						// The chest's script runs after its reward has been granted.
-						this.apdat_.ExecuteScript(model4.execScript_, true, null, null, 0);
+						this.apdat_.ExecuteScript(model.execScript_, true, null, null, 0);
 					}
 				}
 				if (this.casketMode_ == 2)
