@@ -813,18 +813,18 @@ namespace form
 		private void RotateBuildModel()
 		{
 			ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
-			int num = 0;
-			int num2 = chipModel.rotate_.Length;
-			while (num < num2)
+			int i = 0;
+			int rotateCount = chipModel.rotate_.Length;
+			while (i < rotateCount)
 			{
-				if ((int)chipModel.rotate_[num][1] == this.buildFrame_)
+				if (chipModel.rotate_[i][1] == this.buildFrame_)
 				{
 					// The frame advances to the next entry in rotate_, wrapping from the last
 					// entry to the first. If the current frame is not listed, it stays unchanged.
-					this.buildFrame_ = chipModel.rotate_[(num + 1) % chipModel.rotate_.Length][1];
+					this.buildFrame_ = chipModel.rotate_[(i + 1) % chipModel.rotate_.Length][1];
 					break;
 				}
-				num++;
+				i++;
 			}
 			this.AutoRotateBuild();
 			if (this.state_ == 4 && this.buildNo_ != -1)
@@ -855,16 +855,16 @@ namespace form
 			Font font = g.GetFont(null);
 			this.apdat_.resGame_.DrawSeb(g, 0f, 0f, 30, 0);
 			this.apdat_.resGame_.DrawSeb(g, 24f, 0f, 30, 1);
-			int num = 145;
-			int num2 = this.view_.GetGameWidth() - num;
+			int barLeft = 145;
+			int barWidth = this.view_.GetGameWidth() - barLeft;
 			// The bar's middle piece is stretched from x 145 to the right edge.
-			this.apdat_.DrawSebScale(g, num, 0, this.apdat_.resGame_.seb[30], 2, num2, -1);
-			int num3 = 0;
+			this.apdat_.DrawSebScale(g, barLeft, 0, this.apdat_.resGame_.seb[30], 2, barWidth, -1);
+			int yearShift = 0;
 			// Outside Jp, once the displayed year reaches 100 the later fields are pushed 10
 			// pixels right to fit the extra digit.
 			if (!MyFormBase.Jp() && 100 <= this.apdat_.save_.ints[5] + 1)
 			{
-				num3 = 10;
+				yearShift = 10;
 			}
 			if (MyFormBase.Jp())
 			{
@@ -875,7 +875,7 @@ namespace form
 			else
 			{
 				this.apdat_.resGame_.DrawSeb(g, 28f, 6f, 1, 0);
-				this.apdat_.DrawNumImage(g, 40, JString.ValueOf(this.apdat_.save_.ints[5] + 1), num3 + 60, 7, 0, 4);
+				this.apdat_.DrawNumImage(g, 40, JString.ValueOf(this.apdat_.save_.ints[5] + 1), yearShift + 60, 7, 0, 4);
 			}
 			this.offYear_ = this.apdat_.save_.ints[5];
 			if (MyFormBase.Jp())
@@ -885,8 +885,8 @@ namespace form
 			}
 			else
 			{
-				this.apdat_.resGame_.DrawSeb(g, (float)(num3 + 66), 6f, 1, 1);
-				this.apdat_.DrawNumImage(g, 40, "", (long)(this.apdat_.save_.ints[6] + 1), "", num3 + 98, 6, 0, 4);
+				this.apdat_.resGame_.DrawSeb(g, yearShift + 66, 6f, 1, 1);
+				this.apdat_.DrawNumImage(g, 40, "", (long)(this.apdat_.save_.ints[6] + 1), "", yearShift + 98, 6, 0, 4);
 			}
 			this.offMonth_ = this.apdat_.save_.ints[6];
 			if (MyFormBase.Jp())
@@ -896,31 +896,31 @@ namespace form
 			}
 			else
 			{
-				this.apdat_.resGame_.DrawSeb(g, (float)(num3 + 100), 6f, 1, 2);
+				this.apdat_.resGame_.DrawSeb(g, yearShift + 100, 6f, 1, 2);
 				// The week number shifts by only half of the year offset.
-				this.apdat_.DrawNumImage(g, 40, "", (long)(this.apdat_.save_.ints[7] + 1), "", num3 / 2 + 130, 6, 0, 4);
+				this.apdat_.DrawNumImage(g, 40, "", (long)(this.apdat_.save_.ints[7] + 1), "", yearShift / 2 + 130, 6, 0, 4);
 			}
 			this.offWeek_ = this.apdat_.save_.ints[7];
 			// int.MaxValue means no season change is animating, so the current season icon is
 			// drawn still.
 			if (this.seasonFrame_ == int.MaxValue)
 			{
-				int num4 = this.apdat_.GetSeason(this.apdat_.save_.ints[6]);
-				this.apdat_.resGame_.DrawSeb(g, 0f, 0f, 25, num4);
+				int currentSeason = this.apdat_.GetSeason(this.apdat_.save_.ints[6]);
+				this.apdat_.resGame_.DrawSeb(g, 0f, 0f, 25, currentSeason);
 				this.offSeason_ = season;
 			}
 			else
 			{
-				int[] array = this.updateOffscreenTopBar_tmp;
-				array[0] = this.apdat_.GetSeason(this.apdat_.save_.ints[6]);
-				array[1] = 4;
+				int[] seasons = this.updateOffscreenTopBar_tmp;
+				seasons[0] = this.apdat_.GetSeason(this.apdat_.save_.ints[6]);
+				seasons[1] = 4;
 				g.SetClip(1f, 1f, 24f, 21f);
 				this.seasonFrame_++;
 				// The new season icon eases down from 24 pixels above over 15 frames, pushing icon
 				// 4 down out of the clipped 24x21 slot.
-				int num5 = Graph.Easing(0, 24, 15, this.seasonFrame_, 50);
-				this.apdat_.resGame_.DrawSeb(g, 0f, (float)(num5 - 24), 25, array[0]);
-				this.apdat_.resGame_.DrawSeb(g, 0f, (float)num5, 25, array[1]);
+				int slideY = Graph.Easing(0, 24, 15, this.seasonFrame_, 50);
+				this.apdat_.resGame_.DrawSeb(g, 0f, slideY - 24, 25, seasons[0]);
+				this.apdat_.resGame_.DrawSeb(g, 0f, slideY, 25, seasons[1]);
 				if (this.seasonFrame_ >= 15)
 				{
 					this.seasonFrame_ = int.MaxValue;
@@ -958,15 +958,15 @@ namespace form
 					{
 						// Isometric placement: i 1 and j 2 give x (2-1)*30 = 30 and y (1+2)*15 =
 						// 45.
-						int num = j * 30 - i * 30;
-						int num2 = i * 15 + j * 15;
+						int tileX = j * 30 - i * 30;
+						int tileY = i * 15 + j * 15;
 						short[] boundingRect = this.apdat_.resGame_.seb[14].GetBoundingRect(0);
 						// bg_rect ends up holding the rectangle of the last tile drawn.
-						this.bg_rect[0] = (int)boundingRect[0] + num;
-						this.bg_rect[1] = (int)boundingRect[1] + num2;
+						this.bg_rect[0] = boundingRect[0] + tileX;
+						this.bg_rect[1] = boundingRect[1] + tileY;
 						this.bg_rect[2] = (int)boundingRect[2];
 						this.bg_rect[3] = (int)boundingRect[3];
-						this.apdat_.resGame_.DrawSeb(g, (float)num, (float)num2, 14, 0);
+						this.apdat_.resGame_.DrawSeb(g, tileX, tileY, 14, 0);
 					}
 				}
 			}
