@@ -26,8 +26,8 @@ namespace form
 				// clears it sooner.
 				this.focusWait_--;
 				Human human = null;
-				int cursorX = this.apdat_.save_.ints[9];
-				int cursorY = this.apdat_.save_.ints[10];
+				int cursorX = this.apdat_.save_.ints[main.AppData.SAVEI_CURSOR_X];
+				int cursorY = this.apdat_.save_.ints[main.AppData.SAVEI_CURSOR_Y];
 				bool cursorMoved = this.MoveCursor();
 				if (cursorMoved)
 				{
@@ -277,9 +277,6 @@ namespace form
 			}
 			else if (this.state_ == 3)
 			{
-				int[] cellLocation = this.apdat_.map_.GetCellLocation(this.apdat_.save_.ints[9], this.apdat_.map_.GetCursorY());
-				int num3 = cellLocation[0];
-				int num4 = cellLocation[1];
 				this.MoveCursor();
 				if (this.canvas_.CheckKeyPulse(1048576))
 				{
@@ -370,9 +367,6 @@ namespace form
 			}
 			else if (this.state_ == 2)
 			{
-				int[] cellLocation2 = this.apdat_.map_.GetCellLocation(this.apdat_.save_.ints[9], this.apdat_.map_.GetCursorY());
-				int num5 = cellLocation2[0];
-				int num6 = cellLocation2[1];
 				this.MoveCursor();
 				MapChip cursorChip = this.GetCursorChip();
 				if (this.canvas_.CheckKeyPulse(1048576))
@@ -662,7 +656,7 @@ namespace form
 							// at that position still holds its id, and its state is 1 or 2. The
 							// nearest candidate wins, and on a tie the one with the lower index
 							// wins.
-							if (lordData.position_.Length != 0 && this.apdat_.worldMapLord_[lordData.position_[1]][lordData.position_[0]] == (int)lordData.id_)
+							if (lordData.position_.Length != 0 && this.apdat_.worldMapLord_[lordData.position_[1]][lordData.position_[0]] == lordData.id_)
 							{
 								if (lordData.state_ == 1 || lordData.state_ == 2)
 								{
@@ -671,7 +665,7 @@ namespace form
 									// WORLDCHIPINFO plus 4 more pixels.
 									int[] isometric = this.apdat_.GetIsometric(lordData.position_[0], lordData.position_[1], 10, 5);
 									isometric[0] += 10;
-									isometric[1] += 5 - (int)main.AppData.WORLDCHIPINFO[this.apdat_.worldMap_[lordData.position_[1]][lordData.position_[0]][0]][0] - 4;
+									isometric[1] += 5 - main.AppData.WORLDCHIPINFO[this.apdat_.worldMap_[lordData.position_[1]][lordData.position_[0]][0]][0] - 4;
 									int dx = isometric[0] - this.worldCursorX_;
 									// The y difference is doubled so that distance on the
 									// flattened 2:1 isometric view is measured as if it were
