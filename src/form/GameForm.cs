@@ -563,8 +563,8 @@ namespace form {
             {
                 for (int i = 0; i < apdat_.warBattleForce_.Length; i++)
                 {
-                    Character human = apdat_.characters_[apdat_.warBattleForce_[i]];
-                    human.ChangeState(0x2);
+                    Character soldier = apdat_.characters_[apdat_.warBattleForce_[i]];
+                    soldier.ChangeState(0x2);
                     // Precondition: the map must hold at least one chip of type 0x4, since
                     // buildings[index] is read from this array.
                     Building[] buildings = apdat_.map_.GetTypeMapChips(0x4);
@@ -578,7 +578,7 @@ namespace form {
                     {
                         direct = 0;
                     }
-                    Human charaHuman = apdat_.CreateHuman(0, human.id_);
+                    Human charaHuman = apdat_.CreateHuman(0, soldier.id_);
                     // The new Human replaces the old one in the house whose human_ has the same
                     // characterIndex_. The house and the human then point at each other.
                     for (int j = 0; j < apdat_.map_.modelTypeTable_[1].Size(); j++)
