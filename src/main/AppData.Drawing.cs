@@ -407,7 +407,7 @@ public partial class AppData
         }
     }
 
-    public void DrawHorizontallScroll(Graphics g, int x, int y, int w, int h, int value, int maximum, int largeChange)
+    public void DrawHorizontalScroll(Graphics g, int x, int y, int w, int h, int value, int maximum, int largeChange)
     {
         if (maximum < (largeChange - 1))
         {
@@ -926,7 +926,7 @@ public partial class AppData
         }
     }
 
-    public void DrawLifegGauge(Graphics g, int x, int y, int w, int value, int max)
+    public void DrawLifeGauge(Graphics g, int x, int y, int w, int value, int max)
     {
         if (max <= 0)
         {
